@@ -1,0 +1,11 @@
+namespace VelbeRix
+{
+    namespace Controls
+    {
+        #region Event handler structures
+
+        public delegate void NewHardButtonHandler();
+
+        #endregion
+    }
+}
