@@ -1,3 +1,4 @@
+using System;
 using UtilsLibrary;
 
 namespace DataPersistance
@@ -31,6 +32,26 @@ namespace DataPersistance
 
         void ReleaseResources()
         {
+        }
+
+        private void ReadAboutIniFile()
+        {
+            using (CIniFile cAboutIniFile = new CIniFile())
+            {
+                if (cAboutIniFile.OpenConfigFile(AboutFilePath, (sbyte)'r'))
+                {
+                    sCompanyName = cAboutIniFile.GetPrflString("COMPANY", "Company Name", "");
+                    sCompanyPhoneNr = cAboutIniFile.GetPrflString("COMPANY", "Phone Number", "");
+                    sCompanyWebsite = cAboutIniFile.GetPrflString("COMPANY", "Website", "");
+                    sCompanyLogoFile = cAboutIniFile.GetPrflString("COMPANY", "Logo File", "");
+                    sProductName = cAboutIniFile.GetPrflString("PRODUCT", "Product Name", "");
+                    sApplicationVer = cAboutIniFile.GetPrflString("PRODUCT", "Application Version", "");
+                    sAppExtensionVer = cAboutIniFile.GetPrflString("PRODUCT", "Extension Version", "");
+                    sAppShortcut = cAboutIniFile.GetPrflString("PRODUCT", "Shortcut", "");
+                    sProductUDICode = cAboutIniFile.GetPrflString("PRODUCT", "UDI Code", "");
+                }
+            }
+            GC.KeepAlive(this);
         }
 
         public string CompanyName

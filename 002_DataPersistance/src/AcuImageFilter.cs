@@ -128,6 +128,27 @@ namespace DataPersistance
             return false;
         }
 
+        // <summary>Read the parameters P1..P50 of a filter set. The list is indexed by the parameter
+        // number (entry 0 unused) and also becomes FilterParams. Empty when the set is not in the file.</summary>
+        public List<float> ReadAcuFilterParamsFile(string filtername)
+        {
+            List<float> Parameters = new List<float>();
+            using (CIniFile Objects = new CIniFile())
+            {
+                if (Objects.OpenConfigFile(sAcuImageFilterIniFileName, (sbyte)'r') && Objects.SectionExists(filtername))
+                {
+                    Parameters.Add(0.0f);
+                    for (int paramIndex = 1; paramIndex <= 50; paramIndex++)
+                    {
+                        Parameters.Add((float)Objects.GetPrflFloat(filtername, "P" + paramIndex, 0.0));
+                    }
+                    FltrPrms = Parameters;
+                }
+                GC.KeepAlive(this);
+            }
+            return Parameters;
+        }
+
         public bool WriteAcuFilterParamsFile(string filtername)
         {
             using (CIniFile Objects = new CIniFile())

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using UtilsLibrary;
 
 namespace DataPersistance
@@ -8,6 +9,22 @@ namespace DataPersistance
     {
         static ConfigFiles()
         {
+            DataSettingsPath = @"\GalreNor\Settings\";
+        }
+
+        public ConfigFiles()
+        {
+            sLibraryVersion = "1.0.0";
+            DataFolder = @"\GalreNor";
+            DefaultIniFile = @"\GalreNor\Settings\defaults.ini";
+            AboutFilePath = @"\GalreNor\Settings\about.ini";
+            UserSettingsIniFile = @"\GalreNor\Settings\usersettings.ini";
+            GeneralSettingsIniFile = @"\GalreNor\Settings\general.ini";
+            AcuImageFilterIniFile = @"\GalreNor\Settings\filter.ini";
+            JPGImagesPath = @"\GalreNor\Images";
+            DefaultPatientsDataPath = @"\GalreNor\Patients";
+            ReferenceDataPath = @"\GalreNor\Reference";
+            ManageFiles();
         }
 
         void ReleaseResources()
@@ -104,7 +121,15 @@ namespace DataPersistance
                 Objects.AppendToSpecialFolderPath(ref DefaultPatientsDataPath);
                 Objects.AppendToSpecialFolderPath(ref ReferenceDataPath);
                 Objects.AppendToSpecialFolderPath(ref DataSettingsPath);
+                Objects.AppendToSpecialFolderPath(ref DefaultIniFile);
+                Objects.AppendToSpecialFolderPath(ref GeneralSettingsIniFile);
                 sDefaultPatientsDataPath = "";
+                // first start: the settings files shipped beside the application are the defaults
+                if (!Directory.Exists(DataSettingsPath))
+                {
+                    Objects.CopyThisFolder(Objects.GetApplicationFolder() + @"\Settings", DataSettingsPath);
+                    Objects.MakeFolder(JPGImagesPath);
+                }
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using UtilsLibrary;
 
 namespace DataPersistance
@@ -39,6 +40,33 @@ namespace DataPersistance
 
         void ReleaseResources()
         {
+        }
+
+        // <summary>Read the factory defaults of a probe (its section of the defaults file).
+        // Return false when the file or the probe's section is missing.</summary>
+        public bool ReadDefaultIniFile(string probename)
+        {
+            using (CIniFile cDefaultIniFile = new CIniFile())
+            {
+                if (!cDefaultIniFile.OpenConfigFile(DefaultIniFile, (sbyte)'r') || !cDefaultIniFile.SectionExists(probename))
+                {
+                    return false;
+                }
+                sProbeName = probename;
+                iImageSector = cDefaultIniFile.GetPrflInt(probename, "Image Sector", 0);
+                bProbeReferenceLeft = cDefaultIniFile.GetPrflBool(probename, "Reference Left", true);
+                iProbeIntensity = cDefaultIniFile.GetPrflInt(probename, "Intensity", 0);
+                iProbeContrast = cDefaultIniFile.GetPrflInt(probename, "Contrast", 0);
+                iProbeNearGain = cDefaultIniFile.GetPrflInt(probename, "Near Gain", 1);
+                iProbeMidGain = cDefaultIniFile.GetPrflInt(probename, "Mid Gain", 10);
+                iProbeFarGain = cDefaultIniFile.GetPrflInt(probename, "Far Gain", 25);
+                iProbeDepth = cDefaultIniFile.GetPrflInt(probename, "Depth", 60);
+                iProbeFrequencyIdx = cDefaultIniFile.GetPrflInt(probename, "Frequency", 1);
+                fProbeVoltage = (float)cDefaultIniFile.GetPrflFloat(probename, "Pulse Voltage", 5);
+                iProbeMaxDepth = cDefaultIniFile.GetPrflInt(probename, "Max Depth", 60);
+            }
+            GC.KeepAlive(this);
+            return true;
         }
 
         public bool DefaultProbeReferenceLeft

@@ -1,3 +1,4 @@
+using System;
 using UtilsLibrary;
 
 namespace DataPersistance
@@ -25,6 +26,19 @@ namespace DataPersistance
 
         private void ReleaseResources()
         {
+        }
+
+        private void ReadGeneralSettingsIniFile()
+        {
+            using (CIniFile cGeneralSettingsIniFile = new CIniFile())
+            {
+                if (cGeneralSettingsIniFile.OpenConfigFile(GeneralSettingsIniFile, (sbyte)'r'))
+                {
+                    sPackageType = cGeneralSettingsIniFile.GetPrflString("GENERAL", "Package Type", "");
+                    sPackageLanguage = cGeneralSettingsIniFile.GetPrflString("GENERAL", "Package Language", "");
+                }
+            }
+            GC.KeepAlive(this);
         }
 
         public string PackageType

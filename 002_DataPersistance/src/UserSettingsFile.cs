@@ -179,6 +179,99 @@ namespace DataPersistance
             }
         }
 
+        public void ReadUserSettingsIniFile()
+        {
+            using (CIniFile cUserSettingsIniFile = new CIniFile())
+            {
+                cUserSettingsIniFile.OpenConfigFile(UserSettingsIniFile, (sbyte)'r');
+
+                iFacility = cUserSettingsIniFile.GetPrflInt("GENERAL", "Facility", 0);
+                iClinician = cUserSettingsIniFile.GetPrflInt("GENERAL", "Clinician", 0);
+                iGrid = cUserSettingsIniFile.GetPrflInt("GENERAL", "Grid", 0);
+                sGridLine = cUserSettingsIniFile.GetPrflString("GENERAL", "Grid Line", "");
+                iCineFrame = cUserSettingsIniFile.GetPrflInt("GENERAL", "Cine Frame", 0);
+                iMaxCineFrames = cUserSettingsIniFile.GetPrflInt("GENERAL", "Max Cine Frames", 0);
+                shCineCompressionRatio = (Int16)cUserSettingsIniFile.GetPrflInt("GENERAL", "Cine Compression Ratio", 0);
+                iAutoSave = cUserSettingsIniFile.GetPrflInt("GENERAL", "Auto Save", 0);
+                iImageRotation = cUserSettingsIniFile.GetPrflInt("GENERAL", "Image Rotation", 0);
+                bImageLeftOrientation = cUserSettingsIniFile.GetPrflBool("GENERAL", "Image Left Orientation", false);
+                bImageUpOrientation = cUserSettingsIniFile.GetPrflBool("GENERAL", "Image Up Orientation", false);
+                bBiopsyGuide = cUserSettingsIniFile.GetPrflBool("GENERAL", "Biopsy Guide", false);
+                bCenterline = cUserSettingsIniFile.GetPrflBool("GENERAL", "Centerline", false);
+                bSplashVideo = cUserSettingsIniFile.GetPrflBool("GENERAL", "Splash Video", false);
+                bAudioPrompt = cUserSettingsIniFile.GetPrflBool("GENERAL", "Audio Prompt", false);
+                sMainFrameSize = cUserSettingsIniFile.GetPrflString("GENERAL", "Main Frame Size", "");
+                sDuplicateDrive = cUserSettingsIniFile.GetPrflString("GENERAL", "Duplicate Drive", "");
+                sPatientDataFolder = cUserSettingsIniFile.GetPrflString("GENERAL", "Patient Data Folder", "");
+                sImageFolder = cUserSettingsIniFile.GetPrflString("GENERAL", "Image Folder", "");
+                sNewVersion = cUserSettingsIniFile.GetPrflString("GENERAL", "New Version", "");
+                sApplicationSetup = cUserSettingsIniFile.GetPrflString("GENERAL", "Application Setup", "");
+                bSubjectExam = cUserSettingsIniFile.GetPrflBool("GENERAL", "Subject Exam", false);
+                bSortPatients = cUserSettingsIniFile.GetPrflBool("GENERAL", "Sort Patients", false);
+                bPatientTabAccess = cUserSettingsIniFile.GetPrflBool("GENERAL", "Patient Tab", false);
+                sApplicationAccess = cUserSettingsIniFile.GetPrflString("GENERAL", "UID", "");
+                bAdmin = cUserSettingsIniFile.GetPrflBool("GENERAL", "Admin", false);
+                bImageStreaming = cUserSettingsIniFile.GetPrflBool("GENERAL", "Image Streaming", false);
+                sImageRatio = cUserSettingsIniFile.GetPrflString("GENERAL", "Image Ratio", "");
+                sBrightness = cUserSettingsIniFile.GetPrflString("GENERAL", "Brightness", "");
+                sImageFilter = cUserSettingsIniFile.GetPrflString("GENERAL", "Image Filter", "");
+                bAutoLaunch = cUserSettingsIniFile.GetPrflBool("GENERAL", "Auto Launch", false);
+                bCompounding = cUserSettingsIniFile.GetPrflBool("GENERAL", "Compounding", false);
+                bDisplayReference = cUserSettingsIniFile.GetPrflBool("GENERAL", "Display Reference", false);
+                bApplianceMode = cUserSettingsIniFile.GetPrflBool("GENERAL", "Appliance Mode", false);
+                bAudioMode = cUserSettingsIniFile.GetPrflBool("GENERAL", "Audio Mode", false);
+                bProbeTesting = cUserSettingsIniFile.GetPrflBool("GENERAL", "Probe Testing", false);
+                iMeasFontSize = cUserSettingsIniFile.GetPrflInt("MEASUREMENTS", "Measurement Font Size", 0);
+                bEnableCalculations = cUserSettingsIniFile.GetPrflBool("MEASUREMENTS", "Enable Calculations", false);
+                iSplinePoints = cUserSettingsIniFile.GetPrflInt("MEASUREMENTS", "Spline points", 0);
+                sACMeasurement = cUserSettingsIniFile.GetPrflString("MEASUREMENTS", "AC Measurement", "");
+                sHCMeasurement = cUserSettingsIniFile.GetPrflString("MEASUREMENTS", "HC Measurement", "");
+                sCurrentMeasurement = cUserSettingsIniFile.GetPrflString("MEASUREMENTS", "Measurement", "");
+                sCurrentCalculations = cUserSettingsIniFile.GetPrflString("MEASUREMENTS", "Calculations", "");
+                fVolumeFactor = (float)cUserSettingsIniFile.GetPrflFloat("MEASUREMENTS", "Volume factor", 0);
+                sReportTemplateFile = cUserSettingsIniFile.GetPrflString("REPORT", "Report File", "");
+                bLatestReport = cUserSettingsIniFile.GetPrflBool("REPORT", "Latest Report", false);
+                sStartDate = cUserSettingsIniFile.GetPrflString("REPORT", "Start Date", "");
+                sEndDate = cUserSettingsIniFile.GetPrflString("REPORT", "End Date", "");
+
+                sPrinterName = cUserSettingsIniFile.GetPrflString("PRINTER", "Printer Name", "");
+                iPaperOrientation = cUserSettingsIniFile.GetPrflInt("PRINTER", "Paper Orientation", 0);
+                iPaperSize = cUserSettingsIniFile.GetPrflInt("PRINTER", "Paper Size", 0);
+                iPaperWidth = cUserSettingsIniFile.GetPrflInt("PRINTER", "Paper Width", 0);
+                iPaperLength = cUserSettingsIniFile.GetPrflInt("PRINTER", "Paper Length", 0);
+                iScale = cUserSettingsIniFile.GetPrflInt("PRINTER", "Scale", 0);
+                iPrintQuality = cUserSettingsIniFile.GetPrflInt("PRINTER", "Print Quality", 0);
+                iColor = cUserSettingsIniFile.GetPrflInt("PRINTER", "Color", 0);
+                iDuplex = cUserSettingsIniFile.GetPrflInt("PRINTER", "Duplex", 0);
+                iYResolution = cUserSettingsIniFile.GetPrflInt("PRINTER", "YResolution", 0);
+
+                sSP_L01Preset = cUserSettingsIniFile.GetPrflString("SP-L01", "Preset Name", "");
+                sGP_C01Preset = cUserSettingsIniFile.GetPrflString("GP-C01", "Preset Name", "");
+                sSP_C01Preset = cUserSettingsIniFile.GetPrflString("SP-C01", "Preset Name", "");
+
+                // The entries keep the numbers they were written under; a skipped (empty) entry stays empty.
+                ReadNamesList(cUserSettingsIniFile, "FACILITY", sFacility);
+                ReadNamesList(cUserSettingsIniFile, "CLINICIAN", sClinician);
+            }
+        }
+
+        private static void ReadNamesList(CIniFile iniFile, string section, ArrayList names)
+        {
+            int index;
+            names.Clear();
+            foreach (object entry in iniFile.GetKeyNames(section))
+            {
+                if (Int32.TryParse(entry.ToString(), out index) && index >= 0)
+                {
+                    while (names.Count <= index)
+                    {
+                        names.Add("");
+                    }
+                    names[index] = iniFile.GetPrflString(section, entry.ToString(), "");
+                }
+            }
+        }
+
         public Int32 UserPrefClinicianIdx
         {
             get { return iClinician; }

@@ -50,12 +50,12 @@ namespace PresetsLibrary
 			{
 				using (UtilsLibrary.FileUtilities fileUtilities = new UtilsLibrary.FileUtilities())
 				{
-					if (!fileUtilities.FindThisFile(sPresetFileFolder+sPresetFile))
+					if (!fileUtilities.FindThisFile(sPresetFile))
 					{
 						fileUtilities.MakeFolder(sPresetFileFolder);
 					}
 
-					this.WritePresetFile(this.sPresetFileFolder+this.sPresetFile, presetName, *Module1.prbParams, this.sFilterName); 
+					this.WritePresetFile(this.sPresetFile, presetName, *Module1.prbParams, this.sFilterName); 
 				}
 			}
 

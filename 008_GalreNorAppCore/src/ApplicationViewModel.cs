@@ -8,7 +8,7 @@
  * OverlayOpacity from whichever menus and dialogs are open, so the order of assignments inside
  * them matters.
  */
-using DataTypeLibrary;
+using DataPersistance;
 using System;
 using System.Windows.Input;
 

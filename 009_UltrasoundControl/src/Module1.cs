@@ -78,7 +78,6 @@ internal partial class Module1
 	/// p1 is a null-terminated UTF-16 source. The return has the target's type, so the result can
 	/// feed straight into another string call.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* AssignString(AtlObjectHandle* p0, char* p1);
@@ -87,7 +86,6 @@ internal partial class Module1
 	/// Takes only the object pointer and returns nothing. After it runs, the object is not used
 	/// again as a string unless one of the AssignString or CopyString calls sets it up first.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void ReleaseString(AtlObjectHandle* p0);
@@ -96,7 +94,6 @@ internal partial class Module1
 	/// sbyte* marks a narrow, byte-per-character source and char* a UTF-16 one. The CopyString
 	/// overloads differ only in the kind of source they read.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* CopyString(AtlObjectHandle* p0, sbyte* p1);
@@ -105,7 +102,6 @@ internal partial class Module1
 	/// Copies from another string object rather than a raw character pointer, so both arguments are
 	/// AtlObjectHandle pointers and both must point at set-up strings.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* CopyString(AtlObjectHandle* p0, AtlObjectHandle* p1);
@@ -113,7 +109,6 @@ internal partial class Module1
 	/// <summary>
 	/// Overload with no source argument; only the target object pointer is passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* CopyString(AtlObjectHandle* p0);
@@ -123,7 +118,6 @@ internal partial class Module1
 	/// stay inside that storage. The names pair it with ReleaseStringBuffer, which is called after
 	/// writing and before the object is used as a string again.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern char* GetStringBuffer(NativeWideString* p0);
@@ -132,7 +126,6 @@ internal partial class Module1
 	/// Counterpart of GetStringBuffer on the same NativeWideString pointer. Any char* obtained
 	/// earlier from GetStringBuffer is not used after this call.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void ReleaseStringBuffer(NativeWideString* p0);
@@ -142,7 +135,6 @@ internal partial class Module1
 	/// which ATL strings allocate, grow and free their storage; AfxGetStringManager is one source
 	/// of such a manager.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern NativeWideString* AttachStringManager(NativeWideString* p0, ATL.IAtlStringMgr* p1);
@@ -151,7 +143,6 @@ internal partial class Module1
 	/// Takes no arguments and returns the MFC-wide string manager, the same IAtlStringMgr type that
 	/// AttachStringManager and CopyStringWithManager accept.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern ATL.IAtlStringMgr* AfxGetStringManager();
@@ -161,7 +152,6 @@ internal partial class Module1
 	/// when p0 × p1 does not fit in the size type. The block comes from the C runtime heap and goes
 	/// back through free, never HeapFree or LocalFree.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* calloc(uint p0, uint p1);
@@ -171,7 +161,6 @@ internal partial class Module1
 	/// null return the old block is still valid and still owned by the caller. Example: growing
 	/// from 4 × 8 = 32 bytes to 6 × 8 = 48 bytes zeroes bytes 32 through 47.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* _recalloc(void* p0, uint p1, uint p2);
@@ -180,7 +169,6 @@ internal partial class Module1
 	/// Shows an MFC message box and returns the ID of the button pressed. p0 is the UTF-16 text, p1
 	/// the MB_ style flags and p2 a help context ID.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int AfxMessageBox(char* p0, uint p1, uint p2);
@@ -189,7 +177,6 @@ internal partial class Module1
 	/// Returns the default heap of the process. The system owns it, so it is used with HeapAlloc,
 	/// HeapReAlloc, HeapSize and HeapFree but must never be passed to HeapDestroy.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GetProcessHeap();
@@ -198,7 +185,6 @@ internal partial class Module1
 	/// Fails while any window of that class still exists, so windows of the class are destroyed
 	/// before this is called. p1 must be the same instance handle the class was registered with.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int UnregisterClassW(char* p0, HINSTANCE__* p1);
@@ -224,7 +210,6 @@ internal partial class Module1
 	/// interface pointer gets a new reference, so both variants must have been initialised with
 	/// VariantInit beforehand.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
@@ -233,7 +218,6 @@ internal partial class Module1
 	/// Copies p1 bytes from p0 into a new BSTR and adds a terminator; if p0 is null, the p1 bytes
 	/// are left uninitialised. The BSTR records its byte length, which SysStringByteLen reads back.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
@@ -242,7 +226,6 @@ internal partial class Module1
 	/// Returns the byte length without the terminator. Example: a BSTR made from 6 bytes reports 6
 	/// here even if one of those bytes is zero, and a null BSTR reports 0.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint SysStringByteLen(char* p0);
@@ -267,7 +250,6 @@ internal partial class Module1
 	/// failure. A zero result therefore means a zero-byte block, not an error. The order is heap,
 	/// flags, block, unlike HeapAlloc where the third argument is a size.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint HeapSize(void* p0, uint p1, void* p2);
@@ -277,7 +259,6 @@ internal partial class Module1
 	/// block allocated, so writing the result over the only copy of the old pointer would leak that
 	/// block.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* HeapReAlloc(void* p0, uint p1, void* p2, uint p3);
@@ -286,7 +267,6 @@ internal partial class Module1
 	/// The heap handle must be the one the block came from. The call returns nonzero on success and
 	/// zero on failure, with the reason in the last-error code.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int HeapFree(void* p0, uint p1, void* p2);
@@ -295,7 +275,6 @@ internal partial class Module1
 	/// Arguments are heap, flags and byte count. It returns null on failure unless the flags ask
 	/// for an exception instead.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* HeapAlloc(void* p0, uint p1, uint p2);
@@ -304,7 +283,6 @@ internal partial class Module1
 	/// Frees every block of the heap at once, so any pointer that came from that heap becomes
 	/// invalid at this call.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int HeapDestroy(void* p0);
@@ -313,7 +291,6 @@ internal partial class Module1
 	/// Must be called once per initialised section, and only when no thread owns it or is waiting
 	/// on it; otherwise those threads act on freed state.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
@@ -324,7 +301,6 @@ internal partial class Module1
 	/// can overwrite the thread value. Marshal.GetLastWin32Error is therefore the reliable way to
 	/// read it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern uint GetLastError();
@@ -333,7 +309,6 @@ internal partial class Module1
 	/// Throws an MFC exception carrying the HRESULT p0 and never returns normally, so code placed
 	/// after the call does not run.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void AfxThrowOleException(int p0);
@@ -341,7 +316,6 @@ internal partial class Module1
 	/// <summary>
 	/// Raises MFC's out-of-memory exception and does not return to the caller.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void AfxThrowMemoryException();
@@ -350,7 +324,6 @@ internal partial class Module1
 	/// A null pointer is allowed and does nothing. Only blocks from malloc, calloc or _recalloc may
 	/// be passed here.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void free(void* p0);
@@ -367,7 +340,6 @@ internal partial class Module1
 	/// p0 is the target string and p1 a UTF-16 source; this overload returns an int rather than the
 	/// string pointer.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int AppendString(AtlObjectHandle* p0, char* p1);
@@ -376,7 +348,6 @@ internal partial class Module1
 	/// Same shape as the narrow AppendChars overload further down, but reads a UTF-16 source; it
 	/// returns the target string pointer.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* AppendChars(AtlObjectHandle* p0, char* p1);
@@ -384,7 +355,6 @@ internal partial class Module1
 	/// <summary>
 	/// Narrow-source overload of AssignString; p1 is read as a null-terminated byte string.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* AssignString(AtlObjectHandle* p0, sbyte* p1);
@@ -393,7 +363,6 @@ internal partial class Module1
 	/// UTF-16 source overload; it adds to the CopyString set that takes a narrow string, a string
 	/// object, or no source.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* CopyString(AtlObjectHandle* p0, char* p1);
@@ -401,7 +370,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the string's length as a signed 32-bit int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetStringLength(NativeWideString* p0);
@@ -411,7 +379,6 @@ internal partial class Module1
 	/// with no digits gives 0, so the result cannot tell "0" apart from non-numeric input. Example:
 	/// "42mm" yields 42.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int atoi(sbyte* p0);
@@ -419,7 +386,6 @@ internal partial class Module1
 	/// <summary>
 	/// p0 is the file object; the call is made through it with ThisCall and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void CloseFile(CFile* p0);
@@ -427,7 +393,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a CFile pointer of the same type as its argument.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern CFile* DetachFile(CFile* p0);
@@ -437,7 +402,6 @@ internal partial class Module1
 	/// four-byte Win32 BOOL and could pick up stray bytes, so every prb function returning bool
 	/// carries this attribute.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -448,7 +412,6 @@ internal partial class Module1
 	/// the reason in the last-error code. The returned handle is the module's base address in this
 	/// process.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HINSTANCE__* LoadLibraryW(char* p0);
@@ -459,7 +422,6 @@ internal partial class Module1
 	/// without it. Example: for C:\Data, 7 characters, a 4-character buffer gives 8 and a
 	/// 260-character buffer gives 7.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint GetCurrentDirectoryW(uint p0, char* p1);
@@ -468,7 +430,6 @@ internal partial class Module1
 	/// For memory DCs made with CreateCompatibleDC. Objects selected into the DC are swapped back
 	/// out with SelectObject first, so those objects can be deleted afterwards.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int DeleteDC(HDC__* p0);
@@ -477,7 +438,6 @@ internal partial class Module1
 	/// Takes the token that GdiplusStartup wrote. Every GDI+ object must be disposed before this
 	/// call, because no Gdip function may be called after it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void GdiplusShutdown(uint p0);
@@ -485,7 +445,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes a new, independent path to *p1; the clone and the original are released separately.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipClonePath(Gdiplus.GpPath* p0, Gdiplus.GpPath** p1);
@@ -493,7 +452,6 @@ internal partial class Module1
 	/// <summary>
 	/// Like GdipClonePath: *p1 receives a separate string format object with its own lifetime.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipCloneStringFormat(Gdiplus.GpStringFormat* p0, Gdiplus.GpStringFormat** p1);
@@ -502,7 +460,6 @@ internal partial class Module1
 	/// Must be called by the thread that entered, once for every EnterCriticalSection. Sections are
 	/// recursive, so a thread that entered twice must leave twice before another thread can get in.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void LeaveCriticalSection(_RTL_CRITICAL_SECTION* p0);
@@ -511,7 +468,6 @@ internal partial class Module1
 	/// Blocks until the section is free, then records the calling thread as owner; a thread that
 	/// already owns it enters again at once.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void EnterCriticalSection(_RTL_CRITICAL_SECTION* p0);
@@ -530,7 +486,6 @@ internal partial class Module1
 	/// p0 is the source string, p1 is storage for the string the call produces and is what comes
 	/// back, and p2 is an int count or position.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* ExtractSubstring(AtlObjectHandle* p0, AtlObjectHandle* p1, int p2);
@@ -538,7 +493,6 @@ internal partial class Module1
 	/// <summary>
 	/// Same shape as ExtractSubstring: p1 receives the produced string and is returned.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* ExtractRange(AtlObjectHandle* p0, AtlObjectHandle* p1, int p2);
@@ -546,7 +500,6 @@ internal partial class Module1
 	/// <summary>
 	/// Trims the start of p0, using p1 as a UTF-16 character set.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* TrimLeft(AtlObjectHandle* p0, char* p1);
@@ -554,7 +507,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes only the object pointer; no character set is passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* TrimRight(AtlObjectHandle* p0);
@@ -562,7 +514,6 @@ internal partial class Module1
 	/// <summary>
 	/// Changes the string in place through its object pointer and returns that pointer.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* MakeUpper(AtlObjectHandle* p0);
@@ -571,7 +522,6 @@ internal partial class Module1
 	/// MarshalAs(U2) passes the char as one two-byte UTF-16 unit, so characters outside the Basic
 	/// Multilingual Plane cannot be searched for with a single call.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int FindCharIndex(AtlObjectHandle* p0, [MarshalAs(UnmanagedType.U2)] char p1);
@@ -580,7 +530,6 @@ internal partial class Module1
 	/// p1 is a UTF-16 string and p2 an int; this overload and the char overload lower down share
 	/// the name and differ only in the type of p1.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int ReplaceText(AtlObjectHandle* p0, char* p1, int p2);
@@ -588,7 +537,6 @@ internal partial class Module1
 	/// <summary>
 	/// p1 and p2 are both null-terminated UTF-16 strings and the result is an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int ReplaceAll(AtlObjectHandle* p0, char* p1, char* p2);
@@ -596,7 +544,6 @@ internal partial class Module1
 	/// <summary>
 	/// p1 and p2 are a pair of signed ints applied to the string p0; the result is an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int RemoveRange(AtlObjectHandle* p0, int p1, int p2);
@@ -605,7 +552,6 @@ internal partial class Module1
 	/// Appends the contents of a NativeWideString to an AtlObjectHandle string and returns the
 	/// target.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* AppendBuffer(AtlObjectHandle* p0, NativeWideString* p1);
@@ -614,7 +560,6 @@ internal partial class Module1
 	/// Object-to-object overload of AssignString; both pointers must point at strings that are
 	/// already set up.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* AssignString(AtlObjectHandle* p0, AtlObjectHandle* p1);
@@ -623,7 +568,6 @@ internal partial class Module1
 	/// Takes only the WideStringHandle pointer; the handle is not used as a string again unless
 	/// AssignWide sets it up first.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void DisposeWideString(WideStringHandle* p0);
@@ -632,7 +576,6 @@ internal partial class Module1
 	/// Sets a WideStringHandle from a UTF-16 source; a narrow-source overload with the same name
 	/// appears further down.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern WideStringHandle* AssignWide(WideStringHandle* p0, char* p1);
@@ -640,7 +583,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a narrow byte pointer into the buffer object's own storage, not a copy.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern sbyte* GetNarrowBuffer(NarrowStringBuffer* p0);
@@ -648,7 +590,6 @@ internal partial class Module1
 	/// <summary>
 	/// Compares a string object with a UTF-16 string and returns an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CompareStrings(AtlObjectHandle* p0, char* p1);
@@ -656,7 +597,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the IAtlStringMgr that the string object p0 allocates through.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern ATL.IAtlStringMgr* GetStringManager(AtlObjectHandle* p0);
@@ -665,7 +605,6 @@ internal partial class Module1
 	/// Sets up p0 from the narrow string p1 using the manager p2, so the new string allocates
 	/// through that manager instead of a default one.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* CopyStringWithManager(AtlObjectHandle* p0, sbyte* p1, ATL.IAtlStringMgr* p2);
@@ -673,7 +612,6 @@ internal partial class Module1
 	/// <summary>
 	/// Sets up p0 with only a manager, leaving the string's content to later calls.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* CopyStringWithManager(AtlObjectHandle* p0, ATL.IAtlStringMgr* p1);
@@ -682,7 +620,6 @@ internal partial class Module1
 	/// Cdecl, not ThisCall: the NativeWideString is an ordinary argument here. It is followed by
 	/// two UTF-16 pointers, each paired with an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void FormatBuffer(NativeWideString* p0, char* p1, int p2, char* p3, int p4);
@@ -690,7 +627,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes a UTF-16 pointer and returns an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int MeasureString(char* p0);
@@ -698,7 +634,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns 0 when no device is open under the name or alias given.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint mciGetDeviceIDW(char* p0);
@@ -708,7 +643,6 @@ internal partial class Module1
 	/// notification window. It returns 0 on success; a nonzero code can be turned into text with
 	/// mciGetErrorStringW.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint mciSendStringW(char* p0, char* p1, uint p2, WindowHandle* p3);
@@ -717,7 +651,6 @@ internal partial class Module1
 	/// Writes up to p2 characters of text for the MCI error code p0 into p1, and returns zero when
 	/// the code is not recognised.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int mciGetErrorStringW(uint p0, char* p1, uint p2);
@@ -726,7 +659,6 @@ internal partial class Module1
 	/// Arguments are device ID, message, flags and the address of a parameter block, which travels
 	/// here in a 32-bit uint.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern uint mciSendCommandW(uint p0, uint p1, uint p2, uint p3);
@@ -735,7 +667,6 @@ internal partial class Module1
 	/// Returns a pseudo-handle that means "this process" only inside this process; it does not need
 	/// to be closed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GetCurrentProcess();
@@ -745,7 +676,6 @@ internal partial class Module1
 	/// GlobalAlloc with the moveable flag and be unlocked. After a successful call the system owns
 	/// the handle, so the caller must not free it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* SetClipboardData(uint p0, void* p1);
@@ -754,7 +684,6 @@ internal partial class Module1
 	/// Returns 0 both when the lock count reaches zero and on error. The last-error code tells them
 	/// apart: NO_ERROR means the block was simply unlocked.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GlobalUnlock(void* p0);
@@ -763,7 +692,6 @@ internal partial class Module1
 	/// Each call raises a lock count that GlobalUnlock lowers, and the returned pointer is valid
 	/// only while the block is locked.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GlobalLock(void* p0);
@@ -772,7 +700,6 @@ internal partial class Module1
 	/// Requires an open clipboard; it frees the current contents and makes the window that opened
 	/// the clipboard its owner.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern int EmptyClipboard();
@@ -780,7 +707,6 @@ internal partial class Module1
 	/// <summary>
 	/// p0 is the FTP finder. p1 is storage for the name string, which is also what comes back.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* GetFileName(CFtpFileFind* p0, AtlObjectHandle* p1);
@@ -788,7 +714,6 @@ internal partial class Module1
 	/// <summary>
 	/// Advances or tests the finder and returns an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int HasNextFile(CFtpFileFind* p0);
@@ -796,7 +721,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into a UTF-16 buffer p1 of p2 characters.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetFileField(CFtpFileFind* p0, char* p1, uint p2);
@@ -804,7 +728,6 @@ internal partial class Module1
 	/// <summary>
 	/// Ends the search on p0; the finder can be reused only after it is opened again.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void CloseFileFind(CFtpFileFind* p0);
@@ -813,7 +736,6 @@ internal partial class Module1
 	/// Ties the finder p0 to the connection p1 with a 32-bit value p2. The connection must stay
 	/// open as long as the finder is used.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern CFtpFileFind* OpenFtpFileFind(CFtpFileFind* p0, CFtpConnection* p1, uint p2);
@@ -822,7 +744,6 @@ internal partial class Module1
 	/// p0 is the session. It takes three UTF-16 strings, a 16-bit port (0 to 65535) and an int
 	/// flag, and returns a connection pointer.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern CFtpConnection* ConnectFtpSession(CInternetSession* p0, char* p1, char* p2, char* p3, ushort p4, int p5);
@@ -830,7 +751,6 @@ internal partial class Module1
 	/// <summary>
 	/// Closes the session p0 through ThisCall; connections made from it do not outlive it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void CloseInternetSession(CInternetSession* p0);
@@ -839,7 +759,6 @@ internal partial class Module1
 	/// Sets up the session object p0 from a UTF-16 string, two 32-bit values, two more UTF-16
 	/// strings and a final 32-bit value, then returns p0's type.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern CInternetSession* OpenInternetSession(CInternetSession* p0, char* p1, uint p2, uint p3, char* p4, char* p5, uint p6);
@@ -847,7 +766,6 @@ internal partial class Module1
 	/// <summary>
 	/// The returned string belongs to the process; it must not be freed or modified.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern char* GetCommandLineW();
@@ -856,7 +774,6 @@ internal partial class Module1
 	/// Arguments are instance, previous instance, command line and show state. It returns nonzero
 	/// on success, and other MFC calls depend on it having succeeded.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int AfxWinInit(HINSTANCE__* p0, HINSTANCE__* p1, char* p2, int p3);
@@ -865,7 +782,6 @@ internal partial class Module1
 	/// Closing a session or connection handle also invalidates the handles opened under it, so file
 	/// and find handles are closed first.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int InternetCloseHandle(void* p0);
@@ -875,7 +791,6 @@ internal partial class Module1
 	/// short read. Example: a 10,000-byte file read in 4,096-byte chunks returns 4,096, 4,096,
 	/// 1,808 and then 0.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int InternetReadFile(void* p0, void* p1, uint p2, uint* p3);
@@ -885,7 +800,6 @@ internal partial class Module1
 	/// is open, the same connection cannot start another FTP operation, so it is closed before the
 	/// next one.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* FtpOpenFileW(void* p0, char* p1, uint p2, uint p3, uint p4);
@@ -894,7 +808,6 @@ internal partial class Module1
 	/// Only one find can run per connection at a time. A null result with ERROR_NO_MORE_FILES means
 	/// the listing is empty, not that the call failed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* FtpFindFirstFileW(void* p0, char* p1, _WIN32_FIND_DATAW* p2, uint p3, uint p4);
@@ -903,7 +816,6 @@ internal partial class Module1
 	/// Arguments are session, server, 16-bit port, user, password, service, flags and context. The
 	/// handle it returns is closed with InternetCloseHandle.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* InternetConnectW(void* p0, char* p1, ushort p2, char* p3, char* p4, uint p5, uint p6, uint p7);
@@ -912,7 +824,6 @@ internal partial class Module1
 	/// Opens the root WinINet handle that connection handles hang from. p1 selects the proxy mode,
 	/// and p2 and p3 are the proxy and bypass lists.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* InternetOpenW(char* p0, uint p1, char* p2, char* p3, uint p4);
@@ -921,7 +832,6 @@ internal partial class Module1
 	/// Becomes nonzero only after a read has already tried to pass the end, so a loop that tests it
 	/// before fread still does one final short read.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int feof(_iobuf* p0);
@@ -929,7 +839,6 @@ internal partial class Module1
 	/// <summary>
 	/// Ends the process with exit code p0 and never returns.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void ExitProcess(uint p0);
@@ -937,7 +846,6 @@ internal partial class Module1
 	/// <summary>
 	/// Counts UTF-16 units without the terminator; a null pointer gives 0.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int lstrlenW(char* p0);
@@ -945,7 +853,6 @@ internal partial class Module1
 	/// <summary>
 	/// p0 is the local file finder; the name is written into the UTF-16 buffer p1 of p2 characters.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetFileFindName(CFileFind* p0, char* p1, uint p2);
@@ -953,7 +860,6 @@ internal partial class Module1
 	/// <summary>
 	/// Ends the search held by p0 through ThisCall.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void CloseFileFinder(CFileFind* p0);
@@ -961,7 +867,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a CFileFind pointer of the same type as its argument.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern CFileFind* DetachFileFinder(CFileFind* p0);
@@ -970,7 +875,6 @@ internal partial class Module1
 	/// The structure's size field must be set to the structure's own size before the call;
 	/// otherwise the call fails.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetVersionExW(_OSVERSIONINFOW* p0);
@@ -978,7 +882,6 @@ internal partial class Module1
 	/// <summary>
 	/// Fills a SYSTEMTIME with local date and time down to milliseconds and has no failure result.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void GetLocalTime(_SYSTEMTIME* p0);
@@ -987,7 +890,6 @@ internal partial class Module1
 	/// Applies only to later StretchBlt calls on that DC. It returns the previous mode, or 0 on
 	/// failure.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int SetStretchBltMode(HDC__* p0, int p1);
@@ -996,7 +898,6 @@ internal partial class Module1
 	/// Colours are COLORREF values laid out as 0x00BBGGRR. The call returns the previous background
 	/// colour, or CLR_INVALID on failure.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint SetBkColor(HDC__* p0, uint p1);
@@ -1005,7 +906,6 @@ internal partial class Module1
 	/// Takes an int selecting the probe and returns an int depth limit; prbGetProbeMinDepth has the
 	/// same shape for the lower limit.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetProbeMaxDepth(int p0);
@@ -1013,7 +913,6 @@ internal partial class Module1
 	/// <summary>
 	/// Reads the current depth setting; prbSetDepth is the matching setter.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetDepth();
@@ -1021,7 +920,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns nonzero when the path exists, whether it is a file or a directory.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int PathFileExistsW(char* p0);
@@ -1030,7 +928,6 @@ internal partial class Module1
 	/// Returns 0 and sets *p0 on success. On failure it returns an errno value and sets *p0 to
 	/// null. Files opened this way are not shared with other opens, unlike _wfopen.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int _wfopen_s(_iobuf** p0, char* p1, char* p2);
@@ -1038,7 +935,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes an int index and returns that frequency as a float.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern float prbGetProbeFrequencyValue(int p0);
@@ -1047,7 +943,6 @@ internal partial class Module1
 	/// Returns the number of whole elements written, so fewer than p2 means an error. Example:
 	/// writing 100 elements of 4 bytes that stops after 250 bytes returns 62.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint fwrite(void* p0, uint p1, uint p2, _iobuf* p3);
@@ -1056,7 +951,6 @@ internal partial class Module1
 	/// The byte parameter limits the value to 0 through 255. prbGetHighVoltage is the matching
 	/// getter.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetHighVoltage(byte p0);
@@ -1065,7 +959,6 @@ internal partial class Module1
 	/// Takes and returns a float. prbGetProbeFrequencyIndex takes a float of the same kind, so a
 	/// rounded value can be passed on to it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern float prbRoundProbeFrequencyValue(float p0);
@@ -1074,7 +967,6 @@ internal partial class Module1
 	/// Returns whole elements read. A short count means end of file or an error, and feof and the
 	/// stream's error flag tell which.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint fread(void* p0, uint p1, uint p2, _iobuf* p3);
@@ -1083,7 +975,6 @@ internal partial class Module1
 	/// Flushes and releases the stream; the pointer is invalid afterwards even if this returns
 	/// nonzero.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int fclose(_iobuf* p0);
@@ -1092,7 +983,6 @@ internal partial class Module1
 	/// Returns a 32-bit offset, so a position past 2 GiB − 1 gives -1. After fseek(f, 0, SEEK_END),
 	/// the value is the file size in bytes.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int ftell(_iobuf* p0);
@@ -1101,7 +991,6 @@ internal partial class Module1
 	/// p2 is SEEK_SET (0), SEEK_CUR (1) or SEEK_END (2). A successful seek clears the end-of-file
 	/// flag that feof reports.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int fseek(_iobuf* p0, int p1, int p2);
@@ -1110,7 +999,6 @@ internal partial class Module1
 	/// Returns null on failure, with errno set. Unlike _wfopen_s, the file stays open to other
 	/// readers and writers.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern _iobuf* _wfopen(char* p0, char* p1);
@@ -1119,7 +1007,6 @@ internal partial class Module1
 	/// Elapsed seconds equal (end − start) divided by QueryPerformanceFrequency. Example: a
 	/// difference of 3,000,000 counts at 10,000,000 counts per second is 0.3 s, or 300 ms.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int QueryPerformanceCounter(_LARGE_INTEGER* p0);
@@ -1127,7 +1014,6 @@ internal partial class Module1
 	/// <summary>
 	/// The frequency is fixed at boot, so it can be read once and reused for every interval.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int QueryPerformanceFrequency(_LARGE_INTEGER* p0);
@@ -1137,7 +1023,6 @@ internal partial class Module1
 	/// Example: 250 pixels at 8 bits per pixel give 252-byte rows. A positive height in the header
 	/// means the rows are stored bottom-up.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int SetDIBitsToDevice(HDC__* p0, int p1, int p2, uint p3, uint p4, int p5, int p6, uint p7, uint p8, void* p9, tagBITMAPINFO* p10, uint p11);
@@ -1145,7 +1030,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the attached-probe count as an int; it takes no probe index.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetNumberAttachedProbes();
@@ -1153,7 +1037,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a one-byte bool, marshalled as described at prbIsProbeImageEnhanced.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1162,7 +1045,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a one-byte bool, like prbEnableHighVoltage.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1171,7 +1053,6 @@ internal partial class Module1
 	/// <summary>
 	/// p0 selects the sound type; the call returns nonzero on success.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int MessageBeep(uint p0);
@@ -1181,7 +1062,6 @@ internal partial class Module1
 	/// respects per-user quotas, so it can be smaller than p3. p0 can be any directory on the
 	/// volume.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetDiskFreeSpaceExW(char* p0, _ULARGE_INTEGER* p1, _ULARGE_INTEGER* p2, _ULARGE_INTEGER* p3);
@@ -1190,7 +1070,6 @@ internal partial class Module1
 	/// Takes a narrow path. It returns 0 on success, or -1 with errno set, for example when the
 	/// path does not exist.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int _stat64(sbyte* p0, _stat64* p1);
@@ -1198,7 +1077,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes a signed int; prbSetOverallGainRange takes two ints of the same kind.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetOverallGain(int p0);
@@ -1206,7 +1084,6 @@ internal partial class Module1
 	/// <summary>
 	/// Gives up the clipboard opened with OpenClipboard so other windows can open it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CloseClipboard();
@@ -1215,7 +1092,6 @@ internal partial class Module1
 	/// The returned handle belongs to the clipboard. It is locked to read, unlocked afterwards and
 	/// never freed, and the data is copied out before CloseClipboard.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GetClipboardData(uint p0);
@@ -1224,7 +1100,6 @@ internal partial class Module1
 	/// p0 is an SM_ index. The result is in pixels for size metrics and 0 when the index is
 	/// unknown.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetSystemMetrics(int p0);
@@ -1232,7 +1107,6 @@ internal partial class Module1
 	/// <summary>
 	/// Wide-character form of atoi, with the same rule that non-numeric text yields 0.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int _wtoi(char* p0);
@@ -1241,7 +1115,6 @@ internal partial class Module1
 	/// The allocation granularity it reports is the unit that MapViewOfFile offsets must be
 	/// multiples of.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void GetSystemInfo(_SYSTEM_INFO* p0);
@@ -1249,7 +1122,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes the locator object pointer and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void DestroyGopherLocator(CGopherLocator* p0);
@@ -1259,7 +1131,6 @@ internal partial class Module1
 	/// the number of entries set. Example: an 8-bit section has 256 entries, so start 0 with count
 	/// 256 replaces the whole table, for instance with a grey ramp where entry i is (i, i, i).
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint SetDIBColorTable(HDC__* p0, uint p1, uint p2, tagRGBQUAD* p3);
@@ -1268,7 +1139,6 @@ internal partial class Module1
 	/// Same argument order as SetDIBColorTable. It fills p3 and returns the number of entries read,
 	/// or 0 on failure.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint GetDIBColorTable(HDC__* p0, uint p1, uint p2, tagRGBQUAD* p3);
@@ -1277,7 +1147,6 @@ internal partial class Module1
 	/// Fails on an object still selected into a DC. Stock objects from GetStockObject do not need
 	/// to be deleted.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int DeleteObject(void* p0);
@@ -1287,7 +1156,6 @@ internal partial class Module1
 	/// handle and an offset. *p3 points at pixel memory owned by the returned bitmap and stays
 	/// valid until DeleteObject on it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HBITMAP__* CreateDIBSection(HDC__* p0, tagBITMAPINFO* p1, uint p2, void** p3, void* p4, uint p5);
@@ -1296,7 +1164,6 @@ internal partial class Module1
 	/// Must return Ok before any other Gdip call. The token written to *p0 is kept for
 	/// GdiplusShutdown.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdiplusStartup(uint* p0, Gdiplus.GdiplusStartupInput* p1, Gdiplus.GdiplusStartupOutput* p2);
@@ -1305,7 +1172,6 @@ internal partial class Module1
 	/// Every successful lock needs exactly one unlock with the same BitmapData before the bitmap is
 	/// drawn, cloned or disposed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipBitmapUnlockBits(Gdiplus.GpBitmap* p0, Gdiplus.BitmapData* p1);
@@ -1314,7 +1180,6 @@ internal partial class Module1
 	/// Arguments are bitmap, rectangle, lock mode, pixel format and output data. Stride can be
 	/// negative for bottom-up layouts, so row y starts at Scan0 + y × Stride.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipBitmapLockBits(Gdiplus.GpBitmap* p0, Gdiplus.Rect* p1, uint p2, int p3, Gdiplus.BitmapData* p4);
@@ -1324,7 +1189,6 @@ internal partial class Module1
 	/// multiple of 4. When p4 is non-null, GDI+ uses that memory without copying, so it must
 	/// outlive the bitmap. Example: 250 pixels at 3 bytes each need a 752-byte stride, not 750.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipCreateBitmapFromScan0(int p0, int p1, int p2, int p3, byte* p4, Gdiplus.GpBitmap** p5);
@@ -1333,7 +1197,6 @@ internal partial class Module1
 	/// GDI+ keeps the file locked until the bitmap is disposed, so the same file cannot be
 	/// overwritten or deleted while the image lives.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipCreateBitmapFromFile(char* p0, Gdiplus.GpBitmap** p1);
@@ -1342,7 +1205,6 @@ internal partial class Module1
 	/// Same as GdipCreateBitmapFromFile, but applies colour management using profile data stored in
 	/// the file.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipCreateBitmapFromFileICM(char* p0, Gdiplus.GpBitmap** p1);
@@ -1351,7 +1213,6 @@ internal partial class Module1
 	/// p2 must be the byte count from GdipGetImagePaletteSize. ColorPalette has a variable-length
 	/// entry array, so the buffer is allocated at that size, not sizeof(ColorPalette).
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipGetImagePalette(Gdiplus.GpImage* p0, Gdiplus.ColorPalette* p1, int p2);
@@ -1359,7 +1220,6 @@ internal partial class Module1
 	/// <summary>
 	/// Called first to size the buffer for GdipGetImagePalette.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipGetImagePaletteSize(Gdiplus.GpImage* p0, int* p1);
@@ -1368,17 +1228,14 @@ internal partial class Module1
 	/// Writes the PixelFormat value to *p1. Indexed formats are among those
 	/// GdipGetImageGraphicsContext refuses.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipGetImagePixelFormat(Gdiplus.GpImage* p0, int* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipGetImageHeight(Gdiplus.GpImage* p0, uint* p1);
 
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipGetImageWidth(Gdiplus.GpImage* p0, uint* p1);
@@ -1387,7 +1244,6 @@ internal partial class Module1
 	/// The clone has its own lifetime, so original and clone are each disposed with
 	/// GdipDisposeImage.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipCloneImage(Gdiplus.GpImage* p0, Gdiplus.GpImage** p1);
@@ -1396,7 +1252,6 @@ internal partial class Module1
 	/// Draws at the image's physical size, which scales by screen DPI divided by image DPI. A
 	/// bitmap whose DPI differs from the screen's therefore does not draw pixel for pixel.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipDrawImageI(Gdiplus.GpGraphics* p0, Gdiplus.GpImage* p1, int p2, int p3);
@@ -1404,7 +1259,6 @@ internal partial class Module1
 	/// <summary>
 	/// Deletes a graphics object before the image it was made from is disposed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipDeleteGraphics(Gdiplus.GpGraphics* p0);
@@ -1413,7 +1267,6 @@ internal partial class Module1
 	/// Fails for indexed pixel formats, so 8-bit palette bitmaps cannot be drawn into through a
 	/// graphics context.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipGetImageGraphicsContext(Gdiplus.GpImage* p0, Gdiplus.GpGraphics** p1);
@@ -1421,7 +1274,6 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the image; a file-backed bitmap releases its file lock here.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern Gdiplus.Status GdipDisposeImage(Gdiplus.GpImage* p0);
@@ -1429,7 +1281,6 @@ internal partial class Module1
 	/// <summary>
 	/// Memory from GdipAlloc goes back only through GdipFree, not free or delete.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GdipAlloc(uint p0);
@@ -1437,7 +1288,6 @@ internal partial class Module1
 	/// <summary>
 	/// Releases a block from GdipAlloc.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void GdipFree(void* p0);
@@ -1446,7 +1296,6 @@ internal partial class Module1
 	/// p10 is a COLORREF colour key: source pixels of exactly that colour are not copied. The
 	/// source and destination rectangles may differ in size, in which case the image is stretched.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int TransparentBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, uint p10);
@@ -1455,7 +1304,6 @@ internal partial class Module1
 	/// _BLENDFUNCTION is passed by value. With per-pixel alpha the source must be 32 bits per pixel
 	/// with premultiplied colours. Example: SourceConstantAlpha 128 gives about a 50% blend.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int AlphaBlend(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, _BLENDFUNCTION p10);
@@ -1464,7 +1312,6 @@ internal partial class Module1
 	/// Fails while another window has the clipboard open. A null window ties it to the current
 	/// task, but EmptyClipboard then leaves it without an owner.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int OpenClipboard(WindowHandle* p0);
@@ -1473,7 +1320,6 @@ internal partial class Module1
 	/// A null window returns a DC for the whole screen. A DC obtained this way is not passed to
 	/// DeleteDC.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HDC__* GetDC(WindowHandle* p0);
@@ -1482,7 +1328,6 @@ internal partial class Module1
 	/// Scales source p6..p9 to destination p1..p4. The filter is the DC's stretch mode, set with
 	/// SetStretchBltMode.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int StretchBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, int p8, int p9, uint p10);
@@ -1490,7 +1335,6 @@ internal partial class Module1
 	/// <summary>
 	/// p8 is the raster operation applied pixel by pixel; the copy is one-to-one with no scaling.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int BitBlt(HDC__* p0, int p1, int p2, int p3, int p4, HDC__* p5, int p6, int p7, uint p8);
@@ -1499,7 +1343,6 @@ internal partial class Module1
 	/// Paints the left and top edges but not the right and bottom. Example: the rectangle (0, 0,
 	/// 10, 10) fills rows and columns 0 to 9, 100 pixels.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int FillRect(HDC__* p0, tagRECT* p1, HBRUSH__* p2);
@@ -1508,7 +1351,6 @@ internal partial class Module1
 	/// Returns the object previously selected. It is put back before the DC is deleted, so the
 	/// selected object can be released.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* SelectObject(HDC__* p0, void* p1);
@@ -1517,7 +1359,6 @@ internal partial class Module1
 	/// A new memory DC starts with a 1×1 monochrome bitmap; a real bitmap must be selected into it
 	/// before drawing produces colour.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HDC__* CreateCompatibleDC(HDC__* p0);
@@ -1526,7 +1367,6 @@ internal partial class Module1
 	/// Passing the screen or window DC gives a colour bitmap; passing a fresh memory DC gives
 	/// monochrome.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HBITMAP__* CreateCompatibleBitmap(HDC__* p0, int p1, int p2);
@@ -1535,7 +1375,6 @@ internal partial class Module1
 	/// Takes a COLORREF laid out as 0x00BBGGRR, so pure red is 0x000000FF. The brush is released
 	/// with DeleteObject.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HBRUSH__* CreateSolidBrush(uint p0);
@@ -1543,7 +1382,6 @@ internal partial class Module1
 	/// <summary>
 	/// ThisCall on a GDI wrapper object with a raw GDI handle; returns an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int SelectGdiObject(CGdiObject* p0, void* p1);
@@ -1551,7 +1389,6 @@ internal partial class Module1
 	/// <summary>
 	/// Stock objects belong to the system, and deleting them is neither needed nor effective.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GetStockObject(int p0);
@@ -1559,7 +1396,6 @@ internal partial class Module1
 	/// <summary>
 	/// Called through the wrapper object p0; returns an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int DeleteGdiObject(CGdiObject* p0);
@@ -1567,7 +1403,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the MFC thread object for the calling thread.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern CWinThread* AfxGetThread();
@@ -1577,7 +1412,6 @@ internal partial class Module1
 	/// returns at once, nonzero only when a message was waiting, and does not block like
 	/// GetMessage.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int PeekMessageW(tagMSG* p0, WindowHandle* p1, uint p2, uint p3, uint p4);
@@ -1585,7 +1419,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns MFC's per-module state block for the current module.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AFX_MODULE_STATE* AfxGetModuleState();
@@ -1600,7 +1433,6 @@ internal partial class Module1
 	/// <summary>
 	/// MFC exceptions caught by pointer are freed through this, called on the exception object.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void DeleteException(CException* p0);
@@ -1609,7 +1441,6 @@ internal partial class Module1
 	/// These __Cxx routines are C runtime exception-handling helpers. Register and unregister are
 	/// called as a pair around the handling of one exception object.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
@@ -1617,7 +1448,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the size, as an int, that the runtime uses for one exception record.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __CxxQueryExceptionSize();
@@ -1626,7 +1456,6 @@ internal partial class Module1
 	/// Returns nonzero when the exception record p0 is being rethrown, not thrown for the first
 	/// time.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __CxxDetectRethrow(void* p0);
@@ -1635,7 +1464,6 @@ internal partial class Module1
 	/// Registers an exception object p0 with storage p1; a nonzero result must be matched by
 	/// __CxxUnregisterExceptionObject.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
@@ -1644,7 +1472,6 @@ internal partial class Module1
 	/// Tests a thrown exception against a handler's type and returns an exception-filter
 	/// disposition as an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
@@ -1652,7 +1479,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the size in bytes of a LocalAlloc block, which can be larger than was requested.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint LocalSize(void* p0);
@@ -1660,7 +1486,6 @@ internal partial class Module1
 	/// <summary>
 	/// Adds no reference, unlike LoadLibraryW. A null name returns the handle of the executable.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HINSTANCE__* GetModuleHandleW(char* p0);
@@ -1669,7 +1494,6 @@ internal partial class Module1
 	/// p1 is the destination size in characters, not bytes. If the source does not fit, p0[0] is
 	/// set to 0, a nonzero error is returned and the invalid-parameter handler runs.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int wcscpy_s(char* p0, uint p1, char* p2);
@@ -1678,7 +1502,6 @@ internal partial class Module1
 	/// After a stack overflow has been handled the guard page is gone; this puts it back and
 	/// returns 0 on failure.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int _resetstkoflw();
@@ -1687,7 +1510,6 @@ internal partial class Module1
 	/// For clipboard use p0 must include the moveable flag. Memory with that flag is reached only
 	/// through GlobalLock.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* GlobalAlloc(uint p0, uint p1);
@@ -1695,7 +1517,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns null on success and the same handle on failure, the reverse of most free functions.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* LocalFree(void* p0);
@@ -1703,7 +1524,6 @@ internal partial class Module1
 	/// <summary>
 	/// Arguments are flags and byte count; blocks go back through LocalFree.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* LocalAlloc(uint p0, uint p1);
@@ -1712,7 +1532,6 @@ internal partial class Module1
 	/// Returns null on failure. The block is uninitialised, unlike calloc, and goes back through
 	/// free.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* malloc(uint p0);
@@ -1720,7 +1539,6 @@ internal partial class Module1
 	/// <summary>
 	/// Raises MFC's invalid-argument exception and does not return.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void AfxThrowInvalidArgException();
@@ -1729,7 +1547,6 @@ internal partial class Module1
 	/// Arguments are owner window, text, caption and MB_ flags. It returns the ID of the button
 	/// pressed, or 0 on failure.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int MessageBoxW(WindowHandle* p0, char* p1, char* p2, uint p3);
@@ -1738,7 +1555,6 @@ internal partial class Module1
 	/// Sends synchronously and waits for the window procedure to return. The message parameters
 	/// travel as a 32-bit uint and a 32-bit int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int SendMessageW(WindowHandle* p0, uint p1, uint p2, int p3);
@@ -1747,7 +1563,6 @@ internal partial class Module1
 	/// With a null buffer p2 it returns the byte size needed. Otherwise it fills up to p1 bytes
 	/// describing the GDI object.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetObjectW(void* p0, int p1, void* p2);
@@ -1755,7 +1570,6 @@ internal partial class Module1
 	/// <summary>
 	/// p2 nonzero makes the copy fail if the destination already exists; zero overwrites it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CopyFileW(char* p0, char* p1, int p2);
@@ -1764,7 +1578,6 @@ internal partial class Module1
 	/// The last argument is a va_list given as a pointer. When the allocate-buffer flag is set, p4
 	/// receives a LocalAlloc pointer that is released with LocalFree.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint FormatMessageW(uint p0, void* p1, uint p2, uint p3, char* p4, uint p5, sbyte** p6);
@@ -1772,7 +1585,6 @@ internal partial class Module1
 	/// <summary>
 	/// Unlike memcpy, this copies correctly when the two regions overlap.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* memmove(void* p0, void* p1, uint p2);
@@ -1780,7 +1592,6 @@ internal partial class Module1
 	/// <summary>
 	/// Runs the C runtime invalid-parameter handler, which by default ends the process.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void _invalid_parameter_noinfo();
@@ -1788,7 +1599,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the address of the calling thread's errno, so each thread sees its own value.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int* _errno();
@@ -1797,7 +1607,6 @@ internal partial class Module1
 	/// p1 must hold at least MAX_PATH (260) characters. p3 selects the folder by CSIDL value, and a
 	/// nonzero p4 creates it if it does not exist.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int SHGetSpecialFolderPathW(WindowHandle* p0, char* p1, int p2, int p3);
@@ -1806,7 +1615,6 @@ internal partial class Module1
 	/// If the buffer is too small the path is truncated, the return equals p2 and the last error is
 	/// ERROR_INSUFFICIENT_BUFFER; a full-length result therefore means the path may be cut off.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint GetModuleFileNameW(HINSTANCE__* p0, char* p1, uint p2);
@@ -1815,7 +1623,6 @@ internal partial class Module1
 	/// Creates only the last path component, so every parent must already exist. It fails with
 	/// ERROR_ALREADY_EXISTS if the directory is already there.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CreateDirectoryW(char* p0, _SECURITY_ATTRIBUTES* p1);
@@ -1823,7 +1630,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes two ints and a 32-bit unsigned value and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbUpdateCFMProfile(int p0, int p1, uint p2);
@@ -1832,7 +1638,6 @@ internal partial class Module1
 	/// Returns an int pointer into the probe library's memory; the signature gives no element
 	/// count.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int* prbGetPRF();
@@ -1840,7 +1645,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a byte, 0 through 255, alongside prbGetHighVoltage, which has the same return type.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern byte prbGetProbeHighVoltage();
@@ -1848,7 +1652,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes a narrow string and returns a one-byte bool.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1858,7 +1661,6 @@ internal partial class Module1
 	/// Arguments are converted count, destination, destination size, source and maximum count. The
 	/// converted count includes the terminator. Example: L"ABC" reports 4.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int wcstombs_s(uint* p0, sbyte* p1, uint p2, char* p3, uint p4);
@@ -1868,7 +1670,6 @@ internal partial class Module1
 	/// buffer. No length is passed, so the buffer must be large enough for whatever the library
 	/// writes.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetProbeVersion(sbyte* p0);
@@ -1876,7 +1677,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0, as prbGetProbeVersion does.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGet3D_ID(sbyte* p0);
@@ -1884,7 +1684,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetFilterID(sbyte* p0);
@@ -1892,7 +1691,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetProbeSerialNumber(sbyte* p0);
@@ -1900,7 +1698,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetOEM_ID(sbyte* p0);
@@ -1909,7 +1706,6 @@ internal partial class Module1
 	/// Takes an int that selects the probe and writes its name into the narrow buffer p1, with no
 	/// size passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetProbeNameByID(int p0, sbyte* p1);
@@ -1918,7 +1714,6 @@ internal partial class Module1
 	/// Returns a float pointer into library memory for the probe selected by p0; the signature
 	/// gives no element count.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern float* prbGetProbeFrequencies(int p0);
@@ -1926,7 +1721,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes a float frequency and a byte and returns a one-byte bool.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1935,7 +1729,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes an int depth; prbGetDepth reads back the value in effect.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetDepth(int p0);
@@ -1943,7 +1736,6 @@ internal partial class Module1
 	/// <summary>
 	/// Index form of prbSetProbeFrequency: an int index plus a byte, returning a one-byte bool.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -1953,7 +1745,6 @@ internal partial class Module1
 	/// Returns an int pointer into library memory for the probe selected by p0; the signature gives
 	/// no element count.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int* prbGetProbeFocalPoints(int p0);
@@ -1961,7 +1752,6 @@ internal partial class Module1
 	/// <summary>
 	/// Same shape as prbGetProbeNameByID: an int selector and a narrow output buffer with no size.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetProbeName(int p0, sbyte* p1);
@@ -1969,7 +1759,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetDLLVersion(sbyte* p0);
@@ -1977,7 +1766,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes three ints in one call and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetGains(int p0, int p1, int p2);
@@ -1985,7 +1773,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes an sbyte, so the value is limited to −128 through 127.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetDigitalGain(sbyte p0);
@@ -1993,7 +1780,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns an int, read alongside prbEnableCompound, which switches the feature on or off.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetProbeCompoundAngle();
@@ -2001,7 +1787,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes one int and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetAPRF(int p0);
@@ -2009,7 +1794,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes a byte, 0 through 255, and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetDynamicFilter(byte p0);
@@ -2017,7 +1801,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes an int and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbFindProbe(int p0);
@@ -2025,7 +1808,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns an int; prbGetNumberAttachedProbes also returns an int and takes no index.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbCheckProbesConnected();
@@ -2033,7 +1815,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a float and takes no index.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern float prbGetArrayProbeRadius();
@@ -2041,7 +1822,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a 16-bit ID for the probe selected by p0.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern short prbGetProbeID(int p0);
@@ -2049,7 +1829,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes no arguments and returns a one-byte bool.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2058,7 +1837,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a one-byte bool; each call gives the state at that moment.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2068,7 +1846,6 @@ internal partial class Module1
 	/// Takes a float frequency and returns an int index of the kind prbSetProbeFrequencyByIndex
 	/// accepts.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetProbeFrequencyIndex(float p0);
@@ -2078,7 +1855,6 @@ internal partial class Module1
 	/// subtraction still gives the right interval across one wrap. Example: start 4294967000 and
 	/// end 200 give 496.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint GetTickCount();
@@ -2086,7 +1862,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a byte; prbSetCFMVoltage is the matching setter.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern byte prbGetCFMVoltage();
@@ -2094,7 +1869,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a byte; prbSetHighVoltage is the matching setter.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern byte prbGetHighVoltage();
@@ -2102,7 +1876,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a byte, so values range from 0 to 255.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern byte prbGetMaxCFMGain();
@@ -2110,7 +1883,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes a byte; prbGetMaxCFMGain and prbGetDefaultCFMGain return bytes of the same kind.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetCFMGain(byte p0);
@@ -2118,7 +1890,6 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbGetProbeDLLVersion(sbyte* p0);
@@ -2126,7 +1897,6 @@ internal partial class Module1
 	/// <summary>
 	/// Same shape as prbGetProbeMaxDepth: an int probe selector and an int result.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetProbeMinDepth(int p0);
@@ -2134,7 +1904,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes a byte, 0 through 255; prbGetCFMVoltage reads it back.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetCFMVoltage(byte p0);
@@ -2142,7 +1911,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a byte of the same kind that prbSetCFMGain takes.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern byte prbGetDefaultCFMGain();
@@ -2150,7 +1918,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes two ints and returns nothing.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetGainsRange(int p0, int p1);
@@ -2158,7 +1925,6 @@ internal partial class Module1
 	/// <summary>
 	/// Takes two ints and returns nothing; prbSetOverallGain sets a single value.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbSetOverallGainRange(int p0, int p1);
@@ -2166,7 +1932,6 @@ internal partial class Module1
 	/// <summary>
 	/// ThisCall compare of a string object with a UTF-16 string; it returns an int.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CompareString(AtlObjectHandle* p0, char* p1);
@@ -2174,7 +1939,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a float and takes no index.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern float prbGetProbeCurrentFrequency();
@@ -2182,7 +1946,6 @@ internal partial class Module1
 	/// <summary>
 	/// MarshalAs(U1) sends the bool as one byte to match a native one-byte parameter.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbEnableCompound([MarshalAs(UnmanagedType.U1)] bool p0);
@@ -2191,7 +1954,6 @@ internal partial class Module1
 	/// Sends its bool as one byte, like prbEnableCompound; prbGetDoublerEnabled reads the state
 	/// back.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void prbEnableDoubler([MarshalAs(UnmanagedType.U1)] bool p0);
@@ -2199,7 +1961,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a one-byte bool.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2209,7 +1970,6 @@ internal partial class Module1
 	/// Arguments are access, inherit flag and name. It returns null if no mapping with that name
 	/// exists.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* OpenFileMappingW(uint p0, int p1, char* p2);
@@ -2218,7 +1978,6 @@ internal partial class Module1
 	/// Unmapping comes before CloseHandle on the mapping; any pointer into the view is invalid
 	/// afterwards.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int UnmapViewOfFile(void* p0);
@@ -2226,7 +1985,6 @@ internal partial class Module1
 	/// <summary>
 	/// Only the thread that owns the mutex can release it, once for each time it acquired it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int ReleaseMutex(void* p0);
@@ -2236,7 +1994,6 @@ internal partial class Module1
 	/// granularity from GetSystemInfo; p4 of 0 maps to the end. Example: an offset of 5,368,709,120
 	/// bytes is high 1, low 1,073,741,824.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* MapViewOfFile(void* p0, uint p1, uint p2, uint p3, uint p4);
@@ -2245,7 +2002,6 @@ internal partial class Module1
 	/// The maximum size is split into high p3 and low p4. If a mapping with name p5 already exists,
 	/// that one is returned and the last error is ERROR_ALREADY_EXISTS.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* CreateFileMappingW(void* p0, _SECURITY_ATTRIBUTES* p1, uint p2, uint p3, uint p4, char* p5);
@@ -2254,7 +2010,6 @@ internal partial class Module1
 	/// The structure's length field must be set to its own size before the call; otherwise the call
 	/// fails.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GlobalMemoryStatusEx(_MEMORYSTATUSEX* p0);
@@ -2262,7 +2017,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a 16-bit value and takes no index.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern short prbGetProbeFrameRate();
@@ -2270,7 +2024,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a value greater than 32 on success; 32 or less is an error code, not a handle.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern HINSTANCE__* ShellExecuteW(WindowHandle* p0, char* p1, char* p2, char* p3, char* p4, int p5);
@@ -2279,7 +2032,6 @@ internal partial class Module1
 	/// Returns a one-byte bool. prbStopScan is the matching stop call and also returns a one-byte
 	/// bool.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2288,7 +2040,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a one-byte bool, like prbStartCFMModeScan.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2297,7 +2048,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a one-byte bool; it takes no mode argument.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -2306,7 +2056,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns an int count.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetMaximumCFMSamples();
@@ -2314,7 +2063,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns an int count.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int prbGetMaximumVectors();
@@ -2323,7 +2071,6 @@ internal partial class Module1
 	/// Arguments are security, manual-reset flag, initial state and name. A manual-reset event
 	/// stays signalled until ResetEvent; an auto-reset one releases one waiter and clears itself.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* CreateEventW(_SECURITY_ATTRIBUTES* p0, int p1, int p2, char* p3);
@@ -2332,7 +2079,6 @@ internal partial class Module1
 	/// Needed only for manual-reset events; auto-reset events clear themselves when a wait
 	/// succeeds.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int ResetEvent(void* p0);
@@ -2341,7 +2087,6 @@ internal partial class Module1
 	/// Waits up to p1 milliseconds, with 0xFFFFFFFF waiting forever. It returns 0 when signalled,
 	/// 258 on timeout, 0x80 when a mutex was abandoned, and 0xFFFFFFFF on failure.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint WaitForSingleObject(void* p0, uint p1);
@@ -2350,7 +2095,6 @@ internal partial class Module1
 	/// Signals the event; for an auto-reset event with no waiter, the signal persists until the
 	/// next wait takes it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int SetEvent(void* p0);
@@ -2359,7 +2103,6 @@ internal partial class Module1
 	/// Each kernel handle is closed exactly once. Closing a mapping handle does not unmap views
 	/// already made from it.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CloseHandle(void* p0);
@@ -2367,7 +2110,6 @@ internal partial class Module1
 	/// <summary>
 	/// Copies an exception pointer from p1 into p0, adding a reference.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __ExceptionPtrCopy(void* p0, void* p1);
@@ -2375,7 +2117,6 @@ internal partial class Module1
 	/// <summary>
 	/// Releases one exception pointer reference held at p0.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __ExceptionPtrDestroy(void* p0);
@@ -2383,7 +2124,6 @@ internal partial class Module1
 	/// <summary>
 	/// Frees the message data held by a standard exception.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __std_exception_destroy(__std_exception_data* p0);
@@ -2391,7 +2131,6 @@ internal partial class Module1
 	/// <summary>
 	/// Copies exception message data from p1 into p0.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
@@ -2399,7 +2138,6 @@ internal partial class Module1
 	/// <summary>
 	/// Sets the string p0 from the UTF-16 source p1.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* AssignWideChars(AtlObjectHandle* p0, char* p1);
@@ -2407,7 +2145,6 @@ internal partial class Module1
 	/// <summary>
 	/// Character overload of ReplaceText: p1 is one UTF-16 unit marshalled as two bytes.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int ReplaceText(AtlObjectHandle* p0, [MarshalAs(UnmanagedType.U2)] char p1, int p2);
@@ -2415,7 +2152,6 @@ internal partial class Module1
 	/// <summary>
 	/// Narrow-source overload of AppendChars.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern AtlObjectHandle* AppendChars(AtlObjectHandle* p0, sbyte* p1);
@@ -2424,7 +2160,6 @@ internal partial class Module1
 	/// Arguments are converted count, wide destination, destination size in characters, narrow
 	/// source and maximum count. The converted count includes the terminator.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int mbstowcs_s(uint* p0, char* p1, uint p2, sbyte* p3, uint p4);
@@ -2433,7 +2168,6 @@ internal partial class Module1
 	/// p1 is the total size of p0 in characters, not the space left. The call fails and sets p0[0]
 	/// to 0 if the result would not fit.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int wcscat_s(char* p0, uint p1, char* p2);
@@ -2442,7 +2176,6 @@ internal partial class Module1
 	/// Does not terminate when the source has p2 or more characters, and pads with zeros when it is
 	/// shorter.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern char* wcsncpy(char* p0, char* p1, uint p2);
@@ -2451,7 +2184,6 @@ internal partial class Module1
 	/// Reentrant three-argument form. It writes terminators into p0, and later calls pass null for
 	/// p0 together with the same context p2.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern char* wcstok(char* p0, char* p1, char** p2);
@@ -2459,7 +2191,6 @@ internal partial class Module1
 	/// <summary>
 	/// Narrow-source overload of AssignWide.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern WideStringHandle* AssignWide(WideStringHandle* p0, sbyte* p1);
@@ -2468,7 +2199,6 @@ internal partial class Module1
 	/// A nonzero p1 makes the caller the first owner. If the name already exists, the existing
 	/// mutex is returned and ownership is not granted.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* CreateMutexW(_SECURITY_ATTRIBUTES* p0, int p1, char* p2);
@@ -2477,7 +2207,6 @@ internal partial class Module1
 	/// Drops any data the client has not read yet, after which the same pipe handle can be
 	/// connected again.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int DisconnectNamedPipe(void* p0);
@@ -2486,7 +2215,6 @@ internal partial class Module1
 	/// Returning 0 with ERROR_PIPE_CONNECTED means a client connected before this call, which
 	/// counts as success.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int ConnectNamedPipe(void* p0, _OVERLAPPED* p1);
@@ -2495,7 +2223,6 @@ internal partial class Module1
 	/// p2 chooses bitmap, icon or cursor, and p3 and p4 of 0 keep the resource's own size. The
 	/// result is released with DeleteObject for bitmaps.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void* LoadImageW(HINSTANCE__* p0, char* p1, uint p2, int p3, int p4, uint p5);
@@ -2504,7 +2231,6 @@ internal partial class Module1
 	/// Copies p1 bytes of device-dependent bits whose rows are padded to 2-byte boundaries, unlike
 	/// the 4-byte rows of DIBs.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int GetBitmapBits(HBITMAP__* p0, int p1, void* p2);
@@ -2513,7 +2239,6 @@ internal partial class Module1
 	/// One call for each successful CoInitialize on the same thread, including one that returned
 	/// S_FALSE.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void CoUninitialize();
@@ -2522,7 +2247,6 @@ internal partial class Module1
 	/// p0 must be null. S_FALSE (1) means the thread was already initialised, which still needs a
 	/// matching CoUninitialize.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CoInitialize(void* p0);
@@ -2531,7 +2255,6 @@ internal partial class Module1
 	/// Arguments are class ID, outer object, context, interface ID and the out pointer. On failure
 	/// *p4 is set to null.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4);
@@ -2539,7 +2262,6 @@ internal partial class Module1
 	/// <summary>
 	/// Frees what the variant holds, such as a BSTR or an interface reference, and leaves it empty.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int VariantClear(tagVARIANT* p0);
@@ -2547,7 +2269,6 @@ internal partial class Module1
 	/// <summary>
 	/// Sets a variant to empty; this comes before VariantCopy or VariantClear on fresh memory.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void VariantInit(tagVARIANT* p0);
@@ -2562,7 +2283,6 @@ internal partial class Module1
 	/// <summary>
 	/// Runs registered exit handlers and flushes streams but leaves the process running.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _cexit();
@@ -2570,7 +2290,6 @@ internal partial class Module1
 	/// <summary>
 	/// p0 is in milliseconds. Sleep(0) only gives up the rest of the time slice.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void Sleep(uint p0);
@@ -2578,7 +2297,6 @@ internal partial class Module1
 	/// <summary>
 	/// Ends the process abnormally without running exit handlers.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void abort();
@@ -2595,7 +2313,6 @@ internal partial class Module1
 	/// Exception filter used during frame unwinding; it takes the exception pointers and returns a
 	/// filter disposition.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
@@ -2632,7 +2349,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the address of the current exception-context slot for the thread.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void** __current_exception_context();
@@ -2640,7 +2356,6 @@ internal partial class Module1
 	/// <summary>
 	/// Ends the process without unwinding further.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void terminate();
@@ -2648,7 +2363,6 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the address of the current-exception slot for the thread.
 	/// </summary>
-	[DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void** __current_exception();

@@ -188,7 +188,7 @@ namespace LanvoVex.Controls
             #endregion
 
             int iElement;
-            if (probe.eProbeArray == eProbeArray.typeLE)//linear
+            if (probe.eProbeArray == ProbeArray.LINEAR)//linear
             {
                 //Here left and right is with respect to centre point in the lens
                 for (iElement = 0; iElement < (iValuesCount / 2); iElement++)
@@ -263,7 +263,7 @@ namespace LanvoVex.Controls
                 for (int j = 0; j < iValuesCount; j++)
                 {
                     #region Imaging speed doubling or quadrupling
-                    if (probe.eProbeArray == eProbeArray.typeLE)
+                    if (probe.eProbeArray == ProbeArray.LINEAR)
                     {
                         fltLength = (float)(Math.Sqrt(fltX * fltX + fltLeftElementSize[j] * fltLeftElementSize[j]));
                         fltLength1 = (float)(Math.Sqrt(fltX * fltX + fltRightElementSize[j] * fltRightElementSize[j]));
@@ -681,7 +681,7 @@ namespace LanvoVex.Controls
 
             //We simply calculate the delay offset from side to 
             //side and then put the offset according to it. 
-            if (probe.eProbeArray == eProbeArray.typeLE)//linear
+            if (probe.eProbeArray == ProbeArray.LINEAR)//linear
             {
                 if (!ScanConverter.Trapezoid && !ScanConverter.bPA)
                 {
@@ -1087,7 +1087,7 @@ namespace LanvoVex.Controls
             bool bReceived = false;
             byte bytIndex = 0;
 
-            if (probe.eProbeArray == eProbeArray.typeLE)//linear
+            if (probe.eProbeArray == ProbeArray.LINEAR)//linear
             {
                 if (!ScanConverter.Trapezoid && !ScanConverter.bPA)
                 {

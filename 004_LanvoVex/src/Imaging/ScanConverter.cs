@@ -558,7 +558,7 @@ namespace LanvoVex.Imaging
                     stArrayConverter.uiNbLinesCenter -= 62;
             }
 
-            ImageBuilding.PaletteType bPaletteType = bCfm ? ImageBuilding.PaletteType.CFM : ImageBuilding.PaletteType.BMode;
+            ImageBuilding.PaletteType bPaletteType = bCfm ? ImageBuilding.PaletteType.CFM : ImageBuilding.PaletteType.B;
             ImgBuild.InitImageBuilding(stArrayConverter.uiNbLinesAcq, bPaletteType);
 
             stArrayConverter.iRxDelay = probe.iRxDelay;

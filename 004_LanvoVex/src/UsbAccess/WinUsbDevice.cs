@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
 using System;
 using System.Security.Permissions;
-using LanvoVex.FileIO;
 
 namespace LanvoVex.UsbAccess
 {

@@ -12,7 +12,7 @@ using System.Runtime.ExceptionServices;
 namespace PatientDatabase
 {
     // <summary>Reporting functions for database.</summary>
-    public class ReportManager : PatientData
+    public partial class ReportManager : PatientData
     {
         #region Private Fields
 
@@ -33,7 +33,7 @@ namespace PatientDatabase
         private String sPatientExamSex;
         private String sPatientExamID;
         // <summary>saved images in the database.</summary>
-        private List<Int32> SavedImages;
+        private List<Int32> SavedImages = new List<Int32>();
 
         #endregion
 

@@ -1,0 +1,23 @@
+/*
+ * PresetsLibrary's own module-level globals (the C++/CLI <Module> class of this assembly): the
+ * shared preset block pointer and the native allocator that the constructor gets it from.
+ */
+using System;
+using System.Runtime.InteropServices;
+using ProbeLibrary;
+
+internal partial class Module1
+{
+	/// <summary>
+	/// The preset block shared by every PresetsManager instance.
+	/// </summary>
+	internal unsafe static tagPROBEPARAMS* prbParams;
+
+	/// <summary>
+	/// The native operator new: a block of p0 bytes from the unmanaged heap.
+	/// </summary>
+	internal unsafe static void* @new(uint p0)
+	{
+		return (void*)Marshal.AllocHGlobal((IntPtr)p0);
+	}
+}

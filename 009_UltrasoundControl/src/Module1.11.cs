@@ -1,0 +1,98 @@
+/////////////////////////////////////////////////////////////////////////////
+// Module1 - image functions used by USImage and the imaging control
+
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+internal partial class Module1
+{
+  // text offsets of the probe depth / frequency labels on the image (set by USImage.LayoutImageView)
+  internal static int iXImageXOffset;
+  internal static int iYImageOffset;
+
+  // size of one streamed image (640 x 480 at the bitmap's pixel depth)
+  internal static int lBufferSize;
+
+  private static Stopwatch swScanRate;
+
+  // operator new / operator delete of the image buffers
+  internal static unsafe void* dry(uint size)
+  {
+    return (void*)Marshal.AllocHGlobal((IntPtr)(long)size);
+  }
+
+  internal static unsafe void drx(void* pointer)
+  {
+    Marshal.FreeHGlobal((IntPtr)pointer);
+  }
+
+  // set up the image variables of the selected probe: probe ID, brightness/contrast LUT and cine buffer
+  internal static unsafe void InitializeProbeImageVariables()
+  {
+    SetImageProbeID(prbGetProbeID(GetProbeIndex()));
+
+    CreateProbeImageLUT(GetProbeIntensity(), GetProbeContrast());
+
+    // the buffers were resized by InitializeScan2D, so size the cine buffer again (128 frames at first)
+    int frames = GetCineFrames();
+    if (frames == 0)
+    {
+      frames = ConvertPosToCineFrames(2);
+    }
+    SetCineBuffer(frames);
+  }
+
+  // live intensity (brightness) and contrast of the probe image
+  internal static void SetProbeIntensity(int value)
+  {
+    iProbeIntensity = value;
+    CreateProbeImageLUT(iProbeIntensity, iProbeContrast);
+  }
+
+  internal static void SetProbeContrast(int value)
+  {
+    iProbeContrast = value;
+    CreateProbeImageLUT(iProbeIntensity, iProbeContrast);
+  }
+
+  // the levels go from -10 to 10 (tenths of the full range, as in CreateBrightnessLUT)
+  internal static unsafe void CreateProbeImageLUT(int intensity, int contrast)
+  {
+    byte* lut = (byte*)dry(256u);
+    BrightnessContrastControl(lut, (float)(intensity / 10.0), (float)(contrast / 10.0));
+    CreateImagePrecompLUT(lut);
+    drx(lut);
+  }
+
+  // frames per second since the scan started
+  internal static void CalculateRealTimeFPS(int totalscans)
+  {
+    if (swScanRate == null || totalscans <= 1)
+    {
+      swScanRate = Stopwatch.StartNew();
+      return;
+    }
+
+    double seconds = swScanRate.Elapsed.TotalSeconds;
+    if (seconds > 0.0)
+    {
+      fScanRate = (float)((totalscans - 1) / seconds);
+    }
+  }
+
+  internal static void DelayMilliseconds(int milliseconds)
+  {
+    Thread.Sleep(milliseconds);
+  }
+
+  internal static unsafe void CreateOurMutex()
+  {
+    if (hMutex == null)
+    {
+      hMutex = CreateMutexW(null, 0, null);
+    }
+  }
+}

@@ -1,0 +1,618 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using LanvoVex.Imaging;
+
+/// 
+///  USImage scan-and-draw core: display layout, scan converter set-up, scanning,
+///  drawing of the live/cine/file image, cine buffer and M-mode
+/// 
+internal unsafe partial class USImage
+{
+    /// 
+    ///  Display member functions
+    /// 
+    public void InitializeDisplay()
+    {
+        // the control's picture box, handed on through Module1.SetImageHandle
+        m_hWnd = Module1.GetImageHandle();
+        Size viewSize = Control.FromHandle((IntPtr)m_hWnd).ClientSize;
+
+        int viewHeight = viewSize.Height;
+        if (Module1.GetM_Mode())
+            viewHeight /= 2;
+        LayoutImageView(viewSize.Width, viewHeight);
+
+        InitializeImageEnvironment();
+    }
+
+    public void InitializeImageEnvironment()
+    {
+        Rectangle displayRect = new Rectangle(0, 0, dsViewSize->iWidth, Module1.GetM_Mode() ? dsViewSize->iHeight * 2 : dsViewSize->iHeight);
+
+        if (bgcDisplayContext == null)
+            bgcDisplayContext = BufferedGraphicsManager.Current;
+        bgcDisplayContext.MaximumBuffer = new Size(displayRect.Width + 1, displayRect.Height + 1);
+
+        bgDisplayBuffer?.Dispose();
+        bgDisplayBuffer = bgcDisplayContext.Allocate(gImageGraphics, displayRect);
+        gDisplayGraphics = bgDisplayBuffer.Graphics;
+        gDisplayGraphics.Clear(Color.Black);
+        gOverlayGraphics = gDisplayGraphics;
+        m_bUseOverlay = true;
+
+        if (WhitePen == null)
+        {
+            WhitePen = new Pen(Color.White);
+            BlackPen = new Pen(Color.Black);
+            YellowPen = new Pen(Color.Yellow);
+            RedPen = new Pen(Color.Red);
+            GreenPen = new Pen(Color.Green);
+            BluePen = new Pen(Color.Blue);
+            scaleFont = new Font("Arial", 10);
+            fontYellowBrush = new SolidBrush(Color.Yellow);
+            fontWhiteBrush = new SolidBrush(Color.White);
+            fontBlackBrush = new SolidBrush(Color.Black);
+            stopWatch = new Stopwatch();
+            ScanCycles = new System.Collections.Generic.List<int>();
+        }
+
+        Module1.InitializeDisplayOverlay(gDisplayGraphics, *dsViewSize, *dsRawImageSize, ImageRect.X, ImageRect.Y);
+    }
+
+    public void LayoutImageView(int width, int height)
+    {
+        tagDISPLAYSIZE imgSize;
+
+        dsViewSize->iWidth = width;
+        dsViewSize->iHeight = height;
+
+        // the image keeps the aspect ratio of the probe and fills the view height
+        AdjustImageSize(&imgSize, height);
+        if (imgSize.iWidth > width)
+        {
+            imgSize.iWidth = width - (width % 2);
+        }
+        BMP_IMAGE_WIDTH = imgSize.iWidth;
+        BMP_IMAGE_HEIGHT = imgSize.iHeight;
+
+        ImageRect = new Rectangle((width - BMP_IMAGE_WIDTH) / 2, 0, BMP_IMAGE_WIDTH, BMP_IMAGE_HEIGHT);
+        iImgXOff = ImageRect.X;
+        iImgYOff = ImageRect.Y;
+        iImgWidth = ImageRect.Width;
+        iImgHeight = ImageRect.Height;
+
+        // M-mode trace below the 2D image
+        if (Module1.GetM_Mode())
+        {
+            MmodeRect = new Rectangle(0, 0, width, height);
+            MmodeImgRect = new Rectangle(0, height, width, height);
+        }
+        else
+        {
+            MmodeRect = new Rectangle();
+            MmodeImgRect = new Rectangle();
+        }
+
+        Module1.iXImageXOffset = ImageRect.Right - 80;
+        Module1.iYImageOffset = 15;
+
+        if (gImageGraphics != null && gDisplayGraphics != null)
+            InitializeImageEnvironment();
+    }
+
+    public void SetViewSize(tagDISPLAYSIZE size)
+    {
+        *dsViewSize = size;
+    }
+
+    public tagDISPLAYSIZE* GetViewSize(tagDISPLAYSIZE* b)
+    {
+        b[0] = *dsViewSize;
+        return b;
+    }
+
+    public void SetImgBitmapSize(int xOff, int yOff, int width, int height)
+    {
+        iImgXOff = xOff;
+        iImgYOff = yOff;
+        iImgWidth = width;
+        iImgHeight = height;
+        ImageRect = new Rectangle(xOff, yOff, width, height);
+    }
+
+    /// 
+    ///  Scan converter member functions
+    /// 
+    public void InitializeScan2D()
+    {
+        if (gDisplayGraphics == null)
+        {
+            InitializeDisplay();
+        }
+        InitializeScan2D(BMP_IMAGE_WIDTH, BMP_IMAGE_HEIGHT);
+    }
+
+    public void InitializeScan2D(int width, int height)
+    {
+        SC_IMAGE_WIDTH = width;
+        SC_IMAGE_HEIGHT = height;
+
+        if (scanConverter == null)
+        {
+            scanConverter = new ScanConverter();
+            imageBuilding = new ImageBuilding();
+            scan2D = new Capture();
+            scan2D.NewImageTick += ImageRefresh;
+        }
+
+        RebuildScanConverterCore();
+    }
+
+    void RebuildScanConverterCore()
+    {
+        int depth = Module1.prbGetDepth();
+        int cfmDepth = iDepthCFMBox;
+
+        scanConverter.HardInitScanConverter(depth, SC_IMAGE_WIDTH, SC_IMAGE_HEIGHT, Module1.GetSteeringAngle(), cfmDepth, ref scan2D, ref imageBuilding);
+
+        UpdateScanConverterParams(SC_IMAGE_WIDTH, SC_IMAGE_HEIGHT);
+    }
+
+    public void UpdateScanConverterParams(int width, int height)
+    {
+        int oldVectors = MAX_VECTORS;
+
+        MAX_VECTORS = (int)scanConverter.GetAcquisitionLines();
+        MAX_SAMPLES = ScanConverter.MAX_SAMPLES;
+        IMAGE_BUFFER_SIZE = MAX_VECTORS * MAX_SAMPLES;
+        MAX_CFM_VECTORS = ScanConverter.MAX_CFMLINE;
+        MAX_CFM_SAMPLES = 684;  // 683 CFM samples per line at most, plus the line header
+        CFM_IMAGE_BUFFER_SIZE = MAX_CFM_VECTORS * MAX_CFM_SAMPLES;
+        dsRawImageSize->iWidth = MAX_VECTORS;
+        dsRawImageSize->iHeight = MAX_SAMPLES;
+
+        if (bmpImageOut == null || bmpImageOut.Width != width || bmpImageOut.Height != height)
+        {
+            bmpImageOut = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
+        }
+        pxlFormat = bmpImageOut.PixelFormat;
+
+        ZoomRect = new Rectangle(0, 0, width, height);
+        if (fZoomScale <= 0.0f)
+            fZoomScale = 1.0f;
+
+        // mm per displayed pixel: the scan converted bitmap is drawn into the image rectangle
+        fCorrecetedmmPerPixel = (float)(scanConverter.MmPerPixel * (double)height / ImageRect.Height);
+        Module1.SetMetricToPixel(fCorrecetedmmPerPixel);
+        Module1.SetImageZero(scanConverter.ZeroOfYScale);
+
+        // a new line count needs new frame buffers (doubler, probe change)
+        if (ucRawImage != null && oldVectors != MAX_VECTORS)
+        {
+            InitializeImageVariables();
+            Module1.InitializeProbeImageVariables();
+        }
+    }
+
+    /// 
+    ///  Scanning member functions
+    /// 
+    public void ResetLoopCycle()
+    {
+        m_iFrameCounter = 0;
+        m_iOldFrameCounter = 0;
+        m_iCurrentFrameIdx = 0;
+        m_iLastFrameIdx = 0;
+        m_iTotalScanCounter = 0;
+        m_bCineBufferRollover = false;
+        m_bFirstFrame = true;
+        iCycleCntr = 0;
+        iCurrentBufferTime = 0;
+        iMmodeVctrIndex = 0;
+        ScanCycles?.Clear();
+    }
+
+    public void StartImageScan()
+    {
+        // (re)program the probe for the current depth and line count
+        RebuildScanConverterCore();
+
+        m_bImageScanOn = true;
+        m_bScanFinished = false;
+        m_bProbeConnected = true;
+        stopWatch?.Restart();
+
+        imgTask = Task.Factory.StartNew(imgAction, TaskCreationOptions.LongRunning);
+
+        if (GetCFM())
+        {
+            scan2D.StartCFMReadScan(ref ucRawImage, ref ucDisplayCFMImage);
+            Module1.prbStartCFMModeScan();
+        }
+        else
+        {
+            scan2D.StartReadScan(ref ucRawImage);
+            Module1.prbStartBModeScan();
+        }
+    }
+
+    public void StopImageScan()
+    {
+        Module1.prbStopScan();
+        scan2D.StopReadScan();
+
+        m_bImageScanOn = false;
+        m_bScanFinished = true;
+
+        // wake the drawing thread so that it ends
+        Module1.SetEvent(imageEvent);
+        imgTask?.Wait(1000);
+
+        // the oldest frame first, then the last recorded frame is the current one
+        m_iLastFrameIdx = m_bCineBufferRollover ? iTotalCineFrames - 1 : m_iFrameCounter - 1;
+        OrganizeCineBuffer();
+        m_iFrameCounter = m_iLastFrameIdx < 0 ? 0 : m_iLastFrameIdx;
+        m_iCurrentFrameIdx = m_iFrameCounter;
+    }
+
+    public void GetImageForMeasurements()
+    {
+        // the frozen image becomes the image that measurements and screenshots use
+        GetLatestDataFrame(ucRawImage);
+        Module1.PushImageBitmap(bmpImageOut);
+    }
+
+    /// 
+    ///  Drawing member functions
+    /// 
+    public void DrawUSImage(byte* image, byte* cfmimage)
+    {
+        lock (bmpImageOut)
+        {
+            if (m_bImageScanOn)
+            {
+                // keep the newest frame and record it in the cine buffer
+                CopyBufferToBuffer(image, byTmpLastImageBuffer, IMAGE_BUFFER_SIZE);
+                if (iTotalCineFrames > 0)
+                {
+                    CopyBufferToBuffer(image, ulCineBuffer + IMAGE_BUFFER_SIZE * m_iFrameCounter, IMAGE_BUFFER_SIZE);
+                    if (GetCFM())
+                        SaveCineCFMFrameToBuffer(cfmimage);
+                    if (ScanCycleTimes != null && m_iFrameCounter < 1024)
+                        ScanCycleTimes[m_iFrameCounter] = (short)stopWatch.ElapsedMilliseconds;
+                    stopWatch.Restart();
+
+                    m_iCurrentFrameIdx = m_iFrameCounter;
+                    m_iFrameCounter++;
+                    if (m_iFrameCounter >= iTotalCineFrames)
+                    {
+                        m_iFrameCounter = 0;
+                        m_bCineBufferRollover = true;
+                    }
+                }
+                m_iFPS = Module1.GetRealtTimeFPS();
+            }
+
+            // image processing on a working copy: filters, compounding, TGC and the brightness/contrast LUT
+            CopyBufferToBuffer(image, byImageBufferOut, IMAGE_BUFFER_SIZE);
+            ProcessEnhancedImageBuffer(byImageBufferOut);
+            CompoundAveraging(byImageBufferOut);
+            GetImageFromBuffer(byImageBufferOut, ucDisplayImage);
+            if (m_bUseTGC)
+                ApplyTGC(ucDisplayImage);
+            ucTmpDisplayImage = ApplyLUT(ucDisplayImage);
+            if (GetCFM())
+                ucDisplayCFMImage = GetCFMImageFromBuffer(cfmimage);
+
+            // scan conversion
+            if (scanConverter.Compound)
+                imageBuilding.Build2D(ref bmpImageOut, ucTmpDisplayImage, ucDisplayPreviousImage, scanConverter);
+            else
+                imageBuilding.Build2D(ref bmpImageOut, ucTmpDisplayImage, ucDisplayCFMImage, scanConverter);
+            Buffer.BlockCopy(ucTmpDisplayImage, 0, ucDisplayPreviousImage, 0, ucTmpDisplayImage.Length);
+
+            if (m_bEnableFrameAvg)
+                FrameAveraging(new Rectangle(0, 0, bmpImageOut.Width, bmpImageOut.Height), bmpImageOut);
+
+            if (Module1.GetM_Mode() && bmpMmodeImageOut != null)
+                MmodeScanConverter(iMmodeVctrNum, new Rectangle(0, 0, MmodeRect.Width, MmodeRect.Height), ucTmpDisplayImage, bmpMmodeImageOut);
+        }
+
+        m_bImageUpdated = true;
+    }
+
+    public Graphics PreDrawImageGraphics()
+    {
+        lock (bmpImageOut)
+        {
+            gDisplayGraphics.Clear(Color.Black);
+
+            // orientation: horizontal-left flips left/right, vertical-up turns the image upside down
+            RotateFlipType flip = RotateFlipType.RotateNoneFlipNone;
+            if (GetImgHorizontalLeftOrientation())
+                flip = RotateFlipType.RotateNoneFlipX;
+            if (GetImgVerticalUpOrientation())
+                flip = flip == RotateFlipType.RotateNoneFlipX ? RotateFlipType.RotateNoneFlipXY : RotateFlipType.RotateNoneFlipY;
+
+            if (flip == RotateFlipType.RotateNoneFlipNone && rotateFlipImage == RotateFlipType.RotateNoneFlipNone)
+            {
+                gDisplayGraphics.DrawImage(bmpImageOut, ImageRect, ZoomRect, GraphicsUnit.Pixel);
+            }
+            else
+            {
+                using (Bitmap bmpOriented = new Bitmap(bmpImageOut))
+                {
+                    bmpOriented.RotateFlip(flip);
+                    bmpOriented.RotateFlip(rotateFlipImage);
+                    Rectangle src = ZoomRect;
+                    if (bmpOriented.Width != bmpImageOut.Width)
+                        src = new Rectangle(ZoomRect.Y, ZoomRect.X, ZoomRect.Height, ZoomRect.Width);
+                    gDisplayGraphics.DrawImage(bmpOriented, ImageRect, src, GraphicsUnit.Pixel);
+                }
+            }
+
+            if (Module1.GetM_Mode() && bmpMmodeImageOut != null)
+                gDisplayGraphics.DrawImage(bmpMmodeImageOut, MmodeImgRect);
+        }
+
+        GC.KeepAlive(this);
+        return gDisplayGraphics;
+    }
+
+    public void DrawNewImageGraphics()
+    {
+        int depth = Module1.prbGetDepth();
+        if (Module1.GetImageFromFile() || Module1.GetCineFromFile())
+            depth = Module1.GetFileDepth();
+
+        // linear scale (grid), depth and frequency labels and the centre line
+        if (Module1.GetGrid() > 0)
+            LinearScale(Module1.GetGrid(), depth);
+        DisplayProbeDepth(gDisplayGraphics, depth);
+        DisplayProbeFrequency(gDisplayGraphics, Module1.prbGetProbeCurrentFrequency());
+        if (Module1.GetCenterline())
+        {
+            int x = ImageRect.X + ImageRect.Width / 2;
+            gDisplayGraphics.DrawLine(YellowPen, x, ImageRect.Y, x, ImageRect.Bottom);
+        }
+
+        bgDisplayBuffer.Render(gImageGraphics);
+        MeasurementsOverlay();
+
+        GC.KeepAlive(this);
+    }
+
+    void MeasurementsOverlay()
+    {
+        Module1.RedrawAllEntities();
+    }
+
+    void DisplayAscanOverlay()
+    {
+        AScanScale(1, Module1.prbGetDepth());
+    }
+
+    public void BufferImageForPreview()
+    {
+        // the displayed image is the one the host previews (ImageUpdated event)
+        m_bImageUpdated = true;
+    }
+
+    /// 
+    ///  Cine member functions
+    /// 
+    public int SetCineBuffer(int frames)
+    {
+        if (ulCineBuffer != null)
+            Module1.free((void*)ulCineBuffer);
+        if (ulCFMCineBuffer != null)
+            Module1.free((void*)ulCFMCineBuffer);
+
+        iTotalCineFrames = frames;
+        ulCineBuffer = (byte*)Module1.calloc((uint)(IMAGE_BUFFER_SIZE * frames), 1);
+        ulCFMCineBuffer = (byte*)Module1.calloc((uint)(CFM_IMAGE_BUFFER_SIZE * frames), 1);
+
+        if (ScanCycleTimes == null)
+        {
+            ScanCycleTimes = (short*)Module1.calloc(1024u, 2);
+        }
+
+        m_iFrameCounter = 0;
+        m_iCurrentFrameIdx = 0;
+        m_iLastFrameIdx = 0;
+        m_bCineBufferRollover = false;
+
+        GC.KeepAlive(this);
+        return iTotalCineFrames;
+    }
+
+    public void PlayCine(bool play)
+    {
+        if (play)
+        {
+            if (trdCineShow == null)
+            {
+                m_bCineOn = true;
+                trdCineShow = new Thread(new ThreadStart(PlayingCineLoop));
+                trdCineShow.IsBackground = true;
+                trdCineShow.Start();
+            }
+        }
+        else
+        {
+            m_bCineOn = false;
+            trdCineShow?.Join(1000);
+            trdCineShow = null;
+        }
+    }
+
+    void PlayingCineLoop()
+    {
+        int frames = Module1.GetCineFromFile() ? iTotalCineFrames : m_iLastFrameIdx + 1;
+        int frameRate = Module1.GetCineFromFile() ? Module1.GetCineFrameRate() : Module1.prbGetProbeFrameRate();
+        int frameTime = frameRate > 0 ? 1000 / frameRate : 40;
+
+        int frame = 0;
+        while (m_bCineOn && Module1.GetCineRunning() && frames > 0)
+        {
+            DrawCineFrame(frame);
+            frame = (frame + 1) % frames;
+            Thread.Sleep(frameTime);
+        }
+    }
+
+    /// 
+    ///  M-mode member functions
+    /// 
+    public int SetMmodeImageBuffers()
+    {
+        ucMmodeImage = new byte[MmodeRect.Width, MmodeRect.Height];
+        bmpMmodeImageOut = null;
+        if (MmodeRect.Width > 0 && MmodeRect.Height > 0)
+            bmpMmodeImageOut = new Bitmap(MmodeRect.Width, MmodeRect.Height, PixelFormat.Format8bppIndexed);
+
+        return MmodeRect.Width * MmodeRect.Height;
+    }
+
+    // one M-mode column per frame, written from left to right
+    void GenerateMmodeArray(int vectoridx, byte[,] imgdata, byte[,] mmodeimage)
+    {
+        if (mmodeimage.GetLength(0) == 0 || mmodeimage.GetLength(1) == 0)
+            return;
+
+        if (iMmodeVctrIndex >= MmodeRect.Width)
+            iMmodeVctrIndex = 0;
+
+        for (int j = 0; j < MmodeRect.Height; j++)
+        {
+            mmodeimage[iMmodeVctrIndex, j] = imgdata[vectoridx, (int)((long)j * MAX_SAMPLES / MmodeRect.Height)];
+        }
+        iMmodeVctrIndex++;
+    }
+
+    /// 
+    ///  Mouse member functions
+    /// 
+    public void SetStartingMouseLocation(Point pt)
+    {
+        ptMouseStart = pt;
+    }
+
+    public void ButtonMouseDown(Point pt)
+    {
+        if (!GetScanRunning() && !Module1.GetCineRunning())
+        {
+            bMouseDown = true;
+            bMouseUp = false;
+            bMouseMoving = false;
+
+            SetStartingMouseLocation(pt);
+            SetCurrentMouseLocation(pt);
+
+            if (Module1.GetM_Mode())
+            {
+                bTouchedTimeCaliper1 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.X - iTimeCaliper1) <= 5;
+                bTouchedTimeCaliper2 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.X - iTimeCaliper2) <= 5;
+                bTouchedDistCaliper1 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.Y - iDistCaliper1) <= 5;
+                bTouchedDistCaliper2 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.Y - iDistCaliper2) <= 5;
+                bTouchedVectorTip = Math.Abs(pt.X - ptVectorTip.X) <= 10 && Math.Abs(pt.Y - ptVectorTip.Y) <= 10;
+            }
+            else if (GetZoomingEnabled())
+            {
+                m_bZoomingStarted = true;
+                ptZoomBoxUpperLeft = pt;
+                ptZoomBoxLowerRigth = pt;
+            }
+            else
+            {
+                m_AnnotationPoint = pt;
+            }
+        }
+    }
+
+    public void AnnotationCharInput(string nChar)
+    {
+        m_bAnnotating = true;
+
+        if (nChar == "\b")
+        {
+            if (m_sAnnotation != null && m_sAnnotation.Length > 0)
+                m_sAnnotation = m_sAnnotation.Substring(0, m_sAnnotation.Length - 1);
+        }
+        else
+        {
+            m_sAnnotation += nChar;
+        }
+
+        // redraw the still image, then the annotation text where the mouse was pressed
+        PreDrawImageGraphics();
+        DrawNewImageGraphics();
+        gDisplayGraphics.DrawString(m_sAnnotation, scaleFont, fontYellowBrush, m_AnnotationPoint);
+        RefreshDisplay();
+    }
+
+    public bool CheckBoundaries(tagPOINT* pt)
+    {
+        return pt->x >= ImageRect.Left && pt->x <= ImageRect.Right && pt->y >= ImageRect.Top && pt->y <= ImageRect.Bottom;
+    }
+
+    public void ZoomImage(Point pt1, Point pt2)
+    {
+        // zoom box in view coordinates -> scan converter bitmap coordinates
+        double scaleX = (double)SC_IMAGE_WIDTH / ImageRect.Width;
+        double scaleY = (double)SC_IMAGE_HEIGHT / ImageRect.Height;
+        int x = (int)((Math.Min(pt1.X, pt2.X) - ImageRect.X) * scaleX);
+        int y = (int)((Math.Min(pt1.Y, pt2.Y) - ImageRect.Y) * scaleY);
+        int height = (int)(Math.Abs(pt2.Y - pt1.Y) * scaleY);
+
+        if (height > 0)
+        {
+            // keep the aspect ratio of the image
+            int width = (int)((double)height * SC_IMAGE_WIDTH / SC_IMAGE_HEIGHT);
+            ZoomRect = new Rectangle(x, y, width, height);
+            fZoomScale = (float)SC_IMAGE_HEIGHT / height;
+            if (fZoomScale > GetMaxZoomScale())
+                fZoomScale = GetMaxZoomScale();
+            Module1.SetZoomScale(fZoomScale);
+            Module1.RemoveAllMeasurements();
+        }
+
+        m_bZoomingStarted = false;
+        Module1.DisplayStillImage();
+    }
+
+    void FinishMeasurement(tagPOINT pt)
+    {
+        Module1.StoreDataPoint(pt);
+        Module1.RedrawAllEntities();
+        RefreshDisplay();
+    }
+
+    /// 
+    ///  Streaming member functions
+    /// 
+    void RenderUltrasoundStreaming(Bitmap bmpOut)
+    {
+        if (usStreaming == null)
+        {
+            InitializeImageStreaming(bmpOut);
+        }
+        RenderUltrasoundStreaming1(bmpOut);
+    }
+
+    void InitializeUSStreaming(int buffersize)
+    {
+        usStreaming = new UltrasoundStreamingInterface.UltrasoundStreaming();
+    }
+
+    void MapBitmapToMemory1(IntPtr ptr)
+    {
+        usStreaming.WriteFrame(ptr, Module1.lBufferSize);
+    }
+}
