@@ -216,7 +216,7 @@ namespace VelbeRix
             {
                 IAControls.HWControls.HWButtonHandlerPressed funcHolder = this._self;
 
-                funcHolder();
+                funcHolder(null, EventArgs.Empty);
             }
         }
 

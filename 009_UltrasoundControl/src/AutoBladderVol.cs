@@ -94,7 +94,7 @@ internal partial class AutoBladderVol : IDisposable
         {
             sum = vector[index] + sum;
         }
-        sum = (((sum) / (startPoint - 1))) * (1.5f);
+        sum = (((sum) / (Math.Abs(endPoint - startPoint) - 1))) * (1.5f);
         for (index = startPoint; index != endPoint; index += delta)
         {
             if (vector[index] >= sum)
@@ -447,7 +447,7 @@ internal partial class AutoBladderVol : IDisposable
 
     public void DrawVBStraightLine(tagPOINT Pt1, tagPOINT Pt2)
     {
-        var color = Color.Green;
+        var color = GreenPen;
         DrawStraightLine(bmpOverlayBitmap, Pt1, Pt2, color);
         GC.KeepAlive(this);
     }

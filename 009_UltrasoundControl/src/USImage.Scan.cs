@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
@@ -62,8 +63,18 @@ internal unsafe partial class USImage
             ScanCycles = new System.Collections.Generic.List<int>();
         }
 
-        Module1.InitializeDisplayOverlay(gDisplayGraphics, *dsViewSize, *dsRawImageSize, ImageRect.X, ImageRect.Y);
+        // the measurement graphics draw on the control's graphics
+        Module1.InitializeDisplayOverlay(gImageGraphics, *dsViewSize, *dsRawImageSize, iImgXOff, iImgYOff);
+        Module1.SetFonts();
+        if (!bMeasurementsInitialized)
+        {
+            Module1.InitializeMeasurements();
+            Module1.InitializeAutoBladderVolume(gImageGraphics);
+            bMeasurementsInitialized = true;
+        }
     }
+
+    private bool bMeasurementsInitialized;
 
     public void LayoutImageView(int width, int height)
     {
@@ -320,6 +331,9 @@ internal unsafe partial class USImage
             if (m_bEnableFrameAvg)
                 FrameAveraging(new Rectangle(0, 0, bmpImageOut.Width, bmpImageOut.Height), bmpImageOut);
 
+            if (GetPerformingViewBladder())
+                ProcessAutoBladderVolume(bmpImageOut);
+
             if (Module1.GetM_Mode() && bmpMmodeImageOut != null)
                 MmodeScanConverter(iMmodeVctrNum, new Rectangle(0, 0, MmodeRect.Width, MmodeRect.Height), ucTmpDisplayImage, bmpMmodeImageOut);
         }
@@ -386,11 +400,6 @@ internal unsafe partial class USImage
         MeasurementsOverlay();
 
         GC.KeepAlive(this);
-    }
-
-    void MeasurementsOverlay()
-    {
-        Module1.RedrawAllEntities();
     }
 
     void DisplayAscanOverlay()
@@ -504,59 +513,6 @@ internal unsafe partial class USImage
         ptMouseStart = pt;
     }
 
-    public void ButtonMouseDown(Point pt)
-    {
-        if (!GetScanRunning() && !Module1.GetCineRunning())
-        {
-            bMouseDown = true;
-            bMouseUp = false;
-            bMouseMoving = false;
-
-            SetStartingMouseLocation(pt);
-            SetCurrentMouseLocation(pt);
-
-            if (Module1.GetM_Mode())
-            {
-                bTouchedTimeCaliper1 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.X - iTimeCaliper1) <= 5;
-                bTouchedTimeCaliper2 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.X - iTimeCaliper2) <= 5;
-                bTouchedDistCaliper1 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.Y - iDistCaliper1) <= 5;
-                bTouchedDistCaliper2 = pt.Y > MmodeImgRect.Y && Math.Abs(pt.Y - iDistCaliper2) <= 5;
-                bTouchedVectorTip = Math.Abs(pt.X - ptVectorTip.X) <= 10 && Math.Abs(pt.Y - ptVectorTip.Y) <= 10;
-            }
-            else if (GetZoomingEnabled())
-            {
-                m_bZoomingStarted = true;
-                ptZoomBoxUpperLeft = pt;
-                ptZoomBoxLowerRigth = pt;
-            }
-            else
-            {
-                m_AnnotationPoint = pt;
-            }
-        }
-    }
-
-    public void AnnotationCharInput(string nChar)
-    {
-        m_bAnnotating = true;
-
-        if (nChar == "\b")
-        {
-            if (m_sAnnotation != null && m_sAnnotation.Length > 0)
-                m_sAnnotation = m_sAnnotation.Substring(0, m_sAnnotation.Length - 1);
-        }
-        else
-        {
-            m_sAnnotation += nChar;
-        }
-
-        // redraw the still image, then the annotation text where the mouse was pressed
-        PreDrawImageGraphics();
-        DrawNewImageGraphics();
-        gDisplayGraphics.DrawString(m_sAnnotation, scaleFont, fontYellowBrush, m_AnnotationPoint);
-        RefreshDisplay();
-    }
-
     public bool CheckBoundaries(tagPOINT* pt)
     {
         return pt->x >= ImageRect.Left && pt->x <= ImageRect.Right && pt->y >= ImageRect.Top && pt->y <= ImageRect.Bottom;
@@ -587,19 +543,12 @@ internal unsafe partial class USImage
         Module1.DisplayStillImage();
     }
 
-    void FinishMeasurement(tagPOINT pt)
-    {
-        Module1.StoreDataPoint(pt);
-        Module1.RedrawAllEntities();
-        RefreshDisplay();
-    }
-
     /// 
-    ///  Streaming member functions
+    ///  Streaming member functions: the image goes to a shared memory block guarded by the mutex
     /// 
     void RenderUltrasoundStreaming(Bitmap bmpOut)
     {
-        if (usStreaming == null)
+        if (pStreamingView == null)
         {
             InitializeImageStreaming(bmpOut);
         }
@@ -608,11 +557,14 @@ internal unsafe partial class USImage
 
     void InitializeUSStreaming(int buffersize)
     {
-        usStreaming = new UltrasoundStreamingInterface.UltrasoundStreaming();
+        void* hMapFile = Module1.CreateFileMappingW((void*)(-1), null, 4u, 0u, (uint)buffersize, null);
+        pStreamingView = Module1.MapViewOfFile(hMapFile, 0xF001Fu, 0u, 0u, (uint)buffersize);
     }
 
     void MapBitmapToMemory1(IntPtr ptr)
     {
-        usStreaming.WriteFrame(ptr, Module1.lBufferSize);
+        Buffer.MemoryCopy((void*)ptr, pStreamingView, Module1.lBufferSize, Module1.lBufferSize);
     }
+
+    private void* pStreamingView;
 }

@@ -1720,18 +1720,18 @@ internal unsafe partial class USImage : IDisposable
             this.imgAction = (Action)Delegate.Combine(this.imgAction, new Action(this.ImageForThread));
             if (this.imageEvent == null)
             {
-                this.imageEvent = Module1.CreateEventW(0, 1, 0, 0);
+                this.imageEvent = Module1.CreateEventW(null, 1, 0, null);
             }
             if (this.cycleEvent == null)
             {
 
-                this.cycleEvent = Module1.CreateEventW(0, 1, 0, 0);
+                this.cycleEvent = Module1.CreateEventW(null, 1, 0, null);
             }
             Module1.SetEvent(this.imageEvent);
         }
         if (this.CFMGainEvent == null)
         {
-            this.CFMGainEvent = Module1.CreateEventW(0, 1, 0, 0);
+            this.CFMGainEvent = Module1.CreateEventW(null, 1, 0, null);
         }
 
         /// 
@@ -3007,7 +3007,7 @@ internal unsafe partial class USImage : IDisposable
 
     unsafe void ProcessEnhancedImageBuffer(byte* data)
     {
-        if (Module1.GetImageFilterEnabled() && Module1.GetImageFilterType(Module1.GetProbeIndex()) == tagFILTER_TYPE_SUPPORT.FILTER_ENH_IMAG)
+        if (Module1.GetImageFilterEnabled() && Module1.GetImageFilterType(Module1.GetProbeIndex()) == tagIMAGEFILTERTYPE.FILTER_ENH_IMAG)
         {
             if (Module1.GetSmoothingEnabled())
             {
@@ -3022,8 +3022,8 @@ internal unsafe partial class USImage : IDisposable
 
     void RenderUltrasoundStreaming1(Bitmap bmpOut)
     {
-        int ptrBitmap = ConvertBitmapToBuffer(bmpOut);
-        RenderUSStreaming((int)(ptrBitmap));
+        IntPtr ptrBitmap = ConvertBitmapToBuffer(bmpOut);
+        RenderUSStreaming(ptrBitmap);
     }
 
     int InitializeImageStreaming(Bitmap bmpOut)
@@ -3037,7 +3037,7 @@ internal unsafe partial class USImage : IDisposable
         return 0;
     }
 
-    int ConvertBitmapToBuffer(Bitmap bmpOut)
+    IntPtr ConvertBitmapToBuffer(Bitmap bmpOut)
     {
         Rectangle rect;
         rect = new Rectangle();
@@ -3046,13 +3046,13 @@ internal unsafe partial class USImage : IDisposable
         rect.Y = 0;
         rect.Width = 640;
         rect.Height = 480;
-        int ptr = (int)bmpOut.LockBits(rect, ImageLockMode.ReadOnly, bmpOut.PixelFormat).Scan0;
+        IntPtr ptr = bmpOut.LockBits(rect, ImageLockMode.ReadOnly, bmpOut.PixelFormat).Scan0;
 
         GC.KeepAlive(this);
         return ptr;
     }
 
-    unsafe void RenderUSStreaming(int ptr)
+    unsafe void RenderUSStreaming(IntPtr ptr)
     {
         uint waitStatus;
 
@@ -4227,9 +4227,9 @@ internal unsafe partial class USImage : IDisposable
 
     uint usiCloseAudioRecording()
     {
-        if (Module1.bAudioMode1)
+        if (Module1.bAudioMode)
         {
-            Module1.mciSendCommandW(Module1.wDeviceID1, 0x804u, 2u, 0u);
+            Module1.mciSendCommandW(Module1.wDeviceID, 0x804u, 2u, 0u);
         }
 
         GC.KeepAlive(this);

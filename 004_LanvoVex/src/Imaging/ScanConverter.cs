@@ -2149,16 +2149,21 @@ namespace LanvoVex.Imaging
                     iL[iLBeg] = 0;
                     iIntStep[iLBeg] = (int)(dblFPGADiv + 0.5);
 
-                    iX0[iLEnd] = (int)((double)dblAbscissCenter - dblLj * (double)x + 0.5);
-                    iY0[iLEnd] = iY0[iLBeg];
-                    iX1[iLEnd] = iX0[iLEnd] + (int)(fltOff + 0.5);
-                    iY1[iLEnd] = iY1[iLBeg];
-                    iL[iLEnd] = 0;
-                    iIntStep[iLEnd] = iIntStep[iLBeg];
-                    // The first left-going line whose start is at or left of column 0 sets
-                    // iStartLinePosition to the index just inward of it.
-                    if (iX0[iLEnd] <= 0 && iStartLinePosition == 0)
-                        iStartLinePosition = iLEnd + 1;
+                    // With an even line count the right side has one more line than the left: the
+                    // last step has no left line (as in the convex branch).
+                    if (iLEnd >= 0)
+                    {
+                        iX0[iLEnd] = (int)((double)dblAbscissCenter - dblLj * (double)x + 0.5);
+                        iY0[iLEnd] = iY0[iLBeg];
+                        iX1[iLEnd] = iX0[iLEnd] + (int)(fltOff + 0.5);
+                        iY1[iLEnd] = iY1[iLBeg];
+                        iL[iLEnd] = 0;
+                        iIntStep[iLEnd] = iIntStep[iLBeg];
+                        // The first left-going line whose start is at or left of column 0 sets
+                        // iStartLinePosition to the index just inward of it.
+                        if (iX0[iLEnd] <= 0 && iStartLinePosition == 0)
+                            iStartLinePosition = iLEnd + 1;
+                    }
                     iLBeg++;
                     iLEnd--;
                 }
