@@ -1,4 +1,5 @@
 using System.IO;
+using DataPersistance;
 using System.Windows;
 using System.Windows.Controls;
 using PatientDatabase;
@@ -35,7 +36,7 @@ namespace GalreNor.App
                 DataDispatcher.PatientInformationControlHandle.UpdatePatientInfoDisplay("");
                 DataDispatcher.PatientInformationControlHandle.bExamSaved = true;
                 string destinationfolder = DataDispatcher.ReportManagerHandle.GetExamFolderPath();
-                int i = 0;
+                int i = 1;
                 if (DataDispatcher.ReportManagerHandle.PatientLastName.Length > 0)
                 {
                     while (File.Exists(tempFolder + "\\CalcImage" + i + ".jpg"))
@@ -48,7 +49,7 @@ namespace GalreNor.App
                     System.IO.File.Copy(tempFolder + "\\calculations.txt",
                             destinationfolder + "\\calculations.txt");
                 }
-                i = 0;
+                i = 1;
 
                 while (File.Exists(tempFolder + "\\Image" + i + ".bs"))
                 {
@@ -58,7 +59,7 @@ namespace GalreNor.App
                 }
                 if (File.Exists(tempFolder + "\\calculations.txt"))
                     System.IO.File.Delete(tempFolder + "\\calculations.txt");
-                i = 0;
+                i = 1;
                 while (File.Exists(tempFolder + "\\CalcImage" + i + ".jpg"))
                 {
                     System.IO.File.Delete(tempFolder + "\\CalcImage" + i + ".jpg");

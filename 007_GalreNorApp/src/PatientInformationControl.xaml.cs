@@ -1,4 +1,5 @@
 using System.Collections;
+using DataPersistance;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -38,7 +39,7 @@ namespace GalreNor.App
 
             DataDispatcher.PatientInformationControlHandle = this;
 
-            if ((ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.SLP4Plus) || ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.VIEWBLADDER)
+            if ((ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.SLP4Plus) || ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.VIEWBLADDER || ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.NONE || ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.FENRARA)
             {
                 cfgFiles = new DataPersistance.ConfigFiles();
                 cfgFiles.GetDataPeristanceLibVersion();

@@ -133,6 +133,7 @@ namespace GalreNor.App
                 DataDispatcher.ProbeSelectionControlHandle.InitializePresets();
                 if (bRestart) { ImagingControl.ImagingHandle.StartProbe(); }
             }
+            bPreviewKeyDownHit = false;
         }
 
         /// <summary>
@@ -157,6 +158,7 @@ namespace GalreNor.App
                 DataDispatcher.ProbeSelectionControlHandle.InitializePresets();
                 if (bRestart) { ImagingControl.ImagingHandle.StartProbe(); }
             }
+            bPreviewKeyDownHit = false;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System.Windows;
+using DataPersistance;
 using System.Windows.Controls;
 
 namespace GalreNor.App

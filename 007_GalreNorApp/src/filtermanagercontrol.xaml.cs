@@ -1,5 +1,5 @@
 using DataPersistance;
-using ImagingControl;
+using static GalreNor.App.ImagingControl;
 using PresetsLibrary;
 using System;
 using System.Collections.Generic;
@@ -393,7 +393,7 @@ namespace GalreNor.App
         {
             if (this.FilterComboBoxName.SelectedIndex > -1)
             {
-                fileParameters.ReadAcuFilterParamsFile(this.FilterComboBoxName.SelectedItem.ToString());
+                lfTmpParams = fileParameters.ReadAcuFilterParamsFile(this.FilterComboBoxName.SelectedItem.ToString());
                 if (lfTmpParams.Count == 0)
                 {
                     lfTmpParams = ImagingHandle.GetDefaultImageFilterParams(this.FilterComboBoxName.SelectedItem.ToString());
@@ -438,7 +438,7 @@ namespace GalreNor.App
 
         private void FilterParamsButtonCancel_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            fileParameters.ReadAcuFilterParamsFile(this.FilterComboBoxName.SelectedItem.ToString());
+            lfTmpParams = fileParameters.ReadAcuFilterParamsFile(this.FilterComboBoxName.SelectedItem.ToString());
             if (lfTmpParams.Count == 0)
             {
                 lfTmpParams = ImagingHandle.GetDefaultImageFilterParams(this.FilterComboBoxName.SelectedItem.ToString());

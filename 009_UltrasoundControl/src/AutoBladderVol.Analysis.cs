@@ -41,6 +41,17 @@ internal partial class AutoBladderVol
         ptVBCorrectedPoint = GetPointFromPOINT(pt);
     }
 
+    private unsafe int Smooth(byte* vector, int length, int first, int index)
+    {
+        int total = 0, count = 0;
+        for (int k = Math.Max(first, index - 3); k <= Math.Min(length - 1, index + 3); k++)
+        {
+            total += vector[k];
+            count++;
+        }
+        return total / count;
+    }
+
     // The dark run of a line that holds 'center' (smoothed over 7 samples, darker than half the line's mean);
     // its ends are then placed on the wall with FindThresholdPoint. Gives false when 'center' is not dark.
     private unsafe bool FindDarkRun(byte* vector, int length, int first, int center, out int start, out int end)
@@ -51,27 +62,17 @@ internal partial class AutoBladderVol
             sum += vector[i];
         }
         int dark = sum / (2 * Math.Max(1, length - first));
-        Func<int, int> smooth = index =>
-        {
-            int total = 0, count = 0;
-            for (int k = Math.Max(first, index - 3); k <= Math.Min(length - 1, index + 3); k++)
-            {
-                total += vector[k];
-                count++;
-            }
-            return total / count;
-        };
         start = center;
         end = center;
-        if (smooth(center) >= dark)
+        if (Smooth(vector, length, first, center) >= dark)
         {
             return false;
         }
-        while (start > first && smooth(start - 1) < dark)
+        while (start > first && Smooth(vector, length, first, start - 1) < dark)
         {
             start--;
         }
-        while (end < length - 1 && smooth(end + 1) < dark)
+        while (end < length - 1 && Smooth(vector, length, first, end + 1) < dark)
         {
             end++;
         }

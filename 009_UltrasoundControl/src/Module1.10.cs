@@ -1,16 +1,10 @@
 using System;
 using System.Runtime.InteropServices; 
 using System.Windows.Forms;
-using System.Windows.Threading;
 using System.Drawing;
 
 unsafe static partial class Module1
 {
-    [DllImport(@"MSVCR90.dll", CallingConvention = CallingConvention.Cdecl)]
-    internal static extern void delete(void* p0, uint p1);
-
-    [DllImport(@"MSVCR90.dll", CallingConvention = CallingConvention.Cdecl)]
-    internal static extern void delete(void* p0);
 
     internal static void RefreshDisplayOf(USProbeImage* B) 
     {

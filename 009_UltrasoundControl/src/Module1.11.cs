@@ -7,7 +7,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-internal partial class Module1
+internal unsafe partial class Module1
 {
   // text offsets of the probe depth / frequency labels on the image (set by USImage.LayoutImageView)
   internal static int iXImageXOffset;
@@ -17,6 +17,12 @@ internal partial class Module1
   internal static int lBufferSize;
 
   private static Stopwatch swScanRate;
+
+  // live near/mid/far field gains, and the values stored with an image or cine file
+  internal static int iNearFieldGain, iMidFieldGain, iFarFieldGain;
+  internal static int iFileNearFieldGain, iFileMidFieldGain, iFileFarFieldGain;
+  internal static string sFileProbeName = "";
+  internal static float fFileFrequency;
 
   // operator new / operator delete of the image buffers
   internal static unsafe void* dry(uint size)
@@ -94,5 +100,54 @@ internal partial class Module1
     {
       hMutex = CreateMutexW(null, 0, null);
     }
+  }
+
+  internal static void SetFieldGains(int near, int mid, int far)
+  {
+    iNearFieldGain = near;
+    iMidFieldGain = mid;
+    iFarFieldGain = far;
+    prbSetGains(near, mid, far);
+  }
+
+  // probe strings written by the probe library into a narrow buffer
+  internal static unsafe string GetCurrentProbeName()
+  {
+    if (prbGetNumberAttachedProbes() <= 0)
+    {
+      return "";
+    }
+    sbyte* buffer = (sbyte*)dry(64u);
+    buffer[0] = 0;
+    prbGetProbeName(GetProbeIndex(), buffer);
+    string name = new string(buffer);
+    drx(buffer);
+    return name;
+  }
+
+  // raw image and cine files
+  internal static void SaveRawImage(string filename)
+  {
+    GetManagedImage((ImageHandle*)usbProbeImage).SaveRawImageFile(filename);
+  }
+
+  internal static bool OpenRawImage(string filename)
+  {
+    return GetManagedImage((ImageHandle*)usbProbeImage).OpenRawImageFile(filename);
+  }
+
+  internal static void SaveCineFile(string filename)
+  {
+    GetManagedImage((ImageHandle*)usbProbeImage).SaveCineFile(filename);
+  }
+
+  internal static bool OpenCineFile(string filename)
+  {
+    return GetManagedImage((ImageHandle*)usbProbeImage).OpenCineFile(filename);
+  }
+
+  internal static void SaveImageAsGraphicsFile(string filename, System.Drawing.Imaging.ImageFormat format)
+  {
+    GetManagedImage((ImageHandle*)usbProbeImage).SaveImageAsGraphicsFile(filename, format);
   }
 }

@@ -183,6 +183,27 @@ internal partial class Module1
         }
     }
 
+    // saves the cine loop for the MIDEREN host: in its session folder, named after its current file,
+    // and hands the saved file back to the host through the exchange file
+    internal static void SaveCineForMIDEREN()
+    {
+        using (CustomerMIDEREN mideren = new CustomerMIDEREN())
+        {
+            string folder = mideren.MIDERENSessionFolderPath;
+            if (string.IsNullOrEmpty(folder))
+                return;
+
+            string name = mideren.MIDERENCurrentFileName;
+            name = string.IsNullOrEmpty(name) ? "Cine" + DateTime.Now.ToString("yyyyMMddHHmmss") : Path.GetFileNameWithoutExtension(name.Replace('\\', '/'));
+            string filename = folder.TrimEnd('\\', '/') + "\\" + name + ".cine";
+
+            Module1.SaveCineFile(filename);
+
+            mideren.MIDERENCurrentFileName = filename;
+            mideren.WriteMIDERENConfigFile();
+        }
+    }
+
     // removes single-vector spikes: each sample becomes the median of itself and its two lateral neighbours
     internal unsafe static void HorizontalShotNoiseFilter(int samples, int lines, byte* data)
     {

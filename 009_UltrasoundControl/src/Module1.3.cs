@@ -36,7 +36,7 @@ partial class Module1
                     return 0;
                 }
             }
-            tagIMAGEFILTERTYPE* p = (tagIMAGEFILTERTYPE*)_recalloc(data, (uint)newCapacity, 4u);
+            tagIMAGEFILTERTYPE* p = (tagIMAGEFILTERTYPE*)_recalloc((void*)data, (uint)newCapacity, 4u);
             if (p == null)
             {
                 return 0;
@@ -358,7 +358,7 @@ partial class Module1
     internal static unsafe Gdiplus.StringFormat* CloneStringFormat(Gdiplus.StringFormat* @this, Gdiplus.StringFormat* source)
     {
         *(int*)@this = 0;
-        *(int*)((byte*)@this + 4) = (int)GdipCloneStringFormat(*(int*)source, (Gdiplus.GpStringFormat**)@this);
+        *(int*)((byte*)@this + 4) = (int)GdipCloneStringFormat((Gdiplus.GpStringFormat*)*(int*)source, (Gdiplus.GpStringFormat**)@this);
         return @this;
     }
     internal static unsafe void SetNativePath(Gdiplus.GraphicsPath* @this, Gdiplus.GpPath* nativePathArg)
@@ -433,7 +433,7 @@ partial class Module1
             uint n = (uint)(*(int*)((byte*)@this + atl * 4));
             if (n != 0u)
             {
-                DeleteDC(n);
+                DeleteDC((HDC__*)n);
             }
             atl = atl + 1;
         }

@@ -1,13 +1,9 @@
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
+using ATL;
 
-using ArrayInterface;
-using AerialMeasurement;
-using MeasurementCalculations;
 
-using static ArrayInterface.LanvoVex;
-using UToolsLibrary;
 
 internal partial class Module1
 {

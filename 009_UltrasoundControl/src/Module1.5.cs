@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Drawing;
+using ATL;
 
 #pragma warning disable CS0169
 #pragma warning disable CS0649

@@ -832,7 +832,7 @@ internal partial class Module1
 
     SetAveraging(averaging);
 
-    InitializeImagePerProbeSelection();
+    InitializePerProbeSelection();
 
     if (GetCineFromFile() == true && bCurrentCFMmode != GetCFM())
     {

@@ -10,6 +10,7 @@ using UltrasoundStreamingInterface;
 using System.Xml.Serialization;
 
 using UtilsLibrary;
+using ATL;
 
 internal partial class Module1
 {
@@ -960,7 +961,7 @@ internal partial class Module1
         Module1.ResizeBuffer((char**)b, length, (char*)((byte*)b + 4), 128);
         int handle = *(int*)b;
         uint byteCount = (uint)(length * 2);
-        int error = Module1.cit(handle, byteCount, psz, byteCount);
+        int error = Module1.cit((void*)handle, byteCount, psz, byteCount);
         if (error == 0 || error == 80)
         {
             return;

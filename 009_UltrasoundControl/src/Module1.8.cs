@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using System.Security;
 using System.Windows;
+using ATL;
 
 internal partial class Module1
 {

@@ -1,5 +1,4 @@
 using System;
-using TorvanixUSArray;
 using System.Drawing;
 using System.Collections;
 
@@ -76,7 +75,7 @@ unsafe internal partial class Module1
                 ThrowIfFailed(-2147483637);
                 break;
             }
-            cif(b, num3 * 8 + *(int*)src);
+            cif(b, (tagPOINT*)(num3 * 8 + *(int*)src));
             num3++;
             num4 = *(int*)((IntPtr)src + 4);
         }

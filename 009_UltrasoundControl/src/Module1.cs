@@ -14,6 +14,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using System.Security;
+using ATL;
 
 internal partial class Module1
 {
@@ -2441,5 +2442,266 @@ internal partial class Module1
 	/// </summary>
 	[FixedAddressValueType]
 	internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+
+	// Lost native runtime helpers of this module (C runtime, MFC and ATL), reached only by the ATL/MFC code.
+
+	/// <summary>
+	/// InitCriticalSectionEx under its own name.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int drm(_RTL_CRITICAL_SECTION* p0, uint p1, uint p2);
+
+	/// <summary>
+	/// CString destructor.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void drr(AtlObjectHandle* p0);
+
+	/// <summary>
+	/// CString default constructor.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern AtlObjectHandle* drs(AtlObjectHandle* p0);
+
+	/// <summary>
+	/// CString copy constructor.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern AtlObjectHandle* drs(AtlObjectHandle* p0, AtlObjectHandle* p1);
+
+	/// <summary>
+	/// tagENTITYDATA copy constructor.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern tagENTITYDATA* cil(tagENTITYDATA* p0, tagENTITYDATA* p1);
+
+	/// <summary>
+	/// CAtlArray<POINT>::Add.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int cif(PointList* p0, tagPOINT* p1);
+
+	/// <summary>
+	/// memcpy_s.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int cit(void* p0, uint p1, void* p2, uint p3);
+
+	/// <summary>
+	/// CString compare.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int dsq(AtlObjectHandle* p0, char* p1);
+
+	/// <summary>
+	/// tagPROBESETTINGS scalar deleting destructor.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void* cqn(tagPROBESETTINGS* p0, uint p1);
+
+	/// <summary>
+	/// tagPATIENTDATA destructor.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void cht(tagPATIENTDATA* p0);
+
+	/// <summary>
+	/// ATL module static initialisation.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void bqd();
+
+	/// <summary>
+	/// CImage's GDI+ initialiser object.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern ATL.CImage.CInitGDIPlus* cbz();
+
+	/// <summary>
+	/// CImage's DC cache object.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern ATL.CImage.CDCCache* cca();
+
+	/// <summary>
+	/// CImage::CInitGDIPlus::Init.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern bool cmm(ATL.CImage.CInitGDIPlus* p0);
+
+	/// <summary>
+	/// CImage::CDCCache::GetDC.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern HDC__* cmp(ATL.CImage.CDCCache* p0);
+
+	/// <summary>
+	/// CImage::CDCCache::ReleaseDC.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void cmq(ATL.CImage.CDCCache* p0, HDC__* p1);
+
+	/// <summary>
+	/// CImage::CreateEx.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int cmx(ATL.CImage* p0, int p1, int p2, int p3, uint p4, uint* p5, uint p6);
+
+	/// <summary>
+	/// CImage::UpdateBitmapInfo.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void cnm(ATL.CImage* p0, ATL.CImage.DIBOrientation p1);
+
+	/// <summary>
+	/// Registers an exit callback of the app domain.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern int _atexit_m(delegate*<void> p0);
+
+	/// <summary>
+	/// Runs the registered exit callbacks.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void RunTerminators();
+
+	/// <summary>
+	/// CString destructor (second copy).
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void DestroyString(AtlObjectHandle* p0);
+
+	/// <summary>
+	/// CString's character pointer.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern char* GetStringPointer(NativeWideString* p0);
+
+	/// <summary>
+	/// MFC main window.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern CWnd* AfxGetMainWnd();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback1();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback2();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback3();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback4();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback5();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback6();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback7();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback8();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback9();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback10();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback11();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ShutdownCallback12();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void ckt();
+
+	/// <summary>
+	/// Exit callback of the ATL statics.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal unsafe static extern void dgc();
 #pragma warning restore CS0626
 }

@@ -2,7 +2,6 @@ using System;
 using System.Management;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using System.Windows.Interop;
 using UtilsLibrary;
 
 internal partial class USBProbeManager : IDisposable

@@ -112,6 +112,7 @@ internal unsafe partial class USImage
 
         Module1.iXImageXOffset = ImageRect.Right - 80;
         Module1.iYImageOffset = 15;
+        SetMmodeImageBuffers();
 
         if (gImageGraphics != null && gDisplayGraphics != null)
             InitializeImageEnvironment();
@@ -168,6 +169,8 @@ internal unsafe partial class USImage
     void RebuildScanConverterCore()
     {
         int depth = Module1.prbGetDepth();
+        if (Module1.GetImageFromFile() || Module1.GetCineFromFile())
+            depth = Module1.GetFileDepth();
         int cfmDepth = iDepthCFMBox;
 
         scanConverter.HardInitScanConverter(depth, SC_IMAGE_WIDTH, SC_IMAGE_HEIGHT, Module1.GetSteeringAngle(), cfmDepth, ref scan2D, ref imageBuilding);
@@ -190,9 +193,10 @@ internal unsafe partial class USImage
 
         if (bmpImageOut == null || bmpImageOut.Width != width || bmpImageOut.Height != height)
         {
-            bmpImageOut = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
+            bmpImageOut = new Bitmap(width, height, PixelFormat.Format32bppArgb);
         }
-        pxlFormat = bmpImageOut.PixelFormat;
+        bmpUSImage = bmpImageOut;
+        pxlFormat = PixelFormat.Format24bppRgb;
 
         ZoomRect = new Rectangle(0, 0, width, height);
         if (fZoomScale <= 0.0f)
@@ -231,8 +235,9 @@ internal unsafe partial class USImage
 
     public void StartImageScan()
     {
-        // (re)program the probe for the current depth and line count
+        // (re)program the probe for the current depth and line count, with the live brightness/contrast
         RebuildScanConverterCore();
+        Module1.CreateProbeImageLUT(Module1.GetProbeIntensity(), Module1.GetProbeContrast());
 
         m_bImageScanOn = true;
         m_bScanFinished = false;
@@ -338,7 +343,29 @@ internal unsafe partial class USImage
                 MmodeScanConverter(iMmodeVctrNum, new Rectangle(0, 0, MmodeRect.Width, MmodeRect.Height), ucTmpDisplayImage, bmpMmodeImageOut);
         }
 
+        // the live image goes on the screen on the control's own thread
+        if (m_bImageScanOn && !bDisplayPending)
+        {
+            bDisplayPending = true;
+            InvokeOnView(() =>
+            {
+                bDisplayPending = false;
+                PreDrawImageGraphics();
+                DrawNewImageGraphics();
+            });
+        }
+
         m_bImageUpdated = true;
+    }
+
+    private volatile bool bDisplayPending;
+
+    // runs the drawing on the thread of the control's picture box (the image and cine threads may not draw on it)
+    void InvokeOnView(Action draw)
+    {
+        Control view = Control.FromHandle((IntPtr)m_hWnd);
+        if (view != null && view.IsHandleCreated)
+            view.BeginInvoke(draw);
     }
 
     public Graphics PreDrawImageGraphics()
@@ -470,7 +497,8 @@ internal unsafe partial class USImage
         int frame = 0;
         while (m_bCineOn && Module1.GetCineRunning() && frames > 0)
         {
-            DrawCineFrame(frame);
+            int shown = frame;
+            InvokeOnView(() => DrawCineFrame(shown));
             frame = (frame + 1) % frames;
             Thread.Sleep(frameTime);
         }

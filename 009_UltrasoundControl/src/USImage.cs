@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using LanvoVex.Imaging;
+using LanvoVex.Utilities;
 using UltrasoundStreamingInterface;
 using UtilsLibrary;
 
@@ -4259,7 +4260,7 @@ internal unsafe partial class USImage : IDisposable
         {
             Process proc = new Process();
 
-            proc.StartInfo.FileName = "ffmpeg.exe";
+            proc.StartInfo.FileName = Environment.OSVersion.Platform == PlatformID.Win32NT ? "ffmpeg.exe" : "ffmpeg";
             proc.StartInfo.CreateNoWindow = true;
             proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             proc.StartInfo.WorkingDirectory = fileUtil.GetApplicationFolder() + @"\MPEG\";

@@ -6,6 +6,8 @@ namespace LanvoVex.Controls
     /// <summary>
     /// Characteristics of one probe: the built-in values for its ID (usable with no device), replaced by the
     /// probe record read from the EEPROM (StructSaveProbe, or StructSaveProbeHR_3 on an HR board).
+    /// The three probes the GalreNor screens select by name are SP-L01 (linear 7.5 MHz), GP-C01 (convex 5 MHz)
+    /// and SP-C01 (micro-convex 8 MHz).
     /// </summary>
     internal class ProbesClass
     {
@@ -130,7 +132,7 @@ namespace LanvoVex.Controls
                 case HWControls.ID_A_7_5MHz:
                 case HWControls.ID_A_7_5MHz_HR:
                 case HWControls.ID_SLA_7_5MHz:
-                    strName = (iProbeId == HWControls.ID_SLA_7_5MHz) ? "Split Linear 7.5 MHz" : ((iProbeId == HWControls.ID_A_7_5MHz_HR) ? "Linear 7.5 MHz HR" : "Linear 7.5 MHz");
+                    strName = (iProbeId == HWControls.ID_SLA_7_5MHz) ? "Split Linear 7.5 MHz" : ((iProbeId == HWControls.ID_A_7_5MHz_HR) ? "Linear 7.5 MHz HR" : "SP-L01");
                     SetArray(ProbeArray.LINEAR, 0.0003f, 0, 0, HWControls.TxHighFreq, 80, new int[] { 7500000, 6000000, 5000000 }, new int[] { 10, 20, 30 });
                     break;
                 case HWControls.ID_A_OP_10MHz:
@@ -148,7 +150,7 @@ namespace LanvoVex.Controls
                     break;
                 case HWControls.ID_CA_5_0MHz:
                 case HWControls.ID_SCA_5_0MHz:
-                    strName = (iProbeId == HWControls.ID_SCA_5_0MHz) ? "Split Convex 5.0 MHz" : "Convex 5.0 MHz";
+                    strName = (iProbeId == HWControls.ID_SCA_5_0MHz) ? "Split Convex 5.0 MHz" : "GP-C01";
                     SetArray(ProbeArray.CONVEX, 0.0005f, 60f, 1.05f, HWControls.TxLowFreq, 200, new int[] { 5000000, 3750000, 3330000 }, new int[] { 40, 80, 120 });
                     break;
                 case HWControls.ID_CA_OP_10MHz:
@@ -156,7 +158,7 @@ namespace LanvoVex.Controls
                     SetArray(ProbeArray.CONVEX, 0.0002f, 20f, 1.26f, HWControls.TxHighFreq, 80, new int[] { 10000000, 7500000, 6000000 }, new int[] { 15, 30, 45 });
                     break;
                 case HWControls.ID_CA_MC_8MHz:
-                    strName = "Micro-Convex 8 MHz";
+                    strName = "SP-C01";
                     SetArray(ProbeArray.CONVEX, 0.00015f, 10f, 1.89f, HWControls.TxHighFreq, 100, new int[] { 8000000, 6000000, 5000000 }, new int[] { 20, 40, 60 });
                     break;
                 case HWControls.ID_CA_MC_5MHz:

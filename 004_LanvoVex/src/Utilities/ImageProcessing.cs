@@ -6,7 +6,7 @@ namespace LanvoVex.Utilities
     /// <summary>
     /// Palettes of the image building: a pixel index 0-255 becomes a 32-bit colour.
     /// </summary>
-    internal static class ImageProcessing
+    public class ImageProcessing
     {
         /// <summary>
         /// Current palette as ARGB values.

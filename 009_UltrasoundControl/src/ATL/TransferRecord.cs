@@ -12,5 +12,11 @@ namespace ATL
 		{
 			Module1.ReleaseEntityArray(record);
 		}
+
+		[StructLayout(LayoutKind.Sequential, Size = 32)]
+		[NativeCppClass]
+		internal struct Wrapper
+		{
+		}
 	}
 }

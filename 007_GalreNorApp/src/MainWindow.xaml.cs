@@ -1,0 +1,57 @@
+using System.Windows;
+using GalreNor.App.Core;
+using UltrasoundControl;
+
+namespace GalreNor.App
+{
+    /// <summary>
+    /// Main window: starts the imaging control, holds the screens and binds them to the view model.
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        // the window that hosts the image-filter manager while it is open
+        public Window winFilterDialog;
+
+        public MainWindow()
+        {
+            DataDispatcher.MainWindowHandle = this;
+
+            // the screens' constructors use the imaging control, so it is started before they are built
+            ImagingControl.ImagingHandle = new UltrasoundArrayControl();
+            ImagingControl.ImagingHandle.InitializeUltrasoundControlHardware();
+            if (ImagingControl.ImagingHandle.GetNumberOfProbes() > 0)
+            {
+                ImagingControl.ImagingHandle.SelectThisProbe(0);
+            }
+
+            DataContext = new ApplicationViewModel();
+            InitializeComponent();
+        }
+
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            ImagingControl.WindowScale = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice.M11;
+            ImagingControl.ProbeInitialized = true;
+            ImagingControl.ApplicationInitialized = true;
+
+            // apply the attached probe's settings and presets, then scan
+            string probename = ImagingControl.ImagingHandle.GetCurrentProbeName();
+            if (probename.Length > 0)
+            {
+                DataDispatcher.ProbeSelectionControlHandle.SetProbeDefaultSettings(probename);
+                DataDispatcher.ProbeSelectionControlHandle.UpdateProbeSettings();
+                DataDispatcher.ProbeSelectionControlHandle.InitializePresets();
+                DataDispatcher.ScanPageHandle.ProbeStartStop(" ");
+            }
+        }
+
+        private void MainWindow_Closed(object sender, System.EventArgs e)
+        {
+            if (ImagingControl.ImagingHandle.IsScanning)
+            {
+                ImagingControl.ImagingHandle.StopProbe();
+            }
+            ImagingControl.ImagingHandle.CloseComponent();
+        }
+    }
+}
