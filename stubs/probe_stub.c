@@ -15,6 +15,7 @@
  *   void simprobe_set_button(int pressed)   press (1) / release (0) the probe's hardware button
  *   void simprobe_set_present(int present)  plug (1) / unplug (0) the simulated probe
  *   int  simprobe_is_present(void)          used by the WMI stand-in (stubs/System.Management)
+ *   int  simprobe_get_register(int addr)    last byte written to the FPGA register addr
  * At load, SIMPROBE_BUTTON=1 starts with the button pressed and SIMPROBE_ABSENT=1 with no probe.
  */
 #include <math.h>
@@ -84,6 +85,7 @@ __attribute__((constructor)) static void init(void)
 
 void simprobe_set_button(int pressed) { button_pressed = pressed != 0; }
 int simprobe_is_present(void) { return present; }
+int simprobe_get_register(int addr) { return addr >= 0 && addr < (int)sizeof reg ? reg[addr] : -1; }
 void simprobe_set_present(int p)
 {
     pthread_mutex_lock(&mtx);

@@ -16,21 +16,26 @@ namespace GalreNor.App
         {
             DataDispatcher.MainWindowHandle = this;
 
-            // the screens' constructors use the imaging control, so it is started before they are built
+            // the screens' constructors use the imaging control, so it exists before they are built
             ImagingControl.ImagingHandle = new UltrasoundArrayControl();
-            ImagingControl.ImagingHandle.InitializeUltrasoundControlHardware();
-            if (ImagingControl.ImagingHandle.GetNumberOfProbes() > 0)
-            {
-                ImagingControl.ImagingHandle.SelectThisProbe(0);
-            }
 
             DataContext = new ApplicationViewModel();
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The window (and with it the imaging control's host) is up, and it loads before the
+        /// screens do: the hardware is initialized and the first attached probe selected, so the
+        /// screens find the probe when they load.
+        /// </summary>
         private void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             ImagingControl.WindowScale = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice.M11;
+            ImagingControl.ImagingHandle.InitializeUltrasoundControlHardware();
+            if (ImagingControl.ImagingHandle.GetNumberOfProbes() > 0)
+            {
+                ImagingControl.ImagingHandle.SelectThisProbe(0);
+            }
             ImagingControl.ProbeInitialized = true;
             ImagingControl.ApplicationInitialized = true;
 
@@ -47,10 +52,7 @@ namespace GalreNor.App
 
         private void MainWindow_Closed(object sender, System.EventArgs e)
         {
-            if (ImagingControl.ImagingHandle.IsScanning)
-            {
-                ImagingControl.ImagingHandle.StopProbe();
-            }
+            ImagingControl.ImagingHandle.StopProbe();
             ImagingControl.ImagingHandle.CloseComponent();
         }
     }

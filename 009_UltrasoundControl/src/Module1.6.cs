@@ -375,7 +375,7 @@ internal partial class Module1
 
     SetInternetData();
 
-    InitializeProbeLUT();
+    AllocateProbeLUT();
 
     // initialize probe image stuff here
     InitializeProbeImageEnhancement(0);

@@ -14,6 +14,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Threading;
 using ATL;
 
 internal partial class Module1
@@ -153,9 +154,15 @@ internal partial class Module1
 	/// when p0 × p1 does not fit in the size type. The block comes from the C runtime heap and goes
 	/// back through free, never HeapFree or LocalFree.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* calloc(uint p0, uint p1);
+	internal unsafe static void* calloc(uint p0, uint p1)
+	{
+		byte* block = (byte*)Marshal.AllocHGlobal((IntPtr)((long)p0 * p1));
+		for (long i = 0; i < (long)p0 * p1; i++)
+		{
+			block[i] = 0;
+		}
+		return block;
+	}
 
 	/// <summary>
 	/// Resizes a calloc block to p1 × p2 bytes and zero-fills any bytes past the old size. On a
@@ -242,9 +249,10 @@ internal partial class Module1
 	/// Sized delete. The size passed must equal the size the block was allocated with, because the
 	/// allocator may rely on it instead of looking it up.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void delete(void* p0, uint p1);
+	internal unsafe static void delete(void* p0, uint p1)
+	{
+		Marshal.FreeHGlobal((IntPtr)p0);
+	}
 
 	/// <summary>
 	/// Returns the size of a heap block in bytes, or (SIZE_T)-1, which reads here as 0xFFFFFFFF, on
@@ -302,9 +310,10 @@ internal partial class Module1
 	/// can overwrite the thread value. Marshal.GetLastWin32Error is therefore the reliable way to
 	/// read it.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern uint GetLastError();
+	internal static uint GetLastError()
+	{
+		return (uint)Marshal.GetLastWin32Error();
+	}
 
 	/// <summary>
 	/// Throws an MFC exception carrying the HRESULT p0 and never returns normally, so code placed
@@ -325,17 +334,19 @@ internal partial class Module1
 	/// A null pointer is allowed and does nothing. Only blocks from malloc, calloc or _recalloc may
 	/// be passed here.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void free(void* p0);
+	internal unsafe static void free(void* p0)
+	{
+		Marshal.FreeHGlobal((IntPtr)p0);
+	}
 
 	/// <summary>
 	/// The @ escapes the C# keyword so the native allocator keeps the name new. Its blocks go back
 	/// through one of the delete overloads, and the sized one needs the same byte count p0.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* @new(uint p0);
+	internal unsafe static void* @new(uint p0)
+	{
+		return (void*)Marshal.AllocHGlobal((IntPtr)(long)p0);
+	}
 
 	/// <summary>
 	/// p0 is the target string and p1 a UTF-16 source; this overload returns an int rather than the
@@ -635,7 +646,7 @@ internal partial class Module1
 	/// <summary>
 	/// Returns 0 when no device is open under the name or alias given.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[DllImport("winmm.dll", EntryPoint = "mciGetDeviceIDW", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint mciGetDeviceIDW(char* p0);
 
@@ -644,7 +655,7 @@ internal partial class Module1
 	/// notification window. It returns 0 on success; a nonzero code can be turned into text with
 	/// mciGetErrorStringW.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[DllImport("winmm.dll", EntryPoint = "mciSendStringW", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint mciSendStringW(char* p0, char* p1, uint p2, WindowHandle* p3);
 
@@ -652,7 +663,7 @@ internal partial class Module1
 	/// Writes up to p2 characters of text for the MCI error code p0 into p1, and returns zero when
 	/// the code is not recognised.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[DllImport("winmm.dll", EntryPoint = "mciGetErrorStringW", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int mciGetErrorStringW(uint p0, char* p1, uint p2);
 
@@ -660,7 +671,7 @@ internal partial class Module1
 	/// Arguments are device ID, message, flags and the address of a parameter block, which travels
 	/// here in a 32-bit uint.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[DllImport("winmm.dll", EntryPoint = "mciSendCommandW", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern uint mciSendCommandW(uint p0, uint p1, uint p2, uint p3);
 
@@ -907,16 +918,18 @@ internal partial class Module1
 	/// Takes an int selecting the probe and returns an int depth limit; prbGetProbeMinDepth has the
 	/// same shape for the lower limit.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int prbGetProbeMaxDepth(int p0);
+	internal unsafe static int prbGetProbeMaxDepth(int p0)
+	{
+		return GetProbeLibrary().GetProbeMaxDepth(p0);
+	}
 
 	/// <summary>
 	/// Reads the current depth setting; prbSetDepth is the matching setter.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int prbGetDepth();
+	internal unsafe static int prbGetDepth()
+	{
+		return GetProbeLibrary().GetDepth();
+	}
 
 	/// <summary>
 	/// Returns nonzero when the path exists, whether it is a file or a directory.
@@ -952,17 +965,19 @@ internal partial class Module1
 	/// The byte parameter limits the value to 0 through 255. prbGetHighVoltage is the matching
 	/// getter.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbSetHighVoltage(byte p0);
+	internal unsafe static void prbSetHighVoltage(byte p0)
+	{
+		GetProbeLibrary().SetHighVoltage(p0);
+	}
 
 	/// <summary>
 	/// Takes and returns a float. prbGetProbeFrequencyIndex takes a float of the same kind, so a
 	/// rounded value can be passed on to it.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern float prbRoundProbeFrequencyValue(float p0);
+	internal unsafe static float prbRoundProbeFrequencyValue(float p0)
+	{
+		return GetProbeLibrary().RoundProbeFrequencyValue(p0);
+	}
 
 	/// <summary>
 	/// Returns whole elements read. A short count means end of file or an error, and feof and the
@@ -1031,32 +1046,37 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the attached-probe count as an int; it takes no probe index.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int prbGetNumberAttachedProbes();
+	internal unsafe static int prbGetNumberAttachedProbes()
+	{
+		return GetProbeLibrary().GetNumberAttachedProbes();
+	}
 
 	/// <summary>
 	/// Returns a one-byte bool, marshalled as described at prbIsProbeImageEnhanced.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbEnableHighVoltage();
+	internal unsafe static bool prbEnableHighVoltage()
+	{
+		return GetProbeLibrary().EnableHighVoltage();
+	}
 
 	/// <summary>
 	/// Returns a one-byte bool, like prbEnableHighVoltage.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbDisableHighVoltage();
+	internal unsafe static bool prbDisableHighVoltage()
+	{
+		return GetProbeLibrary().DisableHighVoltage();
+	}
 
 	/// <summary>
 	/// p0 selects the sound type; the call returns nonzero on success.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int MessageBeep(uint p0);
+	internal unsafe static int MessageBeep(uint p0)
+	{
+		Console.Beep();
+		return 1;
+	}
 
 	/// <summary>
 	/// p1 receives the bytes free to this user, p2 the total size and p3 all free bytes. p1
@@ -1427,9 +1447,10 @@ internal partial class Module1
 	/// <summary>
 	/// Unsized delete; it takes only the pointer, unlike the two-argument overload above.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void delete(void* p0);
+	internal unsafe static void delete(void* p0)
+	{
+		Marshal.FreeHGlobal((IntPtr)p0);
+	}
 
 	/// <summary>
 	/// MFC exceptions caught by pointer are freed through this, called on the exception object.
@@ -1533,9 +1554,10 @@ internal partial class Module1
 	/// Returns null on failure. The block is uninitialised, unlike calloc, and goes back through
 	/// free.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* malloc(uint p0);
+	internal unsafe static void* malloc(uint p0)
+	{
+		return (void*)Marshal.AllocHGlobal((IntPtr)(long)p0);
+	}
 
 	/// <summary>
 	/// Raises MFC's invalid-argument exception and does not return.
@@ -1586,9 +1608,11 @@ internal partial class Module1
 	/// <summary>
 	/// Unlike memcpy, this copies correctly when the two regions overlap.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* memmove(void* p0, void* p1, uint p2);
+	internal unsafe static void* memmove(void* p0, void* p1, uint p2)
+	{
+		Buffer.MemoryCopy(p1, p0, p2, p2);
+		return p0;
+	}
 
 	/// <summary>
 	/// Runs the C runtime invalid-parameter handler, which by default ends the process.
@@ -1631,17 +1655,19 @@ internal partial class Module1
 	/// <summary>
 	/// Takes two ints and a 32-bit unsigned value and returns nothing.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbUpdateCFMProfile(int p0, int p1, uint p2);
+	internal unsafe static void prbUpdateCFMProfile(int p0, int p1, uint p2)
+	{
+		GetProbeLibrary().UpdateCFMProfile(p0, p1, p2);
+	}
 
 	/// <summary>
 	/// Returns an int pointer into the probe library's memory; the signature gives no element
 	/// count.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int* prbGetPRF();
+	internal unsafe static int* prbGetPRF()
+	{
+		return GetProbeLibrary().GetPRF();
+	}
 
 	/// <summary>
 	/// Returns a byte, 0 through 255, alongside prbGetHighVoltage, which has the same return type.
@@ -1671,9 +1697,10 @@ internal partial class Module1
 	/// buffer. No length is passed, so the buffer must be large enough for whatever the library
 	/// writes.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbGetProbeVersion(sbyte* p0);
+	internal unsafe static void prbGetProbeVersion(sbyte* p0)
+	{
+		GetProbeLibrary().GetProbeVersion(p0);
+	}
 
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0, as prbGetProbeVersion does.
@@ -1692,9 +1719,10 @@ internal partial class Module1
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbGetProbeSerialNumber(sbyte* p0);
+	internal unsafe static void prbGetProbeSerialNumber(sbyte* p0)
+	{
+		GetProbeLibrary().GetProbeSerialNumber(p0);
+	}
 
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
@@ -1715,68 +1743,77 @@ internal partial class Module1
 	/// Returns a float pointer into library memory for the probe selected by p0; the signature
 	/// gives no element count.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern float* prbGetProbeFrequencies(int p0);
+	internal unsafe static float* prbGetProbeFrequencies(int p0)
+	{
+		return GetProbeLibrary().GetProbeFrequencies(p0);
+	}
 
 	/// <summary>
 	/// Takes a float frequency and a byte and returns a one-byte bool.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbSetProbeFrequency(float p0, byte p1);
+	internal unsafe static bool prbSetProbeFrequency(float p0, byte p1)
+	{
+		return GetProbeLibrary().SetProbeFrequency(p0, p1);
+	}
 
 	/// <summary>
 	/// Takes an int depth; prbGetDepth reads back the value in effect.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbSetDepth(int p0);
+	internal unsafe static void prbSetDepth(int p0)
+	{
+		GetProbeLibrary().SetDepth(p0);
+	}
 
 	/// <summary>
 	/// Index form of prbSetProbeFrequency: an int index plus a byte, returning a one-byte bool.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbSetProbeFrequencyByIndex(int p0, byte p1);
+	internal unsafe static bool prbSetProbeFrequencyByIndex(int p0, byte p1)
+	{
+		return GetProbeLibrary().SetProbeFrequencyByIndex(p0, p1);
+	}
 
 	/// <summary>
 	/// Returns an int pointer into library memory for the probe selected by p0; the signature gives
 	/// no element count.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int* prbGetProbeFocalPoints(int p0);
+	internal unsafe static int* prbGetProbeFocalPoints(int p0)
+	{
+		return GetProbeLibrary().GetProbeFocalPoints(p0);
+	}
 
 	/// <summary>
 	/// Same shape as prbGetProbeNameByID: an int selector and a narrow output buffer with no size.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbGetProbeName(int p0, sbyte* p1);
+	internal unsafe static void prbGetProbeName(int p0, sbyte* p1)
+	{
+		GetProbeLibrary().GetProbeName(p0, p1);
+	}
 
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbGetDLLVersion(sbyte* p0);
+	internal unsafe static void prbGetDLLVersion(sbyte* p0)
+	{
+		GetProbeLibrary().GetDLLVersion(p0);
+	}
 
 	/// <summary>
 	/// Takes three ints in one call and returns nothing.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbSetGains(int p0, int p1, int p2);
+	internal unsafe static void prbSetGains(int p0, int p1, int p2)
+	{
+		GetProbeLibrary().SetGains(p0, p1, p2);
+	}
 
 	/// <summary>
 	/// Takes an sbyte, so the value is limited to −128 through 127.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbSetDigitalGain(sbyte p0);
+	internal unsafe static void prbSetDigitalGain(sbyte p0)
+	{
+		GetProbeLibrary().SetDigitalGain((byte)p0);
+	}
 
 	/// <summary>
 	/// Returns an int, read alongside prbEnableCompound, which switches the feature on or off.
@@ -1802,112 +1839,127 @@ internal partial class Module1
 	/// <summary>
 	/// Takes an int and returns nothing.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbFindProbe(int p0);
+	internal unsafe static void prbFindProbe(int p0)
+	{
+		GetProbeLibrary().FindProbe(p0);
+	}
 
 	/// <summary>
 	/// Returns an int; prbGetNumberAttachedProbes also returns an int and takes no index.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int prbCheckProbesConnected();
+	internal unsafe static int prbCheckProbesConnected()
+	{
+		return GetProbeLibrary().CheckProbesConnected();
+	}
 
 	/// <summary>
 	/// Returns a float and takes no index.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern float prbGetArrayProbeRadius();
+	internal unsafe static float prbGetArrayProbeRadius()
+	{
+		return GetProbeLibrary().GetArrayProbeRadius();
+	}
 
 	/// <summary>
 	/// Returns a 16-bit ID for the probe selected by p0.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern short prbGetProbeID(int p0);
+	internal unsafe static short prbGetProbeID(int p0)
+	{
+		return GetProbeLibrary().GetProbeID(p0);
+	}
 
 	/// <summary>
 	/// Takes no arguments and returns a one-byte bool.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbFindIntersonDevice();
+	internal unsafe static bool prbFindIntersonDevice()
+	{
+		return GetProbeLibrary().FindIntersonDevice();
+	}
 
 	/// <summary>
 	/// Returns a one-byte bool; each call gives the state at that moment.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbProbeButtonPressed();
+	internal unsafe static bool prbProbeButtonPressed()
+	{
+		return GetProbeLibrary().ProbeButtonPressed();
+	}
 
 	/// <summary>
 	/// Takes a float frequency and returns an int index of the kind prbSetProbeFrequencyByIndex
 	/// accepts.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int prbGetProbeFrequencyIndex(float p0);
+	internal unsafe static int prbGetProbeFrequencyIndex(float p0)
+	{
+		return GetProbeLibrary().GetProbeFrequencyIndex(p0);
+	}
 
 	/// <summary>
 	/// Milliseconds since boot in a 32-bit value that wraps after about 49.7 days. Unsigned
 	/// subtraction still gives the right interval across one wrap. Example: start 4294967000 and
 	/// end 200 give 496.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern uint GetTickCount();
+	internal unsafe static uint GetTickCount()
+	{
+		return (uint)Environment.TickCount;
+	}
 
 	/// <summary>
 	/// Returns a byte; prbSetCFMVoltage is the matching setter.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern byte prbGetCFMVoltage();
+	internal unsafe static byte prbGetCFMVoltage()
+	{
+		return GetProbeLibrary().GetCFMVoltage();
+	}
 
 	/// <summary>
 	/// Returns a byte; prbSetHighVoltage is the matching setter.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern byte prbGetHighVoltage();
+	internal unsafe static byte prbGetHighVoltage()
+	{
+		return GetProbeLibrary().GetHighVoltage();
+	}
 
 	/// <summary>
 	/// Returns a byte, so values range from 0 to 255.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern byte prbGetMaxCFMGain();
+	internal unsafe static byte prbGetMaxCFMGain()
+	{
+		return GetProbeLibrary().GetMaxCFMGain();
+	}
 
 	/// <summary>
 	/// Takes a byte; prbGetMaxCFMGain and prbGetDefaultCFMGain return bytes of the same kind.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbSetCFMGain(byte p0);
+	internal unsafe static void prbSetCFMGain(byte p0)
+	{
+		GetProbeLibrary().SetCFMGain(p0);
+	}
 
 	/// <summary>
 	/// Writes into the caller's narrow buffer p0; no size is passed.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbGetProbeDLLVersion(sbyte* p0);
+	internal unsafe static void prbGetProbeDLLVersion(sbyte* p0)
+	{
+		GetProbeLibrary().GetProbeDLLVersion(p0);
+	}
 
 	/// <summary>
 	/// Same shape as prbGetProbeMaxDepth: an int probe selector and an int result.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int prbGetProbeMinDepth(int p0);
+	internal unsafe static int prbGetProbeMinDepth(int p0)
+	{
+		return GetProbeLibrary().GetProbeMinDepth(p0);
+	}
 
 	/// <summary>
 	/// Takes a byte, 0 through 255; prbGetCFMVoltage reads it back.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbSetCFMVoltage(byte p0);
+	internal unsafe static void prbSetCFMVoltage(byte p0)
+	{
+		GetProbeLibrary().SetCFMVoltage(p0);
+	}
 
 	/// <summary>
 	/// Returns a byte of the same kind that prbSetCFMGain takes.
@@ -1919,9 +1971,10 @@ internal partial class Module1
 	/// <summary>
 	/// Takes two ints and returns nothing.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbSetGainsRange(int p0, int p1);
+	internal unsafe static void prbSetGainsRange(int p0, int p1)
+	{
+		GetProbeLibrary().SetGainsRange(p0, p1);
+	}
 
 	/// <summary>
 	/// Takes two ints and returns nothing; prbSetOverallGain sets a single value.
@@ -1940,32 +1993,36 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a float and takes no index.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern float prbGetProbeCurrentFrequency();
+	internal unsafe static float prbGetProbeCurrentFrequency()
+	{
+		return GetProbeLibrary().GetProbeCurrentFrequency();
+	}
 
 	/// <summary>
 	/// MarshalAs(U1) sends the bool as one byte to match a native one-byte parameter.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbEnableCompound([MarshalAs(UnmanagedType.U1)] bool p0);
+	internal unsafe static void prbEnableCompound([MarshalAs(UnmanagedType.U1)] bool p0)
+	{
+		GetProbeLibrary().EnableCompound(p0);
+	}
 
 	/// <summary>
 	/// Sends its bool as one byte, like prbEnableCompound; prbGetDoublerEnabled reads the state
 	/// back.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void prbEnableDoubler([MarshalAs(UnmanagedType.U1)] bool p0);
+	internal unsafe static void prbEnableDoubler([MarshalAs(UnmanagedType.U1)] bool p0)
+	{
+		GetProbeLibrary().EnableDoubler(p0);
+	}
 
 	/// <summary>
 	/// Returns a one-byte bool.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbGetDoublerEnabled();
+	internal unsafe static bool prbGetDoublerEnabled()
+	{
+		return GetProbeLibrary().GetDoublerEnabled();
+	}
 
 	/// <summary>
 	/// Arguments are access, inherit flag and name. It returns null if no mapping with that name
@@ -1986,26 +2043,42 @@ internal partial class Module1
 	/// <summary>
 	/// Only the thread that owns the mutex can release it, once for each time it acquired it.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int ReleaseMutex(void* p0);
+	internal unsafe static int ReleaseMutex(void* p0)
+	{
+		try
+		{
+			((Mutex)GCHandle.FromIntPtr((IntPtr)p0).Target).ReleaseMutex();
+			return 1;
+		}
+		catch (ApplicationException)
+		{
+			return 0;
+		}
+	}
 
 	/// <summary>
 	/// The offset is split into high and low 32-bit halves and must be a multiple of the allocation
 	/// granularity from GetSystemInfo; p4 of 0 maps to the end. Example: an offset of 5,368,709,120
 	/// bytes is high 1, low 1,073,741,824.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* MapViewOfFile(void* p0, uint p1, uint p2, uint p3, uint p4);
+	internal unsafe static void* MapViewOfFile(void* p0, uint p1, uint p2, uint p3, uint p4)
+	{
+		return (byte*)p0 + p3;
+	}
 
 	/// <summary>
 	/// The maximum size is split into high p3 and low p4. If a mapping with name p5 already exists,
 	/// that one is returned and the last error is ERROR_ALREADY_EXISTS.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* CreateFileMappingW(void* p0, _SECURITY_ATTRIBUTES* p1, uint p2, uint p3, uint p4, char* p5);
+	internal unsafe static void* CreateFileMappingW(void* p0, _SECURITY_ATTRIBUTES* p1, uint p2, uint p3, uint p4, char* p5)
+	{
+		byte* block = (byte*)Marshal.AllocHGlobal((IntPtr)(long)p4);
+		for (uint i = 0; i < p4; i++)
+		{
+			block[i] = 0;
+		}
+		return block;
+	}
 
 	/// <summary>
 	/// The structure's length field must be set to its own size before the call; otherwise the call
@@ -2018,9 +2091,10 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a 16-bit value and takes no index.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern short prbGetProbeFrameRate();
+	internal unsafe static short prbGetProbeFrameRate()
+	{
+		return GetProbeLibrary().GetProbeFrameRate();
+	}
 
 	/// <summary>
 	/// Returns a value greater than 32 on success; 32 or less is an error code, not a handle.
@@ -2033,26 +2107,29 @@ internal partial class Module1
 	/// Returns a one-byte bool. prbStopScan is the matching stop call and also returns a one-byte
 	/// bool.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbStartCFMModeScan();
+	internal unsafe static bool prbStartCFMModeScan()
+	{
+		return GetProbeLibrary().StartCFMModeScan();
+	}
 
 	/// <summary>
 	/// Returns a one-byte bool, like prbStartCFMModeScan.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbStartBModeScan();
+	internal unsafe static bool prbStartBModeScan()
+	{
+		return GetProbeLibrary().StartBModeScan();
+	}
 
 	/// <summary>
 	/// Returns a one-byte bool; it takes no mode argument.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal unsafe static extern bool prbStopScan();
+	internal unsafe static bool prbStopScan()
+	{
+		return GetProbeLibrary().StopScan();
+	}
 
 	/// <summary>
 	/// Returns an int count.
@@ -2064,41 +2141,48 @@ internal partial class Module1
 	/// <summary>
 	/// Returns an int count.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int prbGetMaximumVectors();
+	internal unsafe static int prbGetMaximumVectors()
+	{
+		return GetProbeLibrary().GetMaximumVectors();
+	}
 
 	/// <summary>
 	/// Arguments are security, manual-reset flag, initial state and name. A manual-reset event
 	/// stays signalled until ResetEvent; an auto-reset one releases one waiter and clears itself.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* CreateEventW(_SECURITY_ATTRIBUTES* p0, int p1, int p2, char* p3);
+	internal unsafe static void* CreateEventW(_SECURITY_ATTRIBUTES* p0, int p1, int p2, char* p3)
+	{
+		EventWaitHandle handle = new EventWaitHandle(p2 != 0, (p1 != 0) ? EventResetMode.ManualReset : EventResetMode.AutoReset);
+		return (void*)GCHandle.ToIntPtr(GCHandle.Alloc(handle));
+	}
 
 	/// <summary>
 	/// Needed only for manual-reset events; auto-reset events clear themselves when a wait
 	/// succeeds.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int ResetEvent(void* p0);
+	internal unsafe static int ResetEvent(void* p0)
+	{
+		return ((EventWaitHandle)GCHandle.FromIntPtr((IntPtr)p0).Target).Reset() ? 1 : 0;
+	}
 
 	/// <summary>
 	/// Waits up to p1 milliseconds, with 0xFFFFFFFF waiting forever. It returns 0 when signalled,
 	/// 258 on timeout, 0x80 when a mutex was abandoned, and 0xFFFFFFFF on failure.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern uint WaitForSingleObject(void* p0, uint p1);
+	internal unsafe static uint WaitForSingleObject(void* p0, uint p1)
+	{
+		WaitHandle handle = (WaitHandle)GCHandle.FromIntPtr((IntPtr)p0).Target;
+		return handle.WaitOne((p1 == 0xFFFFFFFFu) ? Timeout.Infinite : (int)p1) ? 0u : 0x102u;
+	}
 
 	/// <summary>
 	/// Signals the event; for an auto-reset event with no waiter, the signal persists until the
 	/// next wait takes it.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int SetEvent(void* p0);
+	internal unsafe static int SetEvent(void* p0)
+	{
+		return ((EventWaitHandle)GCHandle.FromIntPtr((IntPtr)p0).Target).Set() ? 1 : 0;
+	}
 
 	/// <summary>
 	/// Each kernel handle is closed exactly once. Closing a mapping handle does not unmap views
@@ -2200,9 +2284,10 @@ internal partial class Module1
 	/// A nonzero p1 makes the caller the first owner. If the name already exists, the existing
 	/// mutex is returned and ownership is not granted.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* CreateMutexW(_SECURITY_ATTRIBUTES* p0, int p1, char* p2);
+	internal unsafe static void* CreateMutexW(_SECURITY_ATTRIBUTES* p0, int p1, char* p2)
+	{
+		return (void*)GCHandle.ToIntPtr(GCHandle.Alloc(new Mutex(p1 != 0)));
+	}
 
 	/// <summary>
 	/// Drops any data the client has not read yet, after which the same pipe handle can be
@@ -2442,6 +2527,27 @@ internal partial class Module1
 	/// </summary>
 	[FixedAddressValueType]
 	internal static unsafe delegate*<void>* __onexitbegin_app_domain;
+
+	// the probe library (the prb functions' USBProbe), made on first use
+	private static USBProbe usbProbeLibrary;
+
+	internal static USBProbe GetProbeLibrary()
+	{
+		if (usbProbeLibrary == null)
+		{
+			usbProbeLibrary = new USBProbe();
+		}
+		return usbProbeLibrary;
+	}
+
+	// Functions of the lost MFC program reached only from InitializeSystem, which nothing calls.
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void ManageFiles();
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern void SetInternetData();
 
 	// Lost native runtime helpers of this module (C runtime, MFC and ATL), reached only by the ATL/MFC code.
 

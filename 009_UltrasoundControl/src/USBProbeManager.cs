@@ -257,7 +257,6 @@ internal partial class USBProbeManager : IDisposable
 		{
 			ucFocalIdx = 1;
 		}
-		iFocalIdxPrev = ucFocalIdx;
 		Module1.prbSetDepth(depth);
 		GC.KeepAlive(this);
 		return ucFocalIdx;

@@ -148,8 +148,10 @@ internal unsafe partial class USImage
             Module1.StoreDataPoint(curr);
         }
 
-        // the finished measurements over the image just shown
+        // the finished measurements and the automatic bladder volume over the image just shown
         Module1.RedrawAllEntities();
+        if (GetPerformingViewBladder())
+            Module1.DisplayAutoBladderVolume(iAutoVolumeQuality, true);
 
         if (!dragging)
             return;
@@ -221,7 +223,10 @@ internal unsafe partial class USImage
         DrawNewImageGraphics();
     }
 
-    // The automatic bladder volume of the frame in 'bmp' (drawn into the image rectangle), shown on the image
+    // quality (0..3) of the last automatic bladder volume
+    private int iAutoVolumeQuality;
+
+    // The automatic bladder volume of the frame in 'bmp' (drawn into the image rectangle); MeasurementsOverlay shows it
     public void ProcessAutoBladderVolume(Bitmap bmp)
     {
         int quality = 0;
@@ -229,7 +234,7 @@ internal unsafe partial class USImage
 
         Module1.InitializeAutoBladderBitmap(bmp, iImgXOff, iImgYOff);
         Module1.AutomaticBladderVolumeCalculation(bmp, m_iFrameCounter, scanConverter.ZeroOfYScale, scale, m_bVolumeDisplayed, &quality);
-        Module1.DisplayAutoBladderVolume(quality, true);
+        iAutoVolumeQuality = quality;
         m_bVolumeDisplayed = true;
     }
 }

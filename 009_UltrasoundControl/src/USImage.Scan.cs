@@ -92,7 +92,7 @@ internal unsafe partial class USImage
         BMP_IMAGE_WIDTH = imgSize.iWidth;
         BMP_IMAGE_HEIGHT = imgSize.iHeight;
 
-        ImageRect = new Rectangle((width - BMP_IMAGE_WIDTH) / 2, 0, BMP_IMAGE_WIDTH, BMP_IMAGE_HEIGHT);
+        ImageRect = new Rectangle(0, 0, BMP_IMAGE_WIDTH, BMP_IMAGE_HEIGHT);
         iImgXOff = ImageRect.X;
         iImgYOff = ImageRect.Y;
         iImgWidth = ImageRect.Width;
@@ -374,29 +374,35 @@ internal unsafe partial class USImage
         {
             gDisplayGraphics.Clear(Color.Black);
 
-            // orientation: horizontal-left flips left/right, vertical-up turns the image upside down
-            RotateFlipType flip = RotateFlipType.RotateNoneFlipNone;
-            if (GetImgHorizontalLeftOrientation())
-                flip = RotateFlipType.RotateNoneFlipX;
-            if (GetImgVerticalUpOrientation())
-                flip = flip == RotateFlipType.RotateNoneFlipX ? RotateFlipType.RotateNoneFlipXY : RotateFlipType.RotateNoneFlipY;
-
-            if (flip == RotateFlipType.RotateNoneFlipNone && rotateFlipImage == RotateFlipType.RotateNoneFlipNone)
+            // orientation: horizontal-left flips left/right, vertical-up turns the image upside down,
+            // then the rotation; the corners of the image go to these points of the image rectangle
+            bool flipX = GetImgHorizontalLeftOrientation();
+            bool flipY = GetImgVerticalUpOrientation();
+            float[,] corners = { { 0, 0 }, { 1, 0 }, { 0, 1 } };
+            Point[] destination = new Point[3];
+            for (int i = 0; i < 3; i++)
             {
-                gDisplayGraphics.DrawImage(bmpImageOut, ImageRect, ZoomRect, GraphicsUnit.Pixel);
-            }
-            else
-            {
-                using (Bitmap bmpOriented = new Bitmap(bmpImageOut))
+                float x = flipX ? 1 - corners[i, 0] : corners[i, 0];
+                float y = flipY ? 1 - corners[i, 1] : corners[i, 1];
+                float t = x;
+                switch (rotateFlipImage)
                 {
-                    bmpOriented.RotateFlip(flip);
-                    bmpOriented.RotateFlip(rotateFlipImage);
-                    Rectangle src = ZoomRect;
-                    if (bmpOriented.Width != bmpImageOut.Width)
-                        src = new Rectangle(ZoomRect.Y, ZoomRect.X, ZoomRect.Height, ZoomRect.Width);
-                    gDisplayGraphics.DrawImage(bmpOriented, ImageRect, src, GraphicsUnit.Pixel);
+                    case RotateFlipType.Rotate90FlipNone:
+                        x = 1 - y;
+                        y = t;
+                        break;
+                    case RotateFlipType.Rotate180FlipNone:
+                        x = 1 - x;
+                        y = 1 - y;
+                        break;
+                    case RotateFlipType.Rotate270FlipNone:
+                        x = y;
+                        y = 1 - t;
+                        break;
                 }
+                destination[i] = new Point(ImageRect.X + (int)(x * ImageRect.Width), ImageRect.Y + (int)(y * ImageRect.Height));
             }
+            gDisplayGraphics.DrawImage(bmpImageOut, destination, ZoomRect, GraphicsUnit.Pixel);
 
             if (Module1.GetM_Mode() && bmpMmodeImageOut != null)
                 gDisplayGraphics.DrawImage(bmpMmodeImageOut, MmodeImgRect);

@@ -16,7 +16,6 @@ internal partial class USBProbe
         scTGCValue = new sbyte[9];
         scTGCGain = new sbyte[9];
         sProbeLibraryVersion = typeof(USBProbe).Assembly.GetName().Version.ToString();
-        iProbeIndex = -1;
     }
 
     // looks for the attached probes; their names come in the order FindProbe takes
@@ -35,11 +34,6 @@ internal partial class USBProbe
         short result = 0;
         if (iNumberAttachedProbes > 0 && index >= 0 && index < iNumberAttachedProbes)
         {
-            if (index != iProbeIndex)
-            {
-                FindProbe(index);
-                iProbeIndex = index;
-            }
             result = HWControls.GetProbeID();
         }
         GC.KeepAlive(this);
@@ -121,6 +115,21 @@ internal partial class USBProbe
         }
         GC.KeepAlive(this);
         return ptr;
+    }
+
+    public float GetArrayProbeRadius()
+    {
+        float result = hwControls.GetArrayRadius();
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    // the angle (radians) of a convex array
+    public float GetArrayProbeAngle()
+    {
+        float result = hwControls.GetArrayAngle();
+        GC.KeepAlive(this);
+        return result;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

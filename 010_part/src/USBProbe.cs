@@ -83,7 +83,7 @@ internal partial class USBProbe : IDisposable
     [return: MarshalAs(UnmanagedType.U1)]
     public bool FindIntersonDevice()
     {
-        bool result = hwControls.FindIntersonDevice();
+        bool result = hwControls.FindFenvarioDevice();
         GC.KeepAlive(this);
         return result;
     }
@@ -117,7 +117,7 @@ internal partial class USBProbe : IDisposable
 
     public unsafe float* GetAPRF()
     {
-        float* result = (float*)Module1.ast(4u);
+        float* result = (float*)Module1.dry(4u);
         GC.KeepAlive(this);
         return result;
     }
@@ -127,7 +127,7 @@ internal partial class USBProbe : IDisposable
         int[] array = null;
         array = hwControls.GetPRF();
         int slotNum = 7;
-        int* ptr = (int*)Module1.ast((uint)(((uint)slotNum <= 1073741823u) ? (slotNum * 4) : (-1)));
+        int* ptr = (int*)Module1.dry((uint)(((uint)slotNum <= 1073741823u) ? (slotNum * 4) : (-1)));
         for (int i = 0; i < slotNum; i++)
         {
             ptr[i] = array[i];
@@ -271,7 +271,8 @@ internal partial class USBProbe : IDisposable
 
     public void SetOverallGain(int gain)
     {
-        gain = (sbyte)(int)((double)fOverallGainScaleFactor * (double)(float)gain - (float)iOverallGainScaleOffset + 0.5);
+        scMainGainValue = (sbyte)(int)((double)fOverallGainScaleFactor * (double)(float)gain - (float)iOverallGainScaleOffset + 0.5);
+        HWControls.SendRxTgcGain(scMainGainValue);
     }
 
     public void SetGainsRange(int min, int max)
@@ -318,6 +319,7 @@ internal partial class USBProbe : IDisposable
         scTGCValue[0] = (sbyte)iTGC1;
         scTGCValue[0] = (sbyte)(int)((double)fGainsScaleFactor * (double)(float)scTGCValue[0] - (float)iGainsScaleOffset + 0.5);
         int num3 = scTGCValue[0];
+        HWControls.SendRxTgcInc(scTGCValue[0], 0);
         for (int i = 1; i < 9; i++)
         {
             if (i <= first)
@@ -334,6 +336,7 @@ internal partial class USBProbe : IDisposable
             }
             sbyte b = (sbyte)(int)((double)fGainsScaleFactor * (double)(float)scTGCValue[i] - (float)iGainsScaleOffset + 0.5);
             byte right = (byte)((uint)((float)(b - num3) / 2.0 + 0.5) & 0xFFu);
+            HWControls.SendRxTgcInc((sbyte)right, (byte)i);
             num3 = b;
         }
     }

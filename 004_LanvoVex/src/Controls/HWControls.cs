@@ -2898,6 +2898,17 @@ namespace LanvoVex.Controls
         /// Send the increment used to calculate the TGC gain in a function of the range index
         /// </summary>
         /// <param name="sbytSlope">Value of increment</param>
+        /// <param name="bytNum">TGC step</param>
+        /// <returns>Boolean if SendRxTgcInc passed</returns>
+        public static bool SendRxTgcInc(sbyte sbytSlope, byte bytNum)
+        {
+            return SetRxTgcInc(sbytSlope, bytNum);
+        }
+
+        /// <summary>
+        /// Send the increment used to calculate the TGC gain in a function of the range index
+        /// </summary>
+        /// <param name="sbytSlope">Value of increment</param>
         /// <param name="bytNum">TGC/LOG amplifier</param>
         /// <returns>Boolean if SetRxTgcInc passed</returns>
         internal static bool SetRxTgcInc(sbyte sbytSlope, byte bytNum)

@@ -76,10 +76,50 @@ namespace UltrasoundControl
         #endregion
 
         #region UltrasoundArrayControl Functions
+        public UltrasoundArrayControl()
+        {
+            InitializeComponent();
+
+            // the global objects that Module1's functions work on
+            Module1.CreateGlobalProbeManager();
+            Module1.CreateMeasurementsGraphics();
+            Module1.CreateSharedEnhancement();
+            Module1.CreateAutoBladderVolumeInstance();
+
+            // the CFM gain starts at its default
+            ucCFMGain = GetDefaultCFMGain();
+            sComponentVersion = GetType().Assembly.GetName().Version.ToString();
+
+            // timers used to poll the probes, the pushbutton, the image and the calculations
+            components = new System.ComponentModel.Container();
+            timerCheckProbesConnected = new System.Windows.Forms.Timer(components);
+            timerCheckProbesConnected.Interval = 1000;
+            timerCheckProbesConnected.Tick += new EventHandler(ProbesConnected);
+            timerCheckProbesConnected.Tick += new EventHandler(ProbesDisconnected);
+            timerCheckProbeButton = new System.Windows.Forms.Timer(components);
+            timerCheckProbeButton.Interval = 100;
+            timerCheckProbeButton.Tick += new EventHandler(PushbuttonPressed);
+            timerImageWasUpdated = new System.Windows.Forms.Timer(components);
+            timerImageWasUpdated.Interval = 50;
+            timerImageWasUpdated.Tick += new EventHandler(ImageRefreshed);
+            timerPerformingCalculations = new System.Windows.Forms.Timer(components);
+            timerPerformingCalculations.Interval = 100;
+            timerPerformingCalculations.Tick += new EventHandler(PerformingCalculations);
+        }
+
+        // hands the picture box to the image and starts watching for new images
+        private unsafe void SetImageWindow()
+        {
+            Module1.SetImageHandle((WindowHandle*)pictureBox1.Handle.ToPointer());
+            Module1.SetControlsGraphics(pictureBox1.CreateGraphics());
+            timerImageWasUpdated.Start();
+        }
+
         // this function initializes the probe image class
         public void InitializeProbeImage()
         {
             Module1.InitializeUSProbeImageClass();
+            SetImageWindow();
 
             // we need to keep the object from getting garbage collected so that event handling is preserved
             GC.KeepAlive(this);
@@ -90,9 +130,13 @@ namespace UltrasoundControl
         {
             Module1.InitialCheckForProbeAttached();
             Module1.InitializeUSProbeImageClass();
+            SetImageWindow();
             Module1.InitializeImageVariables();
             Module1.InitializeProbeImageVariables();
             Module1.InitializeHardware();
+            Module1.SetApplicationInitialized(true);
+            timerCheckProbesConnected.Start();
+            timerCheckProbeButton.Start();
 
             // we need to keep the object from getting garbage collected so that event handling is preserved
             GC.KeepAlive(this);
