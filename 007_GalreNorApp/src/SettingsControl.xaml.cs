@@ -94,5 +94,20 @@ namespace GalreNor.App
                 OnUpdateActivatePresetEvent(DataDispatcher.ProbeSelectionControlHandle.sCurrentPresetName);
             }
         }
+
+        /// <summary>
+        /// Opens the image-filter manager in its own window; the manager closes it.
+        /// </summary>
+        private void SettingsButtonImageFilters_Click(object sender, RoutedEventArgs e)
+        {
+            MainWindow main = DataDispatcher.MainWindowHandle;
+            if (main.winFilterDialog == null)
+            {
+                main.winFilterDialog = new Window { Title = "Image Filters", Owner = main, SizeToContent = SizeToContent.WidthAndHeight };
+                main.winFilterDialog.Content = new FilterManagerControl();
+                main.winFilterDialog.Closed += (s, a) => main.winFilterDialog = null;
+                main.winFilterDialog.Show();
+            }
+        }
     }
 }

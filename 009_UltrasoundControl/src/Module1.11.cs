@@ -136,6 +136,11 @@ internal unsafe partial class Module1
     return GetManagedImage((ImageHandle*)usbProbeImage).OpenRawImageFile(filename);
   }
 
+  internal static bool OpenReferenceImage(string filename)
+  {
+    return GetManagedImage((ImageHandle*)usbProbeImage).OpenReferenceImageFile(filename);
+  }
+
   internal static void SaveCineFile(string filename)
   {
     GetManagedImage((ImageHandle*)usbProbeImage).SaveCineFile(filename);

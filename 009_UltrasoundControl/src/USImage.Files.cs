@@ -115,9 +115,23 @@ internal unsafe partial class USImage
             }
         }
 
+        Module1.SetReferenceJPGImageOpened(false);
         Module1.SetCineFromFile(false);
         Module1.SetImageFromFile(true);
         PrepareFileImageDisplay();
+        return true;
+    }
+
+    // a JPEG picture (e.g. a saved image's graphics file) is shown as the reference image
+    public bool OpenReferenceImageFile(string filename)
+    {
+        using (Image image = Image.FromFile(filename))
+        {
+            gDisplayGraphics.Clear(Color.Black);
+            gDisplayGraphics.DrawImage(image, ImageRect);
+        }
+        bgDisplayBuffer.Render(gImageGraphics);
+        Module1.SetReferenceJPGImageOpened(true);
         return true;
     }
 

@@ -313,6 +313,9 @@ internal unsafe partial class USImage
                     }
                 }
                 m_iFPS = Module1.GetRealtTimeFPS();
+
+                if (bProbeTesting)
+                    TestProbeVectors(image);
             }
 
             // image processing on a working copy: filters, compounding, TGC and the brightness/contrast LUT
@@ -366,6 +369,32 @@ internal unsafe partial class USImage
         Control view = Control.FromHandle((IntPtr)m_hWnd);
         if (view != null && view.IsHandleCreated)
             view.BeginInvoke(draw);
+    }
+
+    // probe test: a line much darker than its neighbours near the transducer face comes from a bad element
+    void TestProbeVectors(byte* image)
+    {
+        int samples = Math.Min(200, MAX_SAMPLES);
+        double[] level = new double[MAX_VECTORS];
+        double mean = 0.0;
+
+        for (int v = 0; v < MAX_VECTORS; v++)
+        {
+            int sum = 0;
+            for (int j = 1; j < samples; j++)
+                sum += image[MAX_SAMPLES * v + j];
+            level[v] = (double)sum / (samples - 1);
+            mean += level[v];
+        }
+        mean /= MAX_VECTORS;
+
+        for (int v = 0; v < MAX_VECTORS; v++)
+        {
+            double neighbours = v == 0 ? level[1] : (v == MAX_VECTORS - 1 ? level[v - 1] : (level[v - 1] + level[v + 1]) / 2.0);
+            ClassifyDataPoint(v, (byte)(level[v] + 0.5), (float)(neighbours - level[v]), mean);
+        }
+
+        bProbeTestResult = alBadVectors.Count == 0;
     }
 
     public Graphics PreDrawImageGraphics()

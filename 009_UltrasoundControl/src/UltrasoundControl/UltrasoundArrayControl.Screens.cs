@@ -167,17 +167,25 @@ namespace UltrasoundControl
             GC.KeepAlive(this);
         }
 
-        // this function opens a raw image file and displays it (only while neither scanning nor playing cine)
+        // this function opens a raw image file (or its .jpg graphics file) and displays it (only while neither scanning nor playing cine)
         [return: MarshalAs(UnmanagedType.U1)]
         public bool OpenRawImage(string filename)
         {
             bool opened = false;
             if (!Module1.GetScanRunning() && !Module1.GetCineRunning())
             {
-                opened = Module1.OpenRawImage(filename);
-                if (opened)
+                if (System.IO.Path.GetExtension(filename).ToLowerInvariant() == ".jpg")
                 {
-                    Module1.DisplayStillImage();
+                    // the image's graphics file is shown as a reference image
+                    opened = Module1.OpenReferenceImage(filename);
+                }
+                else
+                {
+                    opened = Module1.OpenRawImage(filename);
+                    if (opened)
+                    {
+                        Module1.DisplayStillImage();
+                    }
                 }
             }
             GC.KeepAlive(this);

@@ -1,0 +1,366 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using UltrasoundControl;
+using Xunit;
+
+// The live image of the imaging control on the simulated probe (issues 9 and 13).
+[Collection("SimulatedProbe")]
+public class ControlImageTests
+{
+    // runs the body on a UI thread, with the control in a shown form and its hardware initialised
+    static void WithControl(Action<UltrasoundArrayControl> body)
+    {
+        Exception error = null;
+        var thread = new Thread(() =>
+        {
+            try
+            {
+                using (var form = new Form())
+                {
+                    var control = new UltrasoundArrayControl();
+                    form.Controls.Add(control);
+                    form.Show();
+                    Application.DoEvents();
+                    control.DisableProbeBeep(true);
+                    control.InitializeUltrasoundControlHardware();
+                    control.SetIntensity(0);
+                    control.SetContrast(0);
+                    try
+                    {
+                        body(control);
+                    }
+                    finally
+                    {
+                        if (control.IsScanning)
+                            control.StopProbe();
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                error = e;
+            }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        if (error != null)
+            throw new Exception(error.ToString());
+    }
+
+    static void Wait(int milliseconds)
+    {
+        var end = DateTime.Now.AddMilliseconds(milliseconds);
+        while (DateTime.Now < end)
+        {
+            Application.DoEvents();
+            Thread.Sleep(20);
+        }
+    }
+
+    static void Scan(UltrasoundArrayControl control, int milliseconds)
+    {
+        control.StartProbe();
+        Wait(milliseconds);
+        control.StopProbe();
+    }
+
+    // grey levels of the image bitmap
+    static byte[] Pixels(Bitmap bmp)
+    {
+        lock (bmp)
+        {
+            var data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            var argb = new byte[data.Stride * bmp.Height];
+            Marshal.Copy(data.Scan0, argb, 0, argb.Length);
+            bmp.UnlockBits(data);
+            return Enumerable.Range(0, argb.Length / 4).Select(i => argb[i * 4 + 1]).ToArray();
+        }
+    }
+
+    static int Differences(byte[] a, byte[] b)
+    {
+        return a.Zip(b, (x, y) => x != y ? 1 : 0).Sum();
+    }
+
+    [Fact]
+    public void LiveImageChangesFromFrameToFrameAndShowsBrightReflectors()
+    {
+        WithControl(control =>
+        {
+            control.StartProbe();
+            Wait(1500);
+            Assert.True(control.IsScanning);
+            Assert.True(control.GetFramesPerSecRate() > 0);
+            control.StopProbe();
+            byte[] first = Pixels(control.GetImageBitmap());
+
+            Scan(control, 1000);
+            byte[] second = Pixels(control.GetImageBitmap());
+
+            Assert.True(Differences(first, second) > first.Length / 20);
+            Assert.True(second.Count(p => p > 200) > 0);
+            Assert.True(second.Count(p => p > 30) > second.Length / 10);
+        });
+    }
+
+    [Fact]
+    public void StoppedProbeFreezesTheImage()
+    {
+        WithControl(control =>
+        {
+            Scan(control, 1000);
+            Assert.True(control.IsFrozen);
+            byte[] frozen = Pixels(control.GetImageBitmap());
+            Wait(500);
+            Assert.Equal(0, Differences(frozen, Pixels(control.GetImageBitmap())));
+        });
+    }
+
+    [Fact]
+    public void CineBufferKeepsTheFramesAndPlaysThem()
+    {
+        WithControl(control =>
+        {
+            Assert.Equal(16, control.SetCineBufferSize(16));
+            Scan(control, 2000);
+            Assert.Equal(16, control.GetCineBufferSize());
+
+            control.DrawCineFrameImage(0);
+            byte[] first = Pixels(control.GetImageBitmap());
+            control.DrawCineFrameImage(8);
+            Assert.Equal(8, control.GetCineFrameIndex());
+            Assert.True(Differences(first, Pixels(control.GetImageBitmap())) > first.Length / 20);
+
+            control.PlayCine(true);
+            Assert.True(control.IsPlayingCine);
+            var shown = new System.Collections.Generic.HashSet<int>();
+            for (int i = 0; i < 12; i++)
+            {
+                Wait(50);
+                shown.Add(control.GetCineFrameIndex());
+            }
+            Assert.True(shown.Count >= 3);
+            control.PlayCine(false);
+            Assert.False(control.IsPlayingCine);
+        });
+    }
+
+    [Fact]
+    public void RawImageSavedAndOpenedShowsTheSamePixelsAndItsSettings()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "ControlImageTests" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        WithControl(control =>
+        {
+            control.SetIntensity(3);
+            control.SetNearFieldGain(7);
+            Scan(control, 1000);
+            control.RefreshImageDisplay();
+            byte[] saved = Pixels(control.GetImageBitmap());
+            control.SaveRawImage(Path.Combine(folder, "image1.bs"));
+            control.SaveImageAsGraphicsFile(Path.Combine(folder, "image1.jpg"), "jpg");
+            using (var jpg = Image.FromFile(Path.Combine(folder, "image1.jpg")))
+                Assert.True(jpg.Width > 0 && jpg.RawFormat.Guid == ImageFormat.Jpeg.Guid);
+
+            // a darker live setting changes the shown image
+            control.SetIntensity(-3);
+            control.RefreshImageDisplay();
+            Assert.True(Pixels(control.GetImageBitmap()).Sum(p => p) < saved.Sum(p => p));
+            Assert.Equal(-1, control.GetImageFileIntensity());
+
+            Assert.True(control.OpenRawImage(Path.Combine(folder, "image1.bs")));
+            Assert.Equal(0, Differences(saved, Pixels(control.GetImageBitmap())));
+            Assert.Equal(3, control.GetImageFileIntensity());
+            Assert.Equal(7, control.GetImageFileNearFieldGain());
+            Assert.Equal(control.GetDepth(), control.GetImageFileDepth());
+            Assert.Equal(control.GetCurrentProbeName(), control.GetImageFileProbeName());
+            Assert.Equal(-3, control.GetIntensity());
+        });
+        Directory.Delete(folder, true);
+    }
+
+    [Fact]
+    public void ProbeIsSelectedByItsNameAndGivesFirmwareAndSerial()
+    {
+        WithControl(control =>
+        {
+            string name = control.GetCurrentProbeName();
+            Assert.NotEqual("", name);
+            control.SelectProbeByName(name);
+            Assert.Equal(name, control.GetCurrentProbeName());
+            Assert.NotEqual("", control.GetProbeFirmwareVersion());
+            Assert.Equal("SIM00001", control.GetProbeSerialNumber());
+        });
+    }
+
+    [Fact]
+    public void CineSavedAndOpenedGivesItsFramesAndSettings()
+    {
+        string session = Path.Combine(Path.GetTempPath(), "ControlImageCine" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(session);
+        string exchange = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MIDEREN");
+        Directory.CreateDirectory(exchange);
+        File.WriteAllText(Path.Combine(exchange, "MIDEREN.ini"), "[MIDEREN]\nSession Folder=" + session + "\nCurrent File=loop1.bs\n");
+        WithControl(control =>
+        {
+            control.SetCineBufferSize(8);
+            control.SetIntensity(2);
+            control.SetFarFieldGain(5);
+            Scan(control, 1000);
+            control.DrawCineFrameImage(3);
+            byte[] recorded = Pixels(control.GetImageBitmap());
+            control.SetCustomerType(1);
+            control.SaveCustomerCineFile();
+            control.SetCustomerType(0);
+
+            control.SetIntensity(0);
+            control.SetCineBufferSize(32);
+            Assert.True(control.OpenCine(Path.Combine(session, "loop1.cine")));
+            Assert.Equal(8, control.GetCineBufferSize());
+            control.DrawCineFrameImage(3);
+            Assert.Equal(0, Differences(recorded, Pixels(control.GetImageBitmap())));
+            Assert.Equal(2, control.GetImageFileIntensity());
+            Assert.Equal(5, control.GetImageFileFarFieldGain());
+        });
+        Directory.Delete(session, true);
+    }
+
+    // grey levels of the screenshot, row by row
+    static byte[,] Screen(UltrasoundArrayControl control)
+    {
+        control.RefreshImageDisplay();
+        using (var shot = new Bitmap(control.GetScreenshotImage()))
+        {
+            var grey = new byte[shot.Height, shot.Width];
+            for (int y = 0; y < shot.Height; y++)
+                for (int x = 0; x < shot.Width; x++)
+                    grey[y, x] = shot.GetPixel(x, y).G;
+            return grey;
+        }
+    }
+
+    [Fact]
+    public void ScreenshotShowsTheMirroredImageAndTheCentreLine()
+    {
+        WithControl(control =>
+        {
+            Scan(control, 800);
+            control.SetImageCenterline(false);
+            byte[,] normal = Screen(control);
+            control.SetImageHorizontalLeftOrientation(true);
+            byte[,] mirrored = Screen(control);
+            control.SetImageHorizontalLeftOrientation(false);
+            int height = normal.GetLength(0), width = normal.GetLength(1);
+            for (int y = height / 2; y < height; y += 7)
+                for (int x = 0; x < width; x += 5)
+                    Assert.Equal(normal[y, x], mirrored[y, width - 1 - x]);
+
+            control.SetImageCenterline(true);
+            control.RefreshImageDisplay();
+            using (var shot = new Bitmap(control.GetScreenshotImage()))
+            {
+                Assert.Contains(Enumerable.Range(width / 2 - 1, 3).Select(x => shot.GetPixel(x, height * 3 / 4)),
+                    c => c.R - c.B > 80 && c.G - c.B > 80);
+            }
+            control.SetImageCenterline(false);
+        });
+    }
+
+    static double Spread(byte[] grey)
+    {
+        double mean = grey.Average(p => (double)p);
+        return Math.Sqrt(grey.Average(p => (p - mean) * (p - mean)));
+    }
+
+    [Fact]
+    public void ContrastStretchesTheGreyLevelsOfTheImage()
+    {
+        WithControl(control =>
+        {
+            Scan(control, 800);
+            control.RefreshImageDisplay();
+            double normal = Spread(Pixels(control.GetImageBitmap()));
+            control.SetContrast(4);
+            control.RefreshImageDisplay();
+            double stretched = Spread(Pixels(control.GetImageBitmap()));
+            Assert.True(stretched > normal * 1.2, stretched + " / " + normal);
+            Assert.Equal(4, control.GetContrast());
+        });
+    }
+
+    static int Count(byte[,] grey, Func<int, int, byte, bool> match)
+    {
+        int n = 0;
+        for (int y = 0; y < grey.GetLength(0); y++)
+            for (int x = 0; x < grey.GetLength(1); x++)
+                if (match(x, y, grey[y, x]))
+                    n++;
+        return n;
+    }
+
+    [Fact]
+    public void ZoomMagnifiesTheCentreOfTheImage()
+    {
+        WithControl(control =>
+        {
+            Scan(control, 800);
+            int dark = Count(Screen(control), (x, y, g) => g < 15);
+            control.IncrementZoom(0.5f);
+            int zoomedDark = Count(Screen(control), (x, y, g) => g < 15);
+            control.IncrementZoom(0f);
+            Assert.True(zoomedDark > dark * 2, zoomedDark + " / " + dark);
+            Assert.Equal(dark, Count(Screen(control), (x, y, g) => g < 15));
+        });
+    }
+
+    [Fact]
+    public void GridDrawsTheDepthScaleOnTheImage()
+    {
+        WithControl(control =>
+        {
+            Scan(control, 800);
+            control.SetLinearScaleGrid(0);
+            int white = Count(Screen(control), (x, y, g) => x < 8 && g > 250);
+            control.SetLinearScaleGrid(5);
+            int scale = Count(Screen(control), (x, y, g) => x < 8 && g > 250);
+            control.SetLinearScaleGrid(0);
+            Assert.True(scale > white + 20, scale + " / " + white);
+        });
+    }
+
+    // depth (pixels) of the reflector on the middle line (x = 0 mm, depth 15 mm in the simulated probe)
+    static double ReflectorRow(Bitmap bmp)
+    {
+        byte[] grey = Pixels(bmp);
+        int width = bmp.Width;
+        var rows = Enumerable.Range(0, grey.Length).Where(i => Math.Abs(i % width - width / 2) <= 4 && grey[i] >= 240).Select(i => i / width).ToList();
+        Assert.NotEmpty(rows);
+        return rows.Average();
+    }
+
+    [Fact]
+    public void DepthChangeMovesTheReflectorsAsTheScaleSays()
+    {
+        WithControl(control =>
+        {
+            int depth = control.GetDepth();
+            Scan(control, 600);
+            double row = ReflectorRow(control.GetImageBitmap());
+            Assert.InRange(row * control.GetMMPerPixel(), 14.0, 16.0);
+
+            Module1.SetProbeDepth(depth / 2);
+            Scan(control, 600);
+            double deeperRow = ReflectorRow(control.GetImageBitmap());
+            Module1.SetProbeDepth(depth);
+            Assert.InRange(deeperRow * control.GetMMPerPixel(), 14.0, 16.0);
+            Assert.InRange(deeperRow / row, 1.8, 2.2);
+        });
+    }
+}

@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using DataPersistance;
+using UltrasoundControl;
+using Xunit;
+
+namespace GalreNorTests
+{
+    // Image filters, colour flow, cine to video and voice recording through the imaging control on the simulated probe.
+    [Collection("SimulatedProbe")]
+    public class FilterCfmCineVoiceTests
+    {
+        private UltrasoundArrayControl control;
+
+        // each test on its own control (ControlProbeTests.WithControl: made, hardware initialised, closed)
+        private void WithControl(Action job)
+        {
+            ControlProbeTests.WithControl(c => { control = c; job(); });
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            ControlProbeTests.Pump(() => sw.ElapsedMilliseconds >= milliseconds);
+        }
+
+        // scan a moment and freeze, so that a cine frame can be drawn again with other settings
+        private void ScanAndFreeze(int milliseconds)
+        {
+            control.StartProbe();
+            Pump(milliseconds);
+            control.StopProbe();
+        }
+
+        private Bitmap DrawFrame(int frame)
+        {
+            control.DrawCineFrameImage(frame);
+            return new Bitmap(control.GetImageBitmap());
+        }
+
+        // mean absolute difference between neighbouring pixels (grey level): the image's roughness
+        private static double Roughness(Bitmap bmp)
+        {
+            double sum = 0;
+            long n = 0;
+            for (int y = 0; y < bmp.Height; y++)
+                for (int x = 1; x < bmp.Width; x++)
+                {
+                    sum += Math.Abs(bmp.GetPixel(x, y).G - bmp.GetPixel(x - 1, y).G);
+                    n++;
+                }
+            return sum / n;
+        }
+
+        private static bool SamePixels(Bitmap a, Bitmap b)
+        {
+            for (int y = 0; y < a.Height; y += 2)
+                for (int x = 0; x < a.Width; x += 2)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y))
+                        return false;
+            return true;
+        }
+
+        [Fact]
+        public void FilterSetChangesTheImageAsItsParametersSay()
+        {
+            WithControl(() =>
+            {
+                ScanAndFreeze(800);
+                int frame = control.GetCineFrameIndex();
+
+                control.SetImageFilterEnable(false);
+                double plain = Roughness(DrawFrame(frame));
+
+                control.SetImageFilterEnable(true);
+                control.SetImageFilter("2");                      // soft tissue: uniformity P6/P7 = 5050
+                Assert.Equal("2", control.GetImageFilterName());
+                double soft = Roughness(DrawFrame(frame));
+                control.SetImageFilter("4");                      // edge enhancement: P4/P5 = 2020
+                double edge = Roughness(DrawFrame(frame));
+
+                List<float> strongerSmoothing = control.GetDefaultImageFilterParams("2");
+                strongerSmoothing[6] = strongerSmoothing[7] = 9090;
+                control.ApplyImageFilterSet(strongerSmoothing);
+                double smoother = Roughness(DrawFrame(frame));
+
+                Assert.True(soft < plain * 0.9, $"soft {soft} plain {plain}");
+                Assert.True(edge > plain * 1.1, $"edge {edge} plain {plain}");
+                Assert.True(smoother < soft, $"P6/P7 9090 {smoother}, 5050 {soft}");
+                control.SetImageFilterEnable(false);
+            });
+        }
+
+        [Fact]
+        public void FilterSetIsReadFromFilterIniAndFilteringCanBeDisabled()
+        {
+            WithControl(() =>
+            {
+                string folder = Path.Combine(Path.GetTempPath(), "filters" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+                Directory.CreateDirectory(folder);
+                using (AcuImageFilter file = new AcuImageFilter(folder))
+                {
+                    file.FilterParams = control.GetDefaultImageFilterParams("5");
+                    file.WriteAcuFilterParamsFile("mine");
+                }
+                ScanAndFreeze(500);
+                int frame = control.GetCineFrameIndex();
+                control.SetImageFilterEnable(false);
+                Bitmap plain = DrawFrame(frame);
+
+                control.SetImageFilterEnable(true);
+                control.SetImageFilter("5");
+                Bitmap builtIn = DrawFrame(frame);
+                control.SetImageFilterFolderName(folder);
+                control.SetImageFilter("mine");
+                Bitmap fromFile = DrawFrame(frame);
+                control.SetImageFilterEnable(false);
+                Bitmap disabled = DrawFrame(frame);
+                control.SetImageFilterFolderName("");
+
+                Assert.False(SamePixels(plain, builtIn));
+                Assert.True(SamePixels(builtIn, fromFile));
+                Assert.True(SamePixels(plain, disabled));
+            });
+        }
+
+        [Fact]
+        public void DefaultFilterNamesAndParameters()
+        {
+            WithControl(() =>
+            {
+                List<string> names = control.GetDefaultImageFilterNames();
+                Assert.Contains("0", names);
+                Assert.Contains("2", names);
+                Assert.Contains("4", names);
+                Assert.Equal(51, control.GetDefaultImageFilterParams("4").Count);
+                Assert.Equal(2020f, control.GetDefaultImageFilterParams("4")[4]);
+                Assert.Empty(control.GetDefaultImageFilterParams("no such filter"));
+            });
+        }
+
+        [Fact]
+        public void SpeckleReductionSmoothsTheImage()
+        {
+            WithControl(() =>
+            {
+                ScanAndFreeze(500);
+                int frame = control.GetCineFrameIndex();
+                control.SetImageFilterEnable(true);
+                control.SetImageFilter("0");                      // no filtering of its own
+                double plain = Roughness(DrawFrame(frame));
+                control.SetSRFilter(true);
+                double reduced = Roughness(DrawFrame(frame));
+                control.SetSRFilter(false);
+                control.SetImageFilterEnable(false);
+
+                Assert.True(reduced < plain * 0.9, $"SR {reduced} plain {plain}");
+            });
+        }
+
+        // the CFM box of the scan converter (pixels of the bitmap that have a colour-flow table entry)
+        private unsafe Rectangle CfmBox()
+        {
+            Type module1 = typeof(UltrasoundArrayControl).Assembly.GetType("Module1");
+            // the image object's handle cell (a pointer field: read it through IL, reflection boxes pointers badly on Mono)
+            DynamicMethod read = new DynamicMethod("cell", typeof(IntPtr), Type.EmptyTypes, module1.Module, true);
+            ILGenerator il = read.GetILGenerator();
+            il.Emit(OpCodes.Ldsfld, module1.GetField("usbProbeImage", BindingFlags.Static | BindingFlags.NonPublic));
+            il.Emit(OpCodes.Conv_I);
+            il.Emit(OpCodes.Ret);
+            int handle = *(int*)((IntPtr)read.Invoke(null, null)).ToPointer();
+            object image = GCHandle.FromIntPtr(new IntPtr(handle)).Target;
+            object conv = Field(Field(image, "scanConverter"), "stArrayConverterCFM");
+            Point first = (Point)Field(conv, "ptFirstPixel");
+            Size size = (Size)Field(conv, "SizeImage");
+            return new Rectangle(first, size);
+        }
+
+        private static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        private static List<Point> ColouredPixels(Bitmap bmp)
+        {
+            var list = new List<Point>();
+            for (int y = 0; y < bmp.Height; y++)
+                for (int x = 0; x < bmp.Width; x++)
+                {
+                    Color c = bmp.GetPixel(x, y);
+                    if (c.R != c.G || c.G != c.B)
+                        list.Add(new Point(x, y));
+                }
+            return list;
+        }
+
+        [Fact]
+        public void ColourFlowGivesColouredPixelsInsideTheBoxOnly()
+        {
+            WithControl(() =>
+            {
+                control.TurnCFMmode(true);
+                Assert.True(control.GetCFMmode());
+                Assert.Equal(control.GetDefaultCFMGain(), control.GetCFMGain());   // set before use
+                ScanAndFreeze(1000);
+                Bitmap cfm = new Bitmap(control.GetImageBitmap());
+                Rectangle box = CfmBox();
+
+                control.TurnCFMmode(false);
+                ScanAndFreeze(500);
+                Bitmap bmode = new Bitmap(control.GetImageBitmap());
+
+                List<Point> coloured = ColouredPixels(cfm);
+                Assert.NotEmpty(coloured);
+                Assert.All(coloured, p => Assert.True(box.Contains(p), $"{p} outside {box}"));
+                Assert.Empty(ColouredPixels(bmode));
+            });
+        }
+
+        private static string FFprobe(string entries, string file)
+        {
+            var info = new ProcessStartInfo("ffprobe", "-v error -count_frames " + entries + " -of csv=p=0 \"" + file + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            };
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
+        }
+
+        [Fact]
+        public void CineIsSavedAsAVideoWithItsFrames()
+        {
+            WithControl(() =>
+            {
+                ScanAndFreeze(1000);
+                int frames = control.GetCineFrameIndex() + 1;
+                string file = Path.Combine(Path.GetTempPath(), "cine" + Guid.NewGuid().ToString("N") + ".avi");
+
+                control.SaveCineMPEG(file);
+
+                Assert.True(File.Exists(file));
+                Assert.Equal(frames.ToString(), FFprobe("-select_streams v:0 -show_entries stream=nb_read_frames", file).Trim().TrimEnd(','));
+                Assert.True(control.GetMPEGConversionTime() > 0);
+                File.Delete(file);
+            });
+        }
+
+        [Fact]
+        public void InAudioModeTheVideoCarriesTheVoiceRecording()
+        {
+            WithControl(() =>
+            {
+                control.SetAudio(true);
+                ScanAndFreeze(800);
+                control.StartVoiceRecording(500);
+                Pump(700);
+                control.StopVoiceRecording();
+                string file = Path.Combine(Path.GetTempPath(), "voice" + Guid.NewGuid().ToString("N") + ".avi");
+
+                control.SaveCineMPEG(file);
+                control.SetAudio(false);
+
+                Assert.Contains("audio", FFprobe("-show_entries stream=codec_type", file));
+                File.Delete(file);
+            });
+        }
+
+        [Fact]
+        public void CustomersCineFileIsSavedInItsSessionFolder()
+        {
+            WithControl(() =>
+            {
+                string session = Path.Combine(Path.GetTempPath(), "session" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(session);
+                string exchange = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MIDEREN");
+                Directory.CreateDirectory(exchange);
+                File.WriteAllText(Path.Combine(exchange, "MIDEREN.ini"), "[MIDEREN]\nSession Folder=" + session + "\nCurrent File=exam7.bs\n");
+
+                ScanAndFreeze(500);
+                control.SetCustomerType(1);
+                control.SaveCustomerCineFile();
+                control.SetCustomerType(0);
+
+                string cine = Path.Combine(session, "exam7.cine");
+                Assert.True(File.Exists(cine));
+                Assert.EndsWith("exam7.cine", new CustomizationLibrary.CustomerMIDEREN().MIDERENCurrentFileName);
+                Assert.True(control.OpenCine(cine));
+            });
+        }
+
+        private static double WavMilliseconds(string file)
+        {
+            byte[] wav = File.ReadAllBytes(file);
+            int byteRate = BitConverter.ToInt32(wav, 28);
+            int dataLength = BitConverter.ToInt32(wav, 40);
+            return dataLength * 1000.0 / byteRate;
+        }
+
+        [Fact]
+        public void VoiceRecordingPlaysBackWithItsRecordedLength()
+        {
+            WithControl(() =>
+            {
+                string speaker = Path.Combine(Path.GetTempPath(), "speaker" + Guid.NewGuid().ToString("N") + ".wav");
+                Environment.SetEnvironmentVariable("WINMM_STUB_OUTPUT", speaker);
+
+                Assert.Equal(600, control.StartVoiceRecording(600));
+                Pump(900);
+                Assert.Equal(600, control.StopVoiceRecording());
+
+                Assert.Equal(1, control.OpenPlayingVoiceRecording());
+                Assert.Equal(600, control.PlayVoiceRecording());
+                Pump(150);
+                control.PauseVoiceRecording();
+                Pump(700);                                 // paused: the recording has not played out yet
+                Assert.True(WavLengthSoFar(speaker) < 500);
+                control.ResumeVoiceRecording();
+                Pump(800);
+
+                Assert.InRange(WavMilliseconds(speaker), 590, 610);
+            });
+        }
+
+        // the loudspeaker file while it is still being written: its length from the file size
+        private static double WavLengthSoFar(string file)
+        {
+            byte[] wav = File.ReadAllBytes(file);
+            return (wav.Length - 44) * 1000.0 / 11025;
+        }
+
+        [Fact]
+        public void StoppingARecordingThatWasNotStartedGivesNoTime()
+        {
+            WithControl(() =>
+            {
+                Assert.Equal(0, control.StopVoiceRecording());
+            });
+        }
+    }
+}

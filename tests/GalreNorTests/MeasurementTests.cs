@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using UltrasoundControl;
+using Xunit;
+
+// Measurements, calculations and the automatic bladder volume, through the imaging control on the simulated probe.
+// The mouse is the control's own picture box handlers; measurements are made on the frozen image.
+[Collection("SimulatedProbe")]
+public class MeasurementTests
+{
+    sealed class Host : IDisposable
+    {
+        public readonly Form Form = new Form { ClientSize = new Size(715, 537) };
+        public readonly UltrasoundArrayControl Control = new UltrasoundArrayControl();
+
+        public Host(bool mmode = false, Action<UltrasoundArrayControl> beforeStart = null)
+        {
+            Control.Dock = DockStyle.Fill;
+            Form.Controls.Add(Control);
+            Form.Show();
+            try
+            {
+                Control.InitializeUltrasoundControlHardware();
+                Control.SelectThisProbe(0);
+                if (mmode)
+                    Control.SetMmode(true);
+                beforeStart?.Invoke(Control);
+                Control.StartProbe();
+                Pump(1500);
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        public void Freeze()
+        {
+            Control.StopProbe();
+            Pump(200);
+        }
+
+        public void Mouse(string what, Point pt)
+        {
+            typeof(UltrasoundArrayControl).GetMethod("pictureBox1_" + what, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Control, new object[] { Control, new MouseEventArgs(MouseButtons.Left, 1, pt.X, pt.Y, 0) });
+        }
+
+        public void Drag(Point from, Point to)
+        {
+            Mouse("MouseDown", from);
+            Mouse("MouseMove", new Point((from.X + to.X) / 2, (from.Y + to.Y) / 2));
+            Mouse("MouseMove", to);
+            Mouse("MouseUp", to);
+        }
+
+        public void Dispose()
+        {
+            Module1.SetM_Mode(false);
+            Control.SetCustomerType(0);
+            Control.CloseComponent();
+            Form.Dispose();
+        }
+    }
+
+    static bool Pump(int ms, Func<bool> done = null)
+    {
+        DateTime end = DateTime.Now.AddMilliseconds(ms);
+        while (DateTime.Now < end)
+        {
+            Application.DoEvents();
+            if (done != null && done())
+                return true;
+            Thread.Sleep(10);
+        }
+        return done == null || done();
+    }
+
+    static string NewFolder()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "calc" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        return folder;
+    }
+
+    static unsafe List<float> Distances()
+    {
+        object graphics = Module1.ResolveGraphics((GraphicsHandle*)Module1.measGraphics);
+        return (List<float>)graphics.GetType().GetField("fDistanceMeasurement", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(graphics);
+    }
+
+    [Fact]
+    public void DistanceDraggedWithTheMouseIsItsPixelLengthTimesTheScale()
+    {
+        using (var h = new Host())
+        {
+            h.Freeze();
+            float mmPerPixel = h.Control.GetMMPerPixel();
+            Assert.True(mmPerPixel > 0f);
+
+            h.Control.SetMeasurementsType("DISTANCE");
+            h.Drag(new Point(300, 100), new Point(360, 180));   // 100 pixels
+
+            Assert.Equal(1, Module1.GetNoOfMeasurementEntities());
+            Assert.Equal(100.0 * mmPerPixel, Distances()[0], 3);
+        }
+    }
+
+    [Fact]
+    public void UndoRemovesTheLastMeasurementAndClearRemovesAll()
+    {
+        using (var h = new Host())
+        {
+            h.Freeze();
+            h.Control.SetMeasurementsType("DISTANCE");
+            h.Drag(new Point(300, 100), new Point(300, 200));
+            h.Drag(new Point(250, 150), new Point(350, 150));
+            h.Control.SetMeasurementsType("CIRCLE");
+            h.Drag(new Point(300, 250), new Point(340, 250));
+            Assert.Equal(3, Module1.GetNoOfMeasurementEntities());
+            Assert.Equal(1, Module1.GetNoOfAerialMeasurements());
+
+            Assert.Equal(2, Module1.RemoveEntities());        // undo: the circle
+            Assert.Equal(1, Module1.RemoveEntities());        // undo: the second distance
+            Assert.Single(Distances());
+
+            h.Control.SetMeasurementsType("DISTANCE");
+            h.Drag(new Point(300, 100), new Point(300, 150));
+            h.Control.ClearAllMeasurements();
+            Assert.Equal(0, Module1.GetNoOfMeasurementEntities());
+            Assert.Empty(Distances());
+        }
+    }
+
+    [Fact]
+    public unsafe void AnnotationTypedAfterAClickIsKeptWithItsText()
+    {
+        using (var h = new Host())
+        {
+            h.Freeze();
+            h.Control.SetMeasurementsType("ANNOTATE");
+            h.Mouse("MouseDown", new Point(100, 100));
+            h.Mouse("MouseUp", new Point(100, 100));
+            foreach (string key in new[] { "A", "B", "\b", "C", "\r" })
+                h.Control.EnterAnnotationString(key);
+
+            Assert.Equal(1, Module1.GetNoOfMeasurementEntities());
+            Module1.WriteAnnotationsToString();
+            Assert.Equal("AC", new string(Module1.GetAnnotations()));
+        }
+    }
+
+    [Fact]
+    public void CalculationAsksForItsDistancesThenGivesTheVolumeAndStops()
+    {
+        using (var h = new Host())
+        {
+            h.Freeze();
+            string folder = NewFolder();
+            var messages = new List<string>();
+            h.Control.CalculationsUpdated += (s, msg) => messages.Add(msg);
+            Assert.True(h.Control.SetCalculationsType("Bladder Volume 2D"));
+            h.Control.InitializeCalculations(folder);
+            Assert.True(Pump(3000, () => messages.Count == 1));
+            Assert.Equal("Bladder Volume 2D: Distance 1 of 2", messages[0]);
+
+            h.Drag(new Point(300, 50), new Point(300, 450));   // 400 pixels
+            Assert.True(Pump(3000, () => messages.Count == 2));
+            Assert.Equal("Bladder Volume 2D: Distance 2 of 2", messages[1]);
+            h.Drag(new Point(150, 250), new Point(450, 250));  // 300 pixels
+            Assert.True(Pump(3000, () => messages.Count == 3));
+
+            // V = d2 * 0.7 d1 * (d1 + d2) / 2 * (d1 + d2) / 205 * 1.3, mm³ -> ml
+            float d1 = (float)(400.0 * h.Control.GetMMPerPixel()), d2 = (float)(300.0 * h.Control.GetMMPerPixel());
+            float volume = (float)((float)(d2 * (d1 * 0.7) * (float)((d1 + (double)d2) * 0.5) * (float)((d1 + (double)d2) / 205.0)) * 1.3) / 1000f;
+            Assert.True(volume > 5f);
+            Assert.Equal(string.Format("V: {0,4:d} ml", (int)(volume + 0.5)), messages[2]);
+            Assert.False(Module1.GetPerformingCalculations());
+            Assert.True(File.Exists(Path.Combine(folder, "Calculations.ini")));
+            h.Control.StopCalculations();
+        }
+    }
+
+    // The simulated probe's dark round region (stubs/probe_stub.c): radius 4 mm, so a sphere of 8 mm = 0.268 ml
+    [Fact]
+    public unsafe void DarkRoundRegionGivesTheSphereVolumeAndIsSaved()
+    {
+        string folder = NewFolder();
+        var messages = new List<string>();
+        Module1.iTmpDist1 = 0;
+        using (var h = new Host(beforeStart: c =>
+        {
+            c.CalculationsUpdated += (s, msg) => messages.Add(msg);
+            c.SetCalculationsType("Bladder Volume");
+            c.SetViewBladderMode(true);
+            c.InitializeCalculations(folder);
+        }))
+        {
+            Assert.True(Pump(3000, () => Module1.iTmpDist1 > 0 && messages.Count > 0));
+            Assert.StartsWith("V:", messages[messages.Count - 1]);
+
+            object bladder = Module1.GetAutoBladderVolumeObject((AutoBladderHandle*)Module1.autoBladderVolume);
+            float volume = (float)bladder.GetType().GetField("fVolume", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bladder);
+            double sphere = Math.PI / 6.0 * 8.0 * 8.0 * 8.0 / 1000.0;
+            Assert.InRange(volume, sphere * 0.8, sphere * 1.2);
+            Assert.InRange(Module1.iTmpDist1, 7, 9);
+            Assert.InRange(Module1.iTmpDist2, 7, 9);
+
+            // saved in the calculations folder and, for the MIDEREN customer, in its exchange file
+            h.Freeze();
+            h.Control.SetCustomerType(1);
+            h.Control.SaveBladderAutoCalculationData();
+            string[] lines = File.ReadAllLines(Path.Combine(folder, "BladderVolume.ini"));
+            Assert.Contains("Distance1=" + Module1.iTmpDist1, lines);
+            Assert.Contains(lines, l => l.StartsWith("Frame") && l != "Frame=-1");
+            string exchange = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MIDEREN\MIDEREN.ini";
+            Assert.Contains("Distance 2=" + Module1.iTmpDist2, File.ReadAllLines(exchange));
+            h.Control.StopCalculations();
+        }
+    }
+
+    [Fact]
+    public unsafe void MmodeDistanceCaliperDraggedRaisesTheInfoEventAndChangesTheDistance()
+    {
+        using (var h = new Host(mmode: true))
+        {
+            h.Freeze();
+            int events = 0;
+            h.Control.MmodeInfoUpdated += (s, e) => events++;
+            object image = Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage);
+            int y = (int)image.GetType().GetField("iDistCaliper1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(image);
+            int before = h.Control.MmodeDistance;
+
+            h.Mouse("MouseDown", new Point(50, y));
+            h.Mouse("MouseMove", new Point(50, y + 30));
+            h.Mouse("MouseUp", new Point(50, y + 30));
+
+            Assert.True(events > 0);
+            Assert.NotEqual(before, h.Control.MmodeDistance);
+        }
+    }
+}
