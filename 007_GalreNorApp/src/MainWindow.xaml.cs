@@ -21,6 +21,12 @@ namespace GalreNor.App
 
             DataContext = new ApplicationViewModel();
             InitializeComponent();
+
+            // depth and frequency chosen on the probe and advanced screens go to the imaging control
+            DataDispatcher.ProbeSelectionControlHandle.OnUpdateDepthEvent += ImagingControl.ImagingHandle.SetDepth;
+            DataDispatcher.ProbeSelectionControlHandle.OnUpdateFrequencyEvent += ImagingControl.ImagingHandle.SetFrequencyIndex;
+            DataDispatcher.AdvancedScanControlHandle.OnUpdateDepthEvent += ImagingControl.ImagingHandle.SetDepth;
+            DataDispatcher.AdvancedScanControlHandle.OnUpdateFrequencyEvent += ImagingControl.ImagingHandle.SetFrequencyIndex;
         }
 
         /// <summary>

@@ -864,7 +864,7 @@ internal partial class USImageGraphics
 		GC.KeepAlive(this);
 	}
 
-	// Writes the calculation (its distances and results) into Calculations.ini in the calculations folder
+	// Writes the calculation (its distances and results) into calculations.txt (INI form) in the calculations folder, the file the GalreNor screens copy to the exam
 	public void GenerateCalculationsIniFile()
 	{
 		if (string.IsNullOrEmpty(this.sCalculationsPath))
@@ -874,7 +874,7 @@ internal partial class USImageGraphics
 		Directory.CreateDirectory(this.sCalculationsPath);
 		using (CIniFile ini = new CIniFile())
 		{
-			ini.OpenConfigFile(Path.Combine(this.sCalculationsPath, "Calculations.ini"), (sbyte)'a');
+			ini.OpenConfigFile(Path.Combine(this.sCalculationsPath, "calculations.txt"), (sbyte)'a');
 			string section = this.m_sCalculationsType;
 			ini.WritePrflString(section, "Date", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 			for (int i = 0; i < this.fDistanceMeasurement.Count; i++)
@@ -888,7 +888,7 @@ internal partial class USImageGraphics
 		}
 	}
 
-	// Saves the measured image as CalculationN.jpg in the calculations folder
+	// Saves the measured image as CalcImageN.jpg in the calculations folder
 	public void SaveCalculationsImage()
 	{
 		if (string.IsNullOrEmpty(this.sCalculationsPath))
@@ -901,7 +901,7 @@ internal partial class USImageGraphics
 			Directory.CreateDirectory(this.sCalculationsPath);
 			using (Bitmap copy = new Bitmap(bmp))
 			{
-				copy.Save(Path.Combine(this.sCalculationsPath, string.Format("Calculation{0}.jpg", this.IncrCalcIdx())), ImageFormat.Jpeg);
+				copy.Save(Path.Combine(this.sCalculationsPath, string.Format("CalcImage{0}.jpg", this.IncrCalcIdx())), ImageFormat.Jpeg);
 			}
 		}
 	}

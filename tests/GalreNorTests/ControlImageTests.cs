@@ -335,6 +335,24 @@ public class ControlImageTests
         });
     }
 
+    [Fact]
+    public void MmodeSharesTheViewWithTheImageAndRecordsTheMiddleLine()
+    {
+        WithControl(control =>
+        {
+            Scan(control, 500);
+            int height = control.GetImageBitmap().Height;
+            Assert.True(control.SetMmode(true));
+            Scan(control, 800);
+            Assert.True(control.GetMmode());
+            Assert.InRange(control.GetImageBitmap().Height, height / 2 - 2, height / 2 + 2);
+            Assert.Equal(127 / 2, control.MmodeVectorNumber);
+            Assert.InRange(control.MmodeDistance, 1, control.GetDepth());
+            Assert.True(control.SetMmode(false));
+            Assert.Equal(height, control.GetImageBitmap().Height);
+        });
+    }
+
     // depth (pixels) of the reflector on the middle line (x = 0 mm, depth 15 mm in the simulated probe)
     static double ReflectorRow(Bitmap bmp)
     {
@@ -355,10 +373,10 @@ public class ControlImageTests
             double row = ReflectorRow(control.GetImageBitmap());
             Assert.InRange(row * control.GetMMPerPixel(), 14.0, 16.0);
 
-            Module1.SetProbeDepth(depth / 2);
+            control.SetDepth(depth / 2);
             Scan(control, 600);
             double deeperRow = ReflectorRow(control.GetImageBitmap());
-            Module1.SetProbeDepth(depth);
+            control.SetDepth(depth);
             Assert.InRange(deeperRow * control.GetMMPerPixel(), 14.0, 16.0);
             Assert.InRange(deeperRow / row, 1.8, 2.2);
         });

@@ -4,6 +4,7 @@ using CustomizationLibrary;
 using UtilsLibrary;
 using Xunit;
 
+[Collection("SimulatedProbe")]
 public class CustomerTests
 {
     static readonly string Folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MIDEREN";

@@ -182,7 +182,7 @@ public class MeasurementTests
             Assert.True(volume > 5f);
             Assert.Equal(string.Format("V: {0,4:d} ml", (int)(volume + 0.5)), messages[2]);
             Assert.False(Module1.GetPerformingCalculations());
-            Assert.True(File.Exists(Path.Combine(folder, "Calculations.ini")));
+            Assert.True(File.Exists(Path.Combine(folder, "calculations.txt")));
             h.Control.StopCalculations();
         }
     }

@@ -29,6 +29,33 @@ namespace UltrasoundControl
             GC.KeepAlive(this);
         }
 
+        // this function sets the imaging depth in mm; a running scan restarts with it
+        public void SetDepth(int depth)
+        {
+            bool scanning = IsScanning;
+            if (scanning) StopProbe();
+            Module1.SetProbeDepth(depth);
+            if (scanning) StartProbe();
+
+            // we need to keep the object from getting garbage collected so that event handling is preserved
+            GC.KeepAlive(this);
+        }
+
+        // this function sets the transmit frequency by its index; a running scan restarts with it
+        public void SetFrequencyIndex(int index)
+        {
+            bool scanning = IsScanning;
+            if (scanning) StopProbe();
+            if (Module1.SetProbeFrequencyByIndex(index))
+            {
+                iProbeFrequencyIdx = index;
+            }
+            if (scanning) StartProbe();
+
+            // we need to keep the object from getting garbage collected so that event handling is preserved
+            GC.KeepAlive(this);
+        }
+
         // this function returns the name of the selected probe ("" when no probe is attached)
         public string GetCurrentProbeName()
         {

@@ -110,6 +110,8 @@ namespace UltrasoundControl
         // hands the picture box to the image and starts watching for new images
         private unsafe void SetImageWindow()
         {
+            iDisplayWidth = pictureBox1.Width;
+            iDisplayHeight = pictureBox1.Height;
             Module1.SetImageHandle((WindowHandle*)pictureBox1.Handle.ToPointer());
             Module1.SetControlsGraphics(pictureBox1.CreateGraphics());
             timerImageWasUpdated.Start();
@@ -1998,6 +2000,8 @@ namespace UltrasoundControl
         private void UltrasoundControl_Resize(object sender, System.EventArgs e)
         {
             pictureBox1.Size = this.Size; // now have the image always the size of the ultrasound control
+            iDisplayWidth = pictureBox1.Width;
+            iDisplayHeight = pictureBox1.Height;
 
             // we need to keep the object from getting garbage collected so that event handling is preserved
             GC.KeepAlive(this);
