@@ -178,4 +178,18 @@ public class ControlProbeTests
             simprobe_set_present(1);
         }
     }
+
+    [Fact]
+    public void ProbeTestFindsNoBadVectorsAndTheVersionsAreTheAssemblies()
+    {
+        WithControl(control =>
+        {
+            control.SelectThisProbe(0);
+            Assert.True(control.TestProbe());
+            Assert.Empty(control.GetBadVectorsList());
+            Assert.Equal("1.0.0.0", control.GetComponentVersion());
+            Assert.Equal("1.0.0.0", control.GetBaseLibraryVersion());
+            Assert.Equal("1.0.0.0", control.GetProbeLibraryVersion());
+        });
+    }
 }
