@@ -10,6 +10,11 @@
  * phantom (x = lateral mm from the array centre, z = depth mm):
  *   speckled tissue everywhere; point reflectors at (-10,10), (0,15), (10,35);
  *   a dark round region (a vessel, radius 4) at (2,25), with flow toward the probe in CFM mode.
+ * B/RF echoes follow the receive and transmit registers (log scale, 5 grey steps per dB): gain in
+ * dB = 0.2 x (digital gain 0x300 + TGC start 0x301 + the TGC increments 0x308..0x30F, increment s
+ * ramping by twice its value over samples 128 s..128 s + 127 of the 1024-sample line); the tissue
+ * and reflector echoes (not the vessel's noise floor) move by 20 log(HV data 0x601 / 153), 153 being
+ * the probe's own 60 V the program sends at start. All zero gains and 153 give the image as before.
  *
  * Test hooks (call with [DllImport("libprobe_stub.so")] from a test, or through the mapped name):
  *   void simprobe_set_button(int pressed)   press (1) / release (0) the probe's hardware button
@@ -81,6 +86,7 @@ __attribute__((constructor)) static void init(void)
     reg[0x104] = 1;  /* Rx frequency class: normal */
     reg[0x500] = 73; /* sampler step: 60 mm over 1024 samples */
     reg[6] = 122;    /* SeqPrf: 15 frames/s at 127 lines */
+    reg[0x601] = 153; /* high voltage: the probe's own 60 V, as the program sends it */
 }
 
 void simprobe_set_button(int pressed) { button_pressed = pressed != 0; }
@@ -246,17 +252,25 @@ static double in_vessel(double x, double z) /* 1 at the centre, 0 at the wall an
     double r2 = ((x - vessel_x) * (x - vessel_x) + (z - vessel_z) * (z - vessel_z)) / (vessel_r * vessel_r);
     return r2 < 1 ? 1 - r2 : 0;
 }
-static double echo(int line, int lines, double z) /* 8-bit log-compressed amplitude */
+static double gain_db(double z) /* receive gain at depth z: digital gain + TGC curve, 0.2 dB per unit */
+{
+    double step = z / (sample_mm() * 128), g = (int8_t)reg[0x300] + (int8_t)reg[0x301];
+    for (int s = 0; s < 8 && step > s; s++) /* increment s ramps over samples 128 s .. 128 s + 127 */
+        g += 2 * (int8_t)reg[0x308 + s] * (step - s < 1 ? step - s : 1);
+    return g * 0.2;
+}
+static double echo(int line, int lines, double z) /* 8-bit log-compressed amplitude, 5 steps per dB */
 {
     double x = line_x(line, lines);
-    double a = 55 + 50 * (hash(line * 997 / (lines > 1 ? lines - 1 : 1), (uint32_t)(z / 0.15)) / 4294967296.0);
+    double tx = 100 * log10((reg[0x601] ? reg[0x601] : 1) / 153.0); /* transmit level: 20 log(V / 60 V) */
+    double a = 55 + tx + 50 * (hash(line * 997 / (lines > 1 ? lines - 1 : 1), (uint32_t)(z / 0.15)) / 4294967296.0);
     double r2 = (x - vessel_x) * (x - vessel_x) + (z - vessel_z) * (z - vessel_z);
     if (r2 < vessel_r * vessel_r)
-        a = 4;
+        a = 4; /* no echo: the receiver's noise floor */
     for (int i = 0; i < 3; i++)
         if (fabs(x - reflectors[i][0]) < 0.45 && fabs(z - reflectors[i][1]) < 0.4)
-            a = 250;
-    a += 8 * noise() - 4;
+            a = 250 + tx;
+    a += 8 * noise() - 4 + 5 * gain_db(z);
     return a < 0 ? 0 : a > 254 ? 254 : a;
 }
 

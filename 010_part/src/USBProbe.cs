@@ -284,7 +284,7 @@ internal partial class USBProbe : IDisposable
 
     public void SetGains(int iTGC1, int iTGC2, int iTGC3)
     {
-        int num = GetProbeMaxDepth(iProbeIndex);
+        int num = GetProbeMaxDepth(iProbeIndex) / 10; // the depth is in mm, the TGC steps are laid out per cm
         int first = 0;
         int second = 1;
         int third = 2;

@@ -381,4 +381,39 @@ public class ControlImageTests
             Assert.InRange(deeperRow / row, 1.8, 2.2);
         });
     }
+
+    // mean grey of the image rows between two depths (mm)
+    static double BandMean(UltrasoundArrayControl control, double fromMm, double toMm)
+    {
+        Bitmap bmp = control.GetImageBitmap();
+        byte[] grey = Pixels(bmp);
+        double mm = control.GetMMPerPixel();
+        return Enumerable.Range(0, grey.Length).Where(i => i / bmp.Width * mm >= fromMm && i / bmp.Width * mm < toMm).Average(i => (double)grey[i]);
+    }
+
+    [Fact]
+    public void FarFieldGainBrightensItsRangeStepAndVoltageTheEchoes()
+    {
+        WithControl(control =>
+        {
+            // at this probe's 80 mm the program gives near, mid and far to range steps 1-2, 3-4 and 5-6
+            // (10 mm each on the simulated line)
+            control.SetNearFieldGain(25);
+            control.SetMidFieldGain(25);
+            control.SetFarFieldGain(25);
+            Scan(control, 600);
+            double shallow = BandMean(control, 2, 9), deep = BandMean(control, 60, 70);
+            control.SetFarFieldGain(40);
+            Scan(control, 600);
+            double shallowFar = BandMean(control, 2, 9), deepFar = BandMean(control, 60, 70);
+            Assert.True(deepFar - deep > shallowFar - shallow + 20, deep + " -> " + deepFar + ", " + shallow + " -> " + shallowFar);
+
+            control.SetVoltage(20);
+            Scan(control, 600);
+            double low = BandMean(control, 2, 9);
+            control.SetVoltage(50);
+            Scan(control, 600);
+            Assert.True(BandMean(control, 2, 9) > low + 15, low + " -> " + BandMean(control, 2, 9));
+        });
+    }
 }
