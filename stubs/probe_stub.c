@@ -92,13 +92,18 @@ __attribute__((constructor)) static void init(void)
 void simprobe_set_button(int pressed) { button_pressed = pressed != 0; }
 int simprobe_is_present(void) { return present; }
 int simprobe_get_register(int addr) { return addr >= 0 && addr < (int)sizeof reg ? reg[addr] : -1; }
-void simprobe_set_present(int p)
+static int wake_reads(void)
 {
     pthread_mutex_lock(&mtx);
-    present = p != 0;
     abort_gen++;
     pthread_cond_broadcast(&cond);
     pthread_mutex_unlock(&mtx);
+    return 1;
+}
+void simprobe_set_present(int p)
+{
+    present = p != 0;
+    wake_reads();
 }
 
 /* ---- setupapi.dll ---- */
@@ -162,14 +167,6 @@ int WinUsb_QueryPipe(void *usb, uint8_t alt, uint8_t index, PIPE_INFO *p)
     return 1;
 }
 int WinUsb_SetPipePolicy(void *usb, uint8_t pipe, uint32_t type, uint32_t len, void *value) { return 1; }
-static int wake_reads(void)
-{
-    pthread_mutex_lock(&mtx);
-    abort_gen++;
-    pthread_cond_broadcast(&cond);
-    pthread_mutex_unlock(&mtx);
-    return 1;
-}
 int WinUsb_AbortPipe(void *usb, uint8_t pipe) { return wake_reads(); }
 int WinUsb_FlushPipe(void *usb, uint8_t pipe) { return 1; }
 int WinUsb_ResetPipe(void *usb, uint8_t pipe) { return 1; }
@@ -264,8 +261,7 @@ static double echo(int line, int lines, double z) /* 8-bit log-compressed amplit
     double x = line_x(line, lines);
     double tx = 100 * log10((reg[0x601] ? reg[0x601] : 1) / 153.0); /* transmit level: 20 log(V / 60 V) */
     double a = 55 + tx + 50 * (hash(line * 997 / (lines > 1 ? lines - 1 : 1), (uint32_t)(z / 0.15)) / 4294967296.0);
-    double r2 = (x - vessel_x) * (x - vessel_x) + (z - vessel_z) * (z - vessel_z);
-    if (r2 < vessel_r * vessel_r)
+    if (in_vessel(x, z) > 0)
         a = 4; /* no echo: the receiver's noise floor */
     for (int i = 0; i < 3; i++)
         if (fabs(x - reflectors[i][0]) < 0.45 && fabs(z - reflectors[i][1]) < 0.4)

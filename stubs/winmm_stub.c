@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Windows multimedia library (winmm.dll) and the sound device behind it, for the
  * imaging control's voice recording (009 Module1.13.cs). It implements the MCI "waveaudio" device
- * calls the code uses: mciSendStringW, mciSendCommandW (close/stop/pause/resume), mciGetDeviceIDW and
+ * calls the code uses: mciSendStringW, mciSendCommandW (close), mciGetDeviceIDW and
  * mciGetErrorStringW. The microphone is a WAV file (env WINMM_STUB_INPUT, PCM, read in a loop) or,
  * without one, a 440 Hz tone (11025 Hz, 8-bit mono, the waveaudio default). The loudspeaker is a WAV
  * file (env WINMM_STUB_OUTPUT, default $TMPDIR/winmm_stub_output.wav) written in real time while a
@@ -28,9 +28,6 @@
 #define MCIERR_FILE_NOT_SAVED (MCIERR_BASE + 30)
 
 #define MCI_CLOSE 0x0804
-#define MCI_STOP 0x0808
-#define MCI_PAUSE 0x0809
-#define MCI_RESUME 0x0855
 
 enum { ST_STOPPED, ST_RECORDING, ST_PLAYING, ST_PAUSED };
 
@@ -159,8 +156,8 @@ static void join_player(device_t *d) {
     d->has_thread = 0; d->stop_thread = 0;
 }
 static void stop_device(device_t *d) {
-    if (d->state == ST_RECORDING) record_until_now(d);
-    if (d->state == ST_PLAYING) play_until_now(d);
+    record_until_now(d);
+    play_until_now(d);
     join_player(d);
     finish_output(d);
     d->state = ST_STOPPED;
@@ -209,10 +206,6 @@ static const char *opt(char **tok, int n, const char *key) {
     for (int i = 2; i + 1 < n; i++) if (!strcasecmp(tok[i], key)) return tok[i + 1];
     return NULL;
 }
-static int has(char **tok, int n, const char *key) {
-    for (int i = 2; i < n; i++) if (!strcasecmp(tok[i], key)) return 1;
-    return 0;
-}
 
 static uint32_t command(char **tok, int n, uint16_t *ret, uint32_t retlen) {
     if (n < 2) return MCIERR_MISSING_PARAMETER;
@@ -234,14 +227,10 @@ static uint32_t command(char **tok, int n, uint16_t *ret, uint32_t retlen) {
         reply(ret, retlen, "1");
         return 0;
     }
-    if (!strcasecmp(tok[1], "all") && !strcasecmp(cmd, "close")) {
-        for (int i = 0; i < 8; i++) if (devs[i].used) close_device(&devs[i]);
-        return 0;
-    }
     device_t *d = find(tok[1]);
     if (!d) return MCIERR_INVALID_DEVICE_NAME;
     if (!strcasecmp(cmd, "close")) { close_device(d); return 0; }
-    if (!strcasecmp(cmd, "set") || !strcasecmp(cmd, "seek")) return 0;  /* time format is always milliseconds */
+    if (!strcasecmp(cmd, "set")) return 0;  /* time format is always milliseconds */
     if (!strcasecmp(cmd, "record")) {
         stop_device(d);
         const char *from = opt(tok, n, "from"), *to = opt(tok, n, "to");
@@ -249,11 +238,6 @@ static uint32_t command(char **tok, int n, uint16_t *ret, uint32_t retlen) {
         d->done_ms = bytes_to_ms(d, d->len);
         d->target_ms = to ? atof(to) : d->done_ms + 3600000.0;
         d->t0 = now_ms(); d->state = ST_RECORDING;
-        if (has(tok, n, "wait")) {
-            double left = d->target_ms - d->done_ms;
-            pthread_mutex_unlock(&lock); if (left > 0) usleep((useconds_t)(left * 1000)); pthread_mutex_lock(&lock);
-            record_until_now(d);
-        }
         return 0;
     }
     if (!strcasecmp(cmd, "play")) {
@@ -268,16 +252,13 @@ static uint32_t command(char **tok, int n, uint16_t *ret, uint32_t retlen) {
         d->out = fopen(path, "wb+");
         if (d->out) { uint8_t h[44] = {0}; fwrite(h, 1, 44, d->out); }
         d->t0 = now_ms(); d->state = ST_PLAYING; d->stop_thread = 0;
-        if (has(tok, n, "wait")) {
-            pthread_mutex_unlock(&lock); usleep((useconds_t)((d->target_ms - d->done_ms) * 1000)); pthread_mutex_lock(&lock);
-            play_until_now(d);
-        } else if (pthread_create(&d->thread, NULL, player, d) == 0) d->has_thread = 1;
+        if (pthread_create(&d->thread, NULL, player, d) == 0) d->has_thread = 1;
         return 0;
     }
     if (!strcasecmp(cmd, "stop")) { stop_device(d); return 0; }
     if (!strcasecmp(cmd, "pause")) {
-        if (d->state == ST_RECORDING) record_until_now(d);
-        if (d->state == ST_PLAYING) play_until_now(d);
+        record_until_now(d);
+        play_until_now(d);
         if (d->state == ST_RECORDING || d->state == ST_PLAYING) { d->paused_from = d->state; d->state = ST_PAUSED; }
         return 0;
     }
@@ -287,20 +268,17 @@ static uint32_t command(char **tok, int n, uint16_t *ret, uint32_t retlen) {
     }
     if (!strcasecmp(cmd, "status")) {
         if (n < 3) return MCIERR_MISSING_PARAMETER;
-        if (d->state == ST_RECORDING) record_until_now(d);
-        if (d->state == ST_PLAYING) play_until_now(d);
+        record_until_now(d);
+        play_until_now(d);
         char buf[64];
         if (!strcasecmp(tok[2], "length")) snprintf(buf, sizeof buf, "%u", (unsigned)(bytes_to_ms(d, d->len) + 0.5));
-        else if (!strcasecmp(tok[2], "position")) snprintf(buf, sizeof buf, "%u", (unsigned)(d->done_ms + 0.5));
-        else if (!strcasecmp(tok[2], "mode"))
-            snprintf(buf, sizeof buf, "%s", d->state == ST_RECORDING ? "recording" : d->state == ST_PLAYING ? "playing" : d->state == ST_PAUSED ? "paused" : "stopped");
         else return MCIERR_UNRECOGNIZED_COMMAND;
         reply(ret, retlen, buf);
         return 0;
     }
     if (!strcasecmp(cmd, "save")) {
         if (n < 3) return MCIERR_MISSING_PARAMETER;
-        if (d->state == ST_RECORDING) record_until_now(d);
+        record_until_now(d);
         char path[1024]; snprintf(path, sizeof path, "%s", tok[2]); local_path(path);
         return write_wav(path, d) ? 0 : MCIERR_FILE_NOT_SAVED;
     }
@@ -327,11 +305,6 @@ uint32_t mciSendCommandW(uint32_t id, uint32_t msg, uint32_t flags, uint32_t par
     device_t *d = find_id(id);
     if (!d) r = MCIERR_INVALID_DEVICE_NAME;
     else if (msg == MCI_CLOSE) close_device(d);
-    else if (msg == MCI_STOP) stop_device(d);
-    else if (msg == MCI_PAUSE || msg == MCI_RESUME) {
-        char a[64], b[8], *tok[2] = { msg == MCI_PAUSE ? strcpy(b, "pause") : strcpy(b, "resume"), strcpy(a, d->alias) };
-        r = command(tok, 2, NULL, 0);
-    }
     else r = MCIERR_UNSUPPORTED_FUNCTION;
     pthread_mutex_unlock(&lock);
     return r;

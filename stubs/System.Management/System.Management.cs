@@ -3,15 +3,13 @@
 // key, msfinal.pub) and is copied beside the assemblies on non-Windows builds only: Mono loads it from
 // there before its own GAC copy, so the project's WMI code runs unchanged. It answers from the
 // simulated probe (stubs/probe_stub.c): the Win32_PnPEntity query lists the probe while it is
-// plugged in, and event watchers raise EventArrived when it is plugged in (queries naming
-// EventType = 2 or __InstanceCreationEvent) or unplugged (EventType = 3 or __InstanceDeletionEvent).
-// Only the members the project's WMI calls use are here.
+// plugged in. Only the members the project's WMI calls use are here; ManagementEventWatcher is only
+// declared by the project (its fields are never made), so it is an empty type.
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Threading;
 
 [assembly: AssemblyVersion("4.0.0.0")]
 
@@ -38,8 +36,6 @@ namespace System.Management
             get { return props[propertyName]; }
             set { props[propertyName] = value; }
         }
-
-        public object GetPropertyValue(string propertyName) { return this[propertyName]; }
     }
 
     public class ManagementObject : ManagementBaseObject
@@ -47,46 +43,10 @@ namespace System.Management
         public ManagementObject() { }
     }
 
-    public abstract class ManagementQuery
-    {
-        public virtual string QueryString { get; set; }
-    }
-
-    public class ObjectQuery : ManagementQuery
-    {
-        public ObjectQuery() { }
-        public ObjectQuery(string query) { QueryString = query; }
-    }
-
-    public class EventQuery : ManagementQuery
-    {
-        public EventQuery() { }
-        public EventQuery(string query) { QueryString = query; }
-    }
-
-    public class WqlEventQuery : EventQuery
-    {
-        public WqlEventQuery() { }
-        public WqlEventQuery(string queryOrEventClassName)
-        {
-            QueryString = queryOrEventClassName.TrimStart().StartsWith("select", StringComparison.OrdinalIgnoreCase)
-                ? queryOrEventClassName : "select * from " + queryOrEventClassName;
-        }
-        public WqlEventQuery(string eventClassName, string condition) : this(eventClassName, TimeSpan.Zero, condition) { }
-        public WqlEventQuery(string eventClassName, TimeSpan withinInterval) : this(eventClassName, withinInterval, null) { }
-        public WqlEventQuery(string eventClassName, TimeSpan withinInterval, string condition)
-        {
-            QueryString = "select * from " + eventClassName
-                + (withinInterval > TimeSpan.Zero ? " within " + withinInterval.TotalSeconds : "")
-                + (string.IsNullOrEmpty(condition) ? "" : " where " + condition);
-        }
-    }
-
     public class ManagementObjectSearcher : Component
     {
         private readonly string query;
 
-        public ManagementObjectSearcher(string queryString) { query = queryString; }
         public ManagementObjectSearcher(string scope, string queryString) { query = queryString; }
 
         public ManagementObjectCollection Get()
@@ -105,9 +65,7 @@ namespace System.Management
         {
             var o = new ManagementObject();
             o["PNPDeviceID"] = id;
-            o["DeviceID"] = id;
             o["Name"] = name;
-            o["Description"] = name;
             return o;
         }
     }
@@ -141,68 +99,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementEventArgs : EventArgs
-    {
-        internal ManagementEventArgs() { }
-    }
-
-    public class EventArrivedEventArgs : ManagementEventArgs
-    {
-        internal EventArrivedEventArgs(ManagementBaseObject e) { NewEvent = e; }
-        public ManagementBaseObject NewEvent { get; }
-    }
-
-    public delegate void EventArrivedEventHandler(object sender, EventArrivedEventArgs e);
-
     public class ManagementEventWatcher : Component
     {
-        private Timer timer;
-        private bool wasPresent;
-
-        public ManagementEventWatcher() : this((EventQuery)null) { }
-        public ManagementEventWatcher(string query) : this(new EventQuery(query)) { }
-        public ManagementEventWatcher(EventQuery query) { Query = query ?? new EventQuery(); }
-
-        public EventQuery Query { get; set; }
-
-        public event EventArrivedEventHandler EventArrived;
-
-        public void Start()
-        {
-            wasPresent = SimProbe.Present;
-            if (timer == null)
-                timer = new Timer(Poll, null, 200, 200);
-        }
-
-        public void Stop()
-        {
-            timer?.Dispose();
-            timer = null;
-        }
-
-        private void Poll(object state)
-        {
-            bool present = SimProbe.Present;
-            if (present == wasPresent)
-                return;
-            wasPresent = present;
-            string q = (Query.QueryString ?? "").Replace(" ", "").ToLowerInvariant();
-            bool wantArrival = q.Contains("eventtype=2") || q.Contains("__instancecreationevent");
-            bool wantRemoval = q.Contains("eventtype=3") || q.Contains("__instancedeletionevent");
-            if (!wantArrival && !wantRemoval)
-                wantArrival = wantRemoval = true;
-            if (present ? !wantArrival : !wantRemoval)
-                return;
-            var e = new ManagementBaseObject();
-            e["EventType"] = (ushort)(present ? 2 : 3);
-            e["TargetInstance"] = ManagementObjectSearcher.Entity(SimProbe.PnpDeviceId, "Fenvario USB2 Probe");
-            EventArrived?.Invoke(this, new EventArrivedEventArgs(e));
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            Stop();
-            base.Dispose(disposing);
-        }
     }
 }
