@@ -18,11 +18,8 @@ namespace GalreNor.App
             base.OnStartup(e);
 
             string[] args = e.Args;
-            CUSTOMERTYPE customertype = CUSTOMERTYPE.NONE;
-            if (args.Length > 0 && !Enum.TryParse(args[0], true, out customertype))
-            {
-                customertype = CUSTOMERTYPE.NONE;
-            }
+            CUSTOMERTYPE customertype = CUSTOMERTYPE.NONE; // also what a failed parse leaves
+            if (args.Length > 0) Enum.TryParse(args[0], true, out customertype);
             CustomInterface customInterface = new CustomInterface(customertype, args.Length > 1 ? args[1] : "");
             if (args.Length > 2) customInterface.sCustomerPatientName = args[2];
             if (args.Length > 3) customInterface.sCustomerPatientID = args[3];

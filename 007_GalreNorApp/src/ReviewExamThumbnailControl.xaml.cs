@@ -548,9 +548,9 @@ namespace GalreNor.App
         private void ReviewButtonSaveChanges_Click(object sender, RoutedEventArgs e)
         {
             AddThumbnailImage();
-            string filename = sImageFolder + @"\" + "image1.jpg";
+            string filename = sImageFolder + @"\" + "Image1.jpg";
             reportMgr.CopyFileToPatientExamFolder(filename);
-            filename = sImageFolder + @"\" + "image1.bs";
+            filename = sImageFolder + @"\" + "Image1.bs";
             reportMgr.CopyFileToPatientExamFolder(filename);
         }
 

@@ -61,6 +61,7 @@ namespace GalreNor.App
         {
             if (SettingsComboBoxClinician.SelectedIndex >= 0)
             {
+                userSettingsFile.ReadUserSettingsIniFile(); // other screens write the file too
                 sClinician = SettingsComboBoxClinician.SelectedItem.ToString();
                 if (userSettingsFile.UserPrefClinicianIdx != SettingsComboBoxClinician.SelectedIndex)
                 {
@@ -74,6 +75,7 @@ namespace GalreNor.App
         {
             if (SettingsComboBoxFacility.SelectedIndex >= 0)
             {
+                userSettingsFile.ReadUserSettingsIniFile(); // other screens write the file too
                 sFacility = SettingsComboBoxFacility.SelectedItem.ToString();
                 if (userSettingsFile.UserPrefFacilityIdx != SettingsComboBoxFacility.SelectedIndex)
                 {
@@ -85,6 +87,7 @@ namespace GalreNor.App
 
         private void SettingsViewBladderModeCheckBox_Click(object sender, RoutedEventArgs e)
         {
+            userSettingsFile.ReadUserSettingsIniFile();
             userSettingsFile.UserPrefDisplayReference = SettingsViewBladderModeCheckBox.IsChecked == true;
             userSettingsFile.WriteUserSettingsIniFile();
 
