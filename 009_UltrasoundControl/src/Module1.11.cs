@@ -111,15 +111,16 @@ internal unsafe partial class Module1
   }
 
   // probe strings written by the probe library into a narrow buffer
-  internal static unsafe string GetCurrentProbeName()
+  internal static string GetCurrentProbeName()
   {
-    if (prbGetNumberAttachedProbes() <= 0)
-    {
-      return "";
-    }
+    return prbGetNumberAttachedProbes() <= 0 ? "" : GetProbeName(GetProbeIndex());
+  }
+
+  internal static unsafe string GetProbeName(int index)
+  {
     sbyte* buffer = (sbyte*)dry(64u);
     buffer[0] = 0;
-    prbGetProbeName(GetProbeIndex(), buffer);
+    prbGetProbeName(index, buffer);
     string name = new string(buffer);
     drx(buffer);
     return name;

@@ -2072,12 +2072,7 @@ internal partial class Module1
 	/// </summary>
 	internal unsafe static void* CreateFileMappingW(void* p0, _SECURITY_ATTRIBUTES* p1, uint p2, uint p3, uint p4, char* p5)
 	{
-		byte* block = (byte*)Marshal.AllocHGlobal((IntPtr)(long)p4);
-		for (uint i = 0; i < p4; i++)
-		{
-			block[i] = 0;
-		}
-		return block;
+		return calloc(p4, 1u);
 	}
 
 	/// <summary>

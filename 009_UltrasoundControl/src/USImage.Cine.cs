@@ -19,7 +19,7 @@ internal unsafe partial class USImage
     public void SaveCineLoopToMPEG(string filename)
     {
         // the frames of the cine loop, as the cine player shows them
-        int frames = Module1.GetCineFromFile() ? iTotalCineFrames : m_iLastFrameIdx + 1;
+        int frames = m_iLastFrameIdx + 1;
         if (frames <= 0 || bSavingMPEG)
             return;
 
@@ -30,8 +30,7 @@ internal unsafe partial class USImage
         int oldFrameIdx = m_iCurrentFrameIdx;
 
         procMPEG = GetMPEGProcess();
-        string folder = procMPEG.StartInfo.WorkingDirectory.Replace('\\', Path.DirectorySeparatorChar);
-        procMPEG.StartInfo.WorkingDirectory = folder;
+        string folder = procMPEG.StartInfo.WorkingDirectory;
         Directory.CreateDirectory(folder);
 
         try
@@ -44,12 +43,13 @@ internal unsafe partial class USImage
                 iCurrentMPEGConversionTime = (int)conversionWatch.ElapsedMilliseconds;
             }
 
-            int fps = m_iFPS > 0 ? m_iFPS : 25;
+            int fps = Module1.GetCineFromFile() ? Module1.GetCineFrameRate() : m_iFPS;
+            if (fps <= 0)
+                fps = 25;
             string ext = Path.GetExtension(filename).ToLowerInvariant();
             // MPEG-1/2 streams allow only the standard frame rates
             string rate = (ext == ".mpg" || ext == ".mpeg") && fps != 24 && fps != 25 && fps != 30 && fps != 50 && fps != 60 ? " -r 25" : "";
 
-            procMPEG.StartInfo.UseShellExecute = false;
             procMPEG.StartInfo.Arguments = string.Format("-y -loglevel error -framerate {0} -i cine%05d.bmp -vf \"pad=ceil(iw/2)*2:ceil(ih/2)*2\" -pix_fmt yuv420p{1} \"{2}\"",
                 fps, rate, Path.GetFullPath(filename));
             procMPEG.Start();
@@ -58,7 +58,7 @@ internal unsafe partial class USImage
                 iCurrentMPEGConversionTime = (int)conversionWatch.ElapsedMilliseconds;
             }
 
-            if (procMPEG.ExitCode == 0 && bAudioRecorded && File.Exists(Module1.GetAudioRecordingFileName()))
+            if (procMPEG.ExitCode == 0 && bAudioRecorded)
             {
                 SaveAudioWithMPEG(filename);
             }
@@ -100,8 +100,6 @@ internal unsafe partial class USImage
         bool saved = false;
         using (Process proc = GetMPEGProcess())
         {
-            proc.StartInfo.WorkingDirectory = proc.StartInfo.WorkingDirectory.Replace('\\', Path.DirectorySeparatorChar);
-            proc.StartInfo.UseShellExecute = false;
             proc.StartInfo.Arguments = string.Format("-y -loglevel error -i \"{0}\" -i \"{1}\" -map 0:v -map 1:a -c:v copy \"{2}\"", video, audio, withAudio);
             proc.Start();
             proc.WaitForExit();

@@ -233,7 +233,7 @@ internal unsafe partial class USImage
         float scale = (float)ImageRect.Height / bmp.Height;
 
         Module1.InitializeAutoBladderBitmap(bmp, iImgXOff, iImgYOff);
-        Module1.AutomaticBladderVolumeCalculation(bmp, m_iFrameCounter, scanConverter.ZeroOfYScale, scale, m_bVolumeDisplayed, &quality);
+        Module1.AutomaticBladderVolumeCalculation(bmp, m_iCurrentFrameIdx, scanConverter.ZeroOfYScale, scale, m_bVolumeDisplayed, &quality);
         iAutoVolumeQuality = quality;
         m_bVolumeDisplayed = true;
     }

@@ -166,11 +166,15 @@ internal unsafe partial class USImage
         RebuildScanConverterCore();
     }
 
+    // the depth of the shown image: the file's when a saved image or cine is shown, else the probe's
+    int GetImageDepth()
+    {
+        return (Module1.GetImageFromFile() || Module1.GetCineFromFile()) ? Module1.GetFileDepth() : Module1.prbGetDepth();
+    }
+
     void RebuildScanConverterCore()
     {
-        int depth = Module1.prbGetDepth();
-        if (Module1.GetImageFromFile() || Module1.GetCineFromFile())
-            depth = Module1.GetFileDepth();
+        int depth = GetImageDepth();
         int cfmDepth = iDepthCFMBox;
 
         scanConverter.HardInitScanConverter(depth, SC_IMAGE_WIDTH, SC_IMAGE_HEIGHT, Module1.GetSteeringAngle(), cfmDepth, ref scan2D, ref imageBuilding);
@@ -443,23 +447,21 @@ internal unsafe partial class USImage
 
     public void DrawNewImageGraphics()
     {
-        int depth = Module1.prbGetDepth();
-        if (Module1.GetImageFromFile() || Module1.GetCineFromFile())
-            depth = Module1.GetFileDepth();
+        int depth = GetImageDepth();
 
         // linear scale (grid), depth and frequency labels and the centre line
         if (Module1.GetGrid() > 0)
             LinearScale(Module1.GetGrid(), depth);
         DisplayProbeDepth(gDisplayGraphics, depth);
-        DisplayProbeFrequency(gDisplayGraphics, Module1.prbGetProbeCurrentFrequency());
+        bool fromFile = Module1.GetImageFromFile() || Module1.GetCineFromFile();
+        DisplayProbeFrequency(gDisplayGraphics, fromFile ? Module1.fFileFrequency : Module1.prbGetProbeCurrentFrequency());
         if (Module1.GetCenterline())
         {
             int x = ImageRect.X + ImageRect.Width / 2;
             gDisplayGraphics.DrawLine(YellowPen, x, ImageRect.Y, x, ImageRect.Bottom);
         }
 
-        bgDisplayBuffer.Render(gImageGraphics);
-        MeasurementsOverlay();
+        RefreshDisplay();
 
         GC.KeepAlive(this);
     }
@@ -525,7 +527,7 @@ internal unsafe partial class USImage
 
     void PlayingCineLoop()
     {
-        int frames = Module1.GetCineFromFile() ? iTotalCineFrames : m_iLastFrameIdx + 1;
+        int frames = m_iLastFrameIdx + 1;
         int frameRate = Module1.GetCineFromFile() ? Module1.GetCineFrameRate() : Module1.prbGetProbeFrameRate();
         int frameTime = frameRate > 0 ? 1000 / frameRate : 40;
 

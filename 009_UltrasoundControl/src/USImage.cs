@@ -4263,7 +4263,8 @@ internal unsafe partial class USImage : IDisposable
             proc.StartInfo.FileName = Environment.OSVersion.Platform == PlatformID.Win32NT ? "ffmpeg.exe" : "ffmpeg";
             proc.StartInfo.CreateNoWindow = true;
             proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-            proc.StartInfo.WorkingDirectory = fileUtil.GetApplicationFolder() + @"\MPEG\";
+            proc.StartInfo.UseShellExecute = false;
+            proc.StartInfo.WorkingDirectory = System.IO.Path.Combine(fileUtil.GetApplicationFolder(), "MPEG");
 
             GC.KeepAlive(this);
             return proc;

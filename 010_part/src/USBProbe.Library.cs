@@ -53,11 +53,18 @@ internal partial class USBProbe
         return result;
     }
 
+    // the probe's transmit frequencies in MHz and its focal depths, in buffers the library keeps
+    // (its callers read them and never free them)
+    private unsafe float* pfFrequencies;
+    private unsafe int* piFocalPoints;
+
     // the probe's three transmit frequencies in MHz
     public unsafe float* GetProbeFrequencies(int index)
     {
         int[] array = hwControls.GetFrequency();
-        float* ptr = (float*)Module1.dry((uint)(array.Length * 4));
+        if (pfFrequencies == null)
+            pfFrequencies = (float*)Module1.dry((uint)(array.Length * 4));
+        float* ptr = pfFrequencies;
         for (int i = 0; i < array.Length; i++)
         {
             ptr[i] = (float)(array[i] / 1000000.0);
@@ -108,7 +115,9 @@ internal partial class USBProbe
     public unsafe int* GetProbeFocalPoints(int index)
     {
         int[] array = hwControls.GetFocus();
-        int* ptr = (int*)Module1.dry((uint)(array.Length * 4));
+        if (piFocalPoints == null)
+            piFocalPoints = (int*)Module1.dry((uint)(array.Length * 4));
+        int* ptr = piFocalPoints;
         for (int i = 0; i < array.Length; i++)
         {
             ptr[i] = array[i];

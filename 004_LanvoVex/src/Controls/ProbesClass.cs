@@ -18,7 +18,7 @@ namespace LanvoVex.Controls
         internal uint uiLinesPerArray;
         internal bool bSliptArray;
         internal int iMaxDepth;
-        internal float fltLinearWidth;
+        internal float fltLinearWidth { get { return (uiLinesPerArray - 1) * fltPiezoPitch * 1000f; } }
 
         internal float fltAngle;
         internal float fltPiezoRadius;
@@ -94,9 +94,6 @@ namespace LanvoVex.Controls
             iID = iProbeId;
             uiLinesPerArray = 127;
             bSliptArray = false;
-            eProbeArray = ProbeArray.LINEAR;
-            fltAngle = 0;
-            fltPiezoRadius = 0;
             fltKerf = 0.00003f;
             fltRxKamax = 1.0f;
             fltRxKamin = 0.5f;
@@ -177,7 +174,6 @@ namespace LanvoVex.Controls
                 bSliptArray = true;
                 uiLinesPerArray = 128;
             }
-            fltLinearWidth = (uiLinesPerArray - 1) * fltPiezoPitch * 1000f;
         }
 
         private void SetArray(ProbeArray eArray, float fltPitch, float fltRadius, float fltArrayAngle, byte bytRxFreq, int iDepthMax, int[] aiFreq, int[] aiFoc)
@@ -299,7 +295,6 @@ namespace LanvoVex.Controls
             iLimitDepthFRDoubler = limitFRDbl;
             shHighFRDoubler = highFRDbl;
             shLowFRDoubler = lowFRDbl;
-            fltLinearWidth = (uiLinesPerArray - 1) * fltPiezoPitch * 1000f;
         }
         #endregion
 

@@ -78,6 +78,13 @@ namespace LanvoVex.Imaging
             int iHeight = stConv.SizeBitmap.Height;
             byte[] abytIndex = new byte[iWidth * iHeight];
             int iLines = (int)stConv.uiNbLinesAcq;
+            int iRawLines = Math.Min(iLines, abytRaw.GetLength(0)), iRawSamples = abytRaw.GetLength(1);
+            int iPrevLines = 0, iPrevSamples = 0;
+            if (abytRawPrevious != null)
+            {
+                iPrevLines = Math.Min(iLines, abytRawPrevious.GetLength(0));
+                iPrevSamples = abytRawPrevious.GetLength(1);
+            }
             structInterpolation[] stCurrent = ScanConv.stInterpolation;
             structInterpolation[] stPrevious = ScanConv.stInterpolationXBeam;
             if (abytRawPrevious != null && (abytRaw[0, 0] & 0x1) == 1)
@@ -97,10 +104,10 @@ namespace LanvoVex.Imaging
                     int iEntry = y * stConv.SizeImage.Width + x;
                     if (iX < 0 || iX >= iWidth || iEntry >= stCurrent.Length)
                         continue;
-                    int iValue = SampleB(abytRaw, stCurrent[iEntry], iLines);
+                    int iValue = SampleB(abytRaw, stCurrent[iEntry], iRawLines, iRawSamples);
                     if (abytRawPrevious != null && iEntry < stPrevious.Length)
                     {
-                        int iValue2 = SampleB(abytRawPrevious, stPrevious[iEntry], iLines);
+                        int iValue2 = SampleB(abytRawPrevious, stPrevious[iEntry], iPrevLines, iPrevSamples);
                         if (iValue < 0)
                             iValue = iValue2;
                         else if (iValue2 >= 0)
@@ -151,12 +158,10 @@ namespace LanvoVex.Imaging
         /// <summary>
         /// Interpolated B-mode value of a table entry, or -1 for an empty entry.
         /// </summary>
-        private static int SampleB(Byte[,] abytRaw, structInterpolation st, int iLines)
+        private static int SampleB(Byte[,] abytRaw, structInterpolation st, int iRawLines, int iRawSamples)
         {
             int iLine = st.iSample >> ScanConverter.SHIFT_WEIGTH;
             int iSample = st.iSample & (ScanConverter.CONV_WEIGTH - 1);
-            int iRawLines = Math.Min(iLines, abytRaw.GetLength(0));
-            int iRawSamples = abytRaw.GetLength(1);
             if (st.iSample < 0 || iLine >= iRawLines || iSample >= iRawSamples)
                 return -1;
             int iNextLine = (iLine + 1 < iRawLines) ? iLine + 1 : iLine;

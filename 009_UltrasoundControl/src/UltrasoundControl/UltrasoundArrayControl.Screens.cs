@@ -18,7 +18,7 @@ namespace UltrasoundControl
             int count = Module1.GetProbesNumber();
             for (int index = 0; index < count; index++)
             {
-                if (GetProbeName(index) == probename)
+                if (Module1.GetProbeName(index) == probename)
                 {
                     SelectThisProbe(index);
                     break;
@@ -94,20 +94,6 @@ namespace UltrasoundControl
             }
             GC.KeepAlive(this);
             return serial;
-        }
-
-        private string GetProbeName(int index)
-        {
-            string name;
-            unsafe
-            {
-                sbyte* pArr = (sbyte*)Module1.dry(64);
-                pArr[0] = 0;
-                Module1.prbGetProbeName(index, pArr);
-                name = new string(pArr);
-                Module1.drx(pArr); // free unmanage memory
-            }
-            return name;
         }
 
         // this function sets the image intensity (brightness, -10..10)
