@@ -13,66 +13,20 @@ using Xunit;
 [Collection("SimulatedProbe")]
 public class ControlImageTests
 {
-    // runs the body on a UI thread, with the control in a shown form and its hardware initialised
+    // the control made, initialised and closed by ControlProbeTests.WithControl
     static void WithControl(Action<UltrasoundArrayControl> body)
     {
-        Exception error = null;
-        var thread = new Thread(() =>
+        ControlProbeTests.WithControl(control =>
         {
-            try
-            {
-                using (var form = new Form())
-                {
-                    var control = new UltrasoundArrayControl();
-                    form.Controls.Add(control);
-                    form.Show();
-                    Application.DoEvents();
-                    control.DisableProbeBeep(true);
-                    control.InitializeUltrasoundControlHardware();
-                    control.SetIntensity(0);
-                    control.SetContrast(0);
-                    try
-                    {
-                        body(control);
-                    }
-                    finally
-                    {
-                        if (control.IsScanning)
-                            control.StopProbe();
-                    }
-                }
-            }
-            catch (Exception e)
-            {
-                error = e;
-            }
+            control.DisableProbeBeep(true);
+            control.SetIntensity(0);
+            control.SetContrast(0);
+            body(control);
         });
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        thread.Join();
-        if (error != null)
-            throw new Exception(error.ToString());
-    }
-
-    static void Wait(int milliseconds)
-    {
-        var end = DateTime.Now.AddMilliseconds(milliseconds);
-        while (DateTime.Now < end)
-        {
-            Application.DoEvents();
-            Thread.Sleep(20);
-        }
-    }
-
-    static void Scan(UltrasoundArrayControl control, int milliseconds)
-    {
-        control.StartProbe();
-        Wait(milliseconds);
-        control.StopProbe();
     }
 
     // grey levels of the image bitmap
-    static byte[] Pixels(Bitmap bmp)
+    internal static byte[] Pixels(Bitmap bmp)
     {
         lock (bmp)
         {
@@ -95,13 +49,13 @@ public class ControlImageTests
         WithControl(control =>
         {
             control.StartProbe();
-            Wait(1500);
+            ControlProbeTests.Wait(1500);
             Assert.True(control.IsScanning);
             Assert.True(control.GetFramesPerSecRate() > 0);
             control.StopProbe();
             byte[] first = Pixels(control.GetImageBitmap());
 
-            Scan(control, 1000);
+            ControlProbeTests.Scan(control, 1000);
             byte[] second = Pixels(control.GetImageBitmap());
 
             Assert.True(Differences(first, second) > first.Length / 20);
@@ -115,10 +69,10 @@ public class ControlImageTests
     {
         WithControl(control =>
         {
-            Scan(control, 1000);
+            ControlProbeTests.Scan(control, 1000);
             Assert.True(control.IsFrozen);
             byte[] frozen = Pixels(control.GetImageBitmap());
-            Wait(500);
+            ControlProbeTests.Wait(500);
             Assert.Equal(0, Differences(frozen, Pixels(control.GetImageBitmap())));
         });
     }
@@ -129,7 +83,7 @@ public class ControlImageTests
         WithControl(control =>
         {
             Assert.Equal(16, control.SetCineBufferSize(16));
-            Scan(control, 2000);
+            ControlProbeTests.Scan(control, 2000);
             Assert.Equal(16, control.GetCineBufferSize());
 
             control.DrawCineFrameImage(0);
@@ -143,7 +97,7 @@ public class ControlImageTests
             var shown = new System.Collections.Generic.HashSet<int>();
             for (int i = 0; i < 12; i++)
             {
-                Wait(50);
+                ControlProbeTests.Wait(50);
                 shown.Add(control.GetCineFrameIndex());
             }
             Assert.True(shown.Count >= 3);
@@ -155,13 +109,12 @@ public class ControlImageTests
     [Fact]
     public void RawImageSavedAndOpenedShowsTheSamePixelsAndItsSettings()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "ControlImageTests" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
+        string folder = PatientTests.NewFolder();
         WithControl(control =>
         {
             control.SetIntensity(3);
             control.SetNearFieldGain(7);
-            Scan(control, 1000);
+            ControlProbeTests.Scan(control, 1000);
             control.RefreshImageDisplay();
             byte[] saved = Pixels(control.GetImageBitmap());
             control.SaveRawImage(Path.Combine(folder, "image1.bs"));
@@ -203,8 +156,7 @@ public class ControlImageTests
     [Fact]
     public void CineSavedAndOpenedGivesItsFramesAndSettings()
     {
-        string session = Path.Combine(Path.GetTempPath(), "ControlImageCine" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(session);
+        string session = PatientTests.NewFolder();
         string exchange = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MIDEREN");
         Directory.CreateDirectory(exchange);
         File.WriteAllText(Path.Combine(exchange, "MIDEREN.ini"), "[MIDEREN]\nSession Folder=" + session + "\nCurrent File=loop1.bs\n");
@@ -213,12 +165,13 @@ public class ControlImageTests
             control.SetCineBufferSize(8);
             control.SetIntensity(2);
             control.SetFarFieldGain(5);
-            Scan(control, 1000);
+            ControlProbeTests.Scan(control, 1000);
             control.DrawCineFrameImage(3);
             byte[] recorded = Pixels(control.GetImageBitmap());
             control.SetCustomerType(1);
             control.SaveCustomerCineFile();
             control.SetCustomerType(0);
+            Assert.EndsWith("loop1.cine", new CustomizationLibrary.CustomerMIDEREN().MIDERENCurrentFileName);
 
             control.SetIntensity(0);
             control.SetCineBufferSize(32);
@@ -239,9 +192,7 @@ public class ControlImageTests
         using (var shot = new Bitmap(control.GetScreenshotImage()))
         {
             var grey = new byte[shot.Height, shot.Width];
-            for (int y = 0; y < shot.Height; y++)
-                for (int x = 0; x < shot.Width; x++)
-                    grey[y, x] = shot.GetPixel(x, y).G;
+            Buffer.BlockCopy(Pixels(shot), 0, grey, 0, grey.Length);
             return grey;
         }
     }
@@ -251,7 +202,7 @@ public class ControlImageTests
     {
         WithControl(control =>
         {
-            Scan(control, 800);
+            ControlProbeTests.Scan(control, 800);
             control.SetImageCenterline(false);
             byte[,] normal = Screen(control);
             control.SetImageHorizontalLeftOrientation(true);
@@ -284,7 +235,7 @@ public class ControlImageTests
     {
         WithControl(control =>
         {
-            Scan(control, 800);
+            ControlProbeTests.Scan(control, 800);
             control.RefreshImageDisplay();
             double normal = Spread(Pixels(control.GetImageBitmap()));
             control.SetContrast(4);
@@ -310,7 +261,7 @@ public class ControlImageTests
     {
         WithControl(control =>
         {
-            Scan(control, 800);
+            ControlProbeTests.Scan(control, 800);
             int dark = Count(Screen(control), (x, y, g) => g < 15);
             control.IncrementZoom(0.5f);
             int zoomedDark = Count(Screen(control), (x, y, g) => g < 15);
@@ -325,7 +276,7 @@ public class ControlImageTests
     {
         WithControl(control =>
         {
-            Scan(control, 800);
+            ControlProbeTests.Scan(control, 800);
             control.SetLinearScaleGrid(0);
             int white = Count(Screen(control), (x, y, g) => x < 8 && g > 250);
             control.SetLinearScaleGrid(5);
@@ -340,10 +291,10 @@ public class ControlImageTests
     {
         WithControl(control =>
         {
-            Scan(control, 500);
+            ControlProbeTests.Scan(control, 500);
             int height = control.GetImageBitmap().Height;
             Assert.True(control.SetMmode(true));
-            Scan(control, 800);
+            ControlProbeTests.Scan(control, 800);
             Assert.True(control.GetMmode());
             Assert.InRange(control.GetImageBitmap().Height, height / 2 - 2, height / 2 + 2);
             Assert.Equal(127 / 2, control.MmodeVectorNumber);
@@ -369,12 +320,12 @@ public class ControlImageTests
         WithControl(control =>
         {
             int depth = control.GetDepth();
-            Scan(control, 600);
+            ControlProbeTests.Scan(control, 600);
             double row = ReflectorRow(control.GetImageBitmap());
             Assert.InRange(row * control.GetMMPerPixel(), 14.0, 16.0);
 
             control.SetDepth(depth / 2);
-            Scan(control, 600);
+            ControlProbeTests.Scan(control, 600);
             double deeperRow = ReflectorRow(control.GetImageBitmap());
             control.SetDepth(depth);
             Assert.InRange(deeperRow * control.GetMMPerPixel(), 14.0, 16.0);
@@ -401,18 +352,18 @@ public class ControlImageTests
             control.SetNearFieldGain(25);
             control.SetMidFieldGain(25);
             control.SetFarFieldGain(25);
-            Scan(control, 600);
+            ControlProbeTests.Scan(control, 600);
             double shallow = BandMean(control, 2, 9), deep = BandMean(control, 60, 70);
             control.SetFarFieldGain(40);
-            Scan(control, 600);
+            ControlProbeTests.Scan(control, 600);
             double shallowFar = BandMean(control, 2, 9), deepFar = BandMean(control, 60, 70);
             Assert.True(deepFar - deep > shallowFar - shallow + 20, deep + " -> " + deepFar + ", " + shallow + " -> " + shallowFar);
 
             control.SetVoltage(20);
-            Scan(control, 600);
+            ControlProbeTests.Scan(control, 600);
             double low = BandMean(control, 2, 9);
             control.SetVoltage(50);
-            Scan(control, 600);
+            ControlProbeTests.Scan(control, 600);
             Assert.True(BandMean(control, 2, 9) > low + 15, low + " -> " + BandMean(control, 2, 9));
         });
     }

@@ -13,7 +13,7 @@ using Xunit;
 public class ControlProbeTests
 {
     [DllImport("libprobe_stub.so")]
-    static extern void simprobe_set_button(int pressed);
+    internal static extern void simprobe_set_button(int pressed);
 
     [DllImport("libprobe_stub.so")]
     static extern int simprobe_get_register(int addr);
@@ -48,6 +48,20 @@ public class ControlProbeTests
             Thread.Sleep(20);
         }
         return until();
+    }
+
+    public static void Wait(int milliseconds)
+    {
+        var sw = Stopwatch.StartNew();
+        Pump(() => sw.ElapsedMilliseconds >= milliseconds);
+    }
+
+    // scan a moment and freeze
+    public static void Scan(UltrasoundArrayControl control, int milliseconds)
+    {
+        control.StartProbe();
+        Wait(milliseconds);
+        control.StopProbe();
     }
 
     [Fact]

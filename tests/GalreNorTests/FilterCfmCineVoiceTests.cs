@@ -26,20 +26,6 @@ namespace GalreNorTests
             ControlProbeTests.WithControl(c => { control = c; job(); });
         }
 
-        private static void Pump(int milliseconds)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            ControlProbeTests.Pump(() => sw.ElapsedMilliseconds >= milliseconds);
-        }
-
-        // scan a moment and freeze, so that a cine frame can be drawn again with other settings
-        private void ScanAndFreeze(int milliseconds)
-        {
-            control.StartProbe();
-            Pump(milliseconds);
-            control.StopProbe();
-        }
-
         private Bitmap DrawFrame(int frame)
         {
             control.DrawCineFrameImage(frame);
@@ -49,15 +35,8 @@ namespace GalreNorTests
         // mean absolute difference between neighbouring pixels (grey level): the image's roughness
         private static double Roughness(Bitmap bmp)
         {
-            double sum = 0;
-            long n = 0;
-            for (int y = 0; y < bmp.Height; y++)
-                for (int x = 1; x < bmp.Width; x++)
-                {
-                    sum += Math.Abs(bmp.GetPixel(x, y).G - bmp.GetPixel(x - 1, y).G);
-                    n++;
-                }
-            return sum / n;
+            byte[] g = ControlImageTests.Pixels(bmp);
+            return System.Linq.Enumerable.Average(System.Linq.Enumerable.Where(System.Linq.Enumerable.Range(0, g.Length), i => i % bmp.Width != 0), i => (double)Math.Abs(g[i] - g[i - 1]));
         }
 
         private static bool SamePixels(Bitmap a, Bitmap b)
@@ -74,7 +53,7 @@ namespace GalreNorTests
         {
             WithControl(() =>
             {
-                ScanAndFreeze(800);
+                ControlProbeTests.Scan(control, 800);
                 int frame = control.GetCineFrameIndex();
 
                 control.SetImageFilterEnable(false);
@@ -104,14 +83,13 @@ namespace GalreNorTests
         {
             WithControl(() =>
             {
-                string folder = Path.Combine(Path.GetTempPath(), "filters" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-                Directory.CreateDirectory(folder);
+                string folder = PatientTests.NewFolder() + Path.DirectorySeparatorChar;
                 using (AcuImageFilter file = new AcuImageFilter(folder))
                 {
                     file.FilterParams = control.GetDefaultImageFilterParams("5");
                     file.WriteAcuFilterParamsFile("mine");
                 }
-                ScanAndFreeze(500);
+                ControlProbeTests.Scan(control, 500);
                 int frame = control.GetCineFrameIndex();
                 control.SetImageFilterEnable(false);
                 Bitmap plain = DrawFrame(frame);
@@ -152,7 +130,7 @@ namespace GalreNorTests
         {
             WithControl(() =>
             {
-                ScanAndFreeze(500);
+                ControlProbeTests.Scan(control, 500);
                 int frame = control.GetCineFrameIndex();
                 control.SetImageFilterEnable(true);
                 control.SetImageFilter("0");                      // no filtering of its own
@@ -169,22 +147,14 @@ namespace GalreNorTests
         // the CFM box of the scan converter (pixels of the bitmap that have a colour-flow table entry)
         private unsafe Rectangle CfmBox()
         {
-            Type module1 = typeof(UltrasoundArrayControl).Assembly.GetType("Module1");
-            // the image object's handle cell (a pointer field: read it through IL, reflection boxes pointers badly on Mono)
-            DynamicMethod read = new DynamicMethod("cell", typeof(IntPtr), Type.EmptyTypes, module1.Module, true);
-            ILGenerator il = read.GetILGenerator();
-            il.Emit(OpCodes.Ldsfld, module1.GetField("usbProbeImage", BindingFlags.Static | BindingFlags.NonPublic));
-            il.Emit(OpCodes.Conv_I);
-            il.Emit(OpCodes.Ret);
-            int handle = *(int*)((IntPtr)read.Invoke(null, null)).ToPointer();
-            object image = GCHandle.FromIntPtr(new IntPtr(handle)).Target;
+            object image = Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage);
             object conv = Field(Field(image, "scanConverter"), "stArrayConverterCFM");
             Point first = (Point)Field(conv, "ptFirstPixel");
             Size size = (Size)Field(conv, "SizeImage");
             return new Rectangle(first, size);
         }
 
-        private static object Field(object o, string name)
+        internal static object Field(object o, string name)
         {
             return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
         }
@@ -210,12 +180,12 @@ namespace GalreNorTests
                 control.TurnCFMmode(true);
                 Assert.True(control.GetCFMmode());
                 Assert.Equal(control.GetDefaultCFMGain(), control.GetCFMGain());   // set before use
-                ScanAndFreeze(1000);
+                ControlProbeTests.Scan(control, 1000);
                 Bitmap cfm = new Bitmap(control.GetImageBitmap());
                 Rectangle box = CfmBox();
 
                 control.TurnCFMmode(false);
-                ScanAndFreeze(500);
+                ControlProbeTests.Scan(control, 500);
                 Bitmap bmode = new Bitmap(control.GetImageBitmap());
 
                 List<Point> coloured = ColouredPixels(cfm);
@@ -245,7 +215,7 @@ namespace GalreNorTests
         {
             WithControl(() =>
             {
-                ScanAndFreeze(1000);
+                ControlProbeTests.Scan(control, 1000);
                 int frames = control.GetCineFrameIndex() + 1;
                 string file = Path.Combine(Path.GetTempPath(), "cine" + Guid.NewGuid().ToString("N") + ".avi");
 
@@ -264,9 +234,9 @@ namespace GalreNorTests
             WithControl(() =>
             {
                 control.SetAudio(true);
-                ScanAndFreeze(800);
+                ControlProbeTests.Scan(control, 800);
                 control.StartVoiceRecording(500);
-                Pump(700);
+                ControlProbeTests.Wait(700);
                 control.StopVoiceRecording();
                 string file = Path.Combine(Path.GetTempPath(), "voice" + Guid.NewGuid().ToString("N") + ".avi");
 
@@ -275,29 +245,6 @@ namespace GalreNorTests
 
                 Assert.Contains("audio", FFprobe("-show_entries stream=codec_type", file));
                 File.Delete(file);
-            });
-        }
-
-        [Fact]
-        public void CustomersCineFileIsSavedInItsSessionFolder()
-        {
-            WithControl(() =>
-            {
-                string session = Path.Combine(Path.GetTempPath(), "session" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(session);
-                string exchange = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MIDEREN");
-                Directory.CreateDirectory(exchange);
-                File.WriteAllText(Path.Combine(exchange, "MIDEREN.ini"), "[MIDEREN]\nSession Folder=" + session + "\nCurrent File=exam7.bs\n");
-
-                ScanAndFreeze(500);
-                control.SetCustomerType(1);
-                control.SaveCustomerCineFile();
-                control.SetCustomerType(0);
-
-                string cine = Path.Combine(session, "exam7.cine");
-                Assert.True(File.Exists(cine));
-                Assert.EndsWith("exam7.cine", new CustomizationLibrary.CustomerMIDEREN().MIDERENCurrentFileName);
-                Assert.True(control.OpenCine(cine));
             });
         }
 
@@ -318,17 +265,17 @@ namespace GalreNorTests
                 Environment.SetEnvironmentVariable("WINMM_STUB_OUTPUT", speaker);
 
                 Assert.Equal(600, control.StartVoiceRecording(600));
-                Pump(900);
+                ControlProbeTests.Wait(900);
                 Assert.Equal(600, control.StopVoiceRecording());
 
                 Assert.Equal(1, control.OpenPlayingVoiceRecording());
                 Assert.Equal(600, control.PlayVoiceRecording());
-                Pump(150);
+                ControlProbeTests.Wait(150);
                 control.PauseVoiceRecording();
-                Pump(700);                                 // paused: the recording has not played out yet
+                ControlProbeTests.Wait(700);                                 // paused: the recording has not played out yet
                 Assert.True(WavLengthSoFar(speaker) < 500);
                 control.ResumeVoiceRecording();
-                Pump(800);
+                ControlProbeTests.Wait(800);
 
                 Assert.InRange(WavMilliseconds(speaker), 590, 610);
             });

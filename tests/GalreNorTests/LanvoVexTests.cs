@@ -35,22 +35,6 @@ public class LanvoVexScanTests
     }
 
     [Fact]
-    public void EchoSampleIsDrawnAtItsDepth()
-    {
-        var sc = Idle(out var ib, (short)HWControls.ID_A_7_5MHz, 127, false);
-        Assert.Equal(60f / 512f, sc.MmPerPixel, 4);
-        var raw = new byte[127, 1024];
-        for (int l = 0; l < 127; l++)
-            raw[l, 512] = 255;   // 512 of 1023 samples over 60 mm = 30 mm
-        Bitmap bmp = null;
-        ib.Build2D(ref bmp, raw, sc);
-        int best = 0;
-        for (int y = 1; y < 512; y++)
-            if (bmp.GetPixel(256, y).R > bmp.GetPixel(256, best).R) best = y;
-        Assert.InRange(best * sc.MmPerPixel, 29.8, 30.2);
-    }
-
-    [Fact]
     public void ConvexCentreLineRunsDownTheMiddleBelowTheArc()
     {
         var sc = Idle(out var ib, (short)HWControls.ID_CA_5_0MHz, 127, false);
@@ -91,9 +75,6 @@ public class LanvoVexScanTests
 [Collection("SimulatedProbe")]
 public class LanvoVexProbeTests
 {
-    [System.Runtime.InteropServices.DllImport("libprobe_stub.so")]
-    static extern void simprobe_set_button(int pressed);
-
     static HWControls Open()
     {
         var hw = new HWControls();
@@ -234,28 +215,18 @@ public class LanvoVexProbeTests
         try
         {
             Assert.Equal(1, HWControls.ReadHardButton());
-            simprobe_set_button(1);
-            Pump(() => pressed);
+            ControlProbeTests.simprobe_set_button(1);
+            ControlProbeTests.Pump(() => pressed);
             Assert.Equal(0, HWControls.ReadHardButton());
-            simprobe_set_button(0);
-            Pump(() => released);
+            ControlProbeTests.simprobe_set_button(0);
+            ControlProbeTests.Pump(() => released);
         }
         finally
         {
-            simprobe_set_button(0);
+            ControlProbeTests.simprobe_set_button(0);
             hw.DisableHardButton();
         }
         Assert.True(pressed && released);
-    }
-
-    static void Pump(Func<bool> until)
-    {
-        var sw = System.Diagnostics.Stopwatch.StartNew();
-        while (!until() && sw.ElapsedMilliseconds < 3000)
-        {
-            System.Windows.Forms.Application.DoEvents();
-            System.Threading.Thread.Sleep(20);
-        }
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class MeasurementTests
                     Control.SetMmode(true);
                 beforeStart?.Invoke(Control);
                 Control.StartProbe();
-                Pump(1500);
+                ControlProbeTests.Wait(1500);
             }
             catch
             {
@@ -43,7 +43,7 @@ public class MeasurementTests
         public void Freeze()
         {
             Control.StopProbe();
-            Pump(200);
+            ControlProbeTests.Wait(200);
         }
 
         public void Mouse(string what, Point pt)
@@ -69,30 +69,10 @@ public class MeasurementTests
         }
     }
 
-    static bool Pump(int ms, Func<bool> done = null)
-    {
-        DateTime end = DateTime.Now.AddMilliseconds(ms);
-        while (DateTime.Now < end)
-        {
-            Application.DoEvents();
-            if (done != null && done())
-                return true;
-            Thread.Sleep(10);
-        }
-        return done == null || done();
-    }
-
-    static string NewFolder()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "calc" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        return folder;
-    }
-
     static unsafe List<float> Distances()
     {
         object graphics = Module1.ResolveGraphics((GraphicsHandle*)Module1.measGraphics);
-        return (List<float>)graphics.GetType().GetField("fDistanceMeasurement", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(graphics);
+        return (List<float>)GalreNorTests.FilterCfmCineVoiceTests.Field(graphics, "fDistanceMeasurement");
     }
 
     [Fact]
@@ -162,19 +142,19 @@ public class MeasurementTests
         using (var h = new Host())
         {
             h.Freeze();
-            string folder = NewFolder();
+            string folder = PatientTests.NewFolder();
             var messages = new List<string>();
             h.Control.CalculationsUpdated += (s, msg) => messages.Add(msg);
             Assert.True(h.Control.SetCalculationsType("Bladder Volume 2D"));
             h.Control.InitializeCalculations(folder);
-            Assert.True(Pump(3000, () => messages.Count == 1));
+            Assert.True(ControlProbeTests.Pump(() => messages.Count == 1));
             Assert.Equal("Bladder Volume 2D: Distance 1 of 2", messages[0]);
 
             h.Drag(new Point(300, 50), new Point(300, 450));   // 400 pixels
-            Assert.True(Pump(3000, () => messages.Count == 2));
+            Assert.True(ControlProbeTests.Pump(() => messages.Count == 2));
             Assert.Equal("Bladder Volume 2D: Distance 2 of 2", messages[1]);
             h.Drag(new Point(150, 250), new Point(450, 250));  // 300 pixels
-            Assert.True(Pump(3000, () => messages.Count == 3));
+            Assert.True(ControlProbeTests.Pump(() => messages.Count == 3));
 
             // V = d2 * 0.7 d1 * (d1 + d2) / 2 * (d1 + d2) / 205 * 1.3, mm³ -> ml
             float d1 = (float)(400.0 * h.Control.GetMMPerPixel()), d2 = (float)(300.0 * h.Control.GetMMPerPixel());
@@ -191,7 +171,7 @@ public class MeasurementTests
     [Fact]
     public unsafe void DarkRoundRegionGivesTheSphereVolumeAndIsSaved()
     {
-        string folder = NewFolder();
+        string folder = PatientTests.NewFolder();
         var messages = new List<string>();
         Module1.iTmpDist1 = 0;
         using (var h = new Host(beforeStart: c =>
@@ -202,11 +182,11 @@ public class MeasurementTests
             c.InitializeCalculations(folder);
         }))
         {
-            Assert.True(Pump(3000, () => Module1.iTmpDist1 > 0 && messages.Count > 0));
+            Assert.True(ControlProbeTests.Pump(() => Module1.iTmpDist1 > 0 && messages.Count > 0));
             Assert.StartsWith("V:", messages[messages.Count - 1]);
 
             object bladder = Module1.GetAutoBladderVolumeObject((AutoBladderHandle*)Module1.autoBladderVolume);
-            float volume = (float)bladder.GetType().GetField("fVolume", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bladder);
+            float volume = (float)GalreNorTests.FilterCfmCineVoiceTests.Field(bladder, "fVolume");
             double sphere = Math.PI / 6.0 * 8.0 * 8.0 * 8.0 / 1000.0;
             Assert.InRange(volume, sphere * 0.8, sphere * 1.2);
             Assert.InRange(Module1.iTmpDist1, 7, 9);
@@ -234,7 +214,7 @@ public class MeasurementTests
             int events = 0;
             h.Control.MmodeInfoUpdated += (s, e) => events++;
             object image = Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage);
-            int y = (int)image.GetType().GetField("iDistCaliper1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(image);
+            int y = (int)GalreNorTests.FilterCfmCineVoiceTests.Field(image, "iDistCaliper1");
             int before = h.Control.MmodeDistance;
 
             h.Mouse("MouseDown", new Point(50, y));

@@ -5,7 +5,7 @@ using Xunit;
 
 public class PatientTests
 {
-    static string NewFolder()
+    internal static string NewFolder()
     {
         string folder = Path.Combine(Path.GetTempPath(), "patients-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);

@@ -5,13 +5,6 @@ using Xunit;
 
 public class PresetsTests
 {
-    static string NewFolder()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "presets-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        return folder;
-    }
-
     static void Set(PresetsManager pm, int near, int depth, string filter)
     {
         pm.PresetsProbeNearGain = near;
@@ -28,7 +21,7 @@ public class PresetsTests
     [Fact]
     public void PresetIsSavedListedAppliedLinkedAndDeleted()
     {
-        string refFolder = NewFolder();
+        string refFolder = PatientTests.NewFolder();
         var pm = new PresetsManager(refFolder);
         Assert.Empty(pm.GetAllPresetNames("SP-L01"));
         Set(pm, 5, 80, "3");
@@ -60,7 +53,7 @@ public class PresetsTests
     [Fact]
     public void ApplicationPresetIsAppliedAfterListingTheUserPresets()
     {
-        string refFolder = NewFolder();
+        string refFolder = PatientTests.NewFolder();
         var pm = new PresetsManager(refFolder);
         pm.GetAllPresetNames("Application GP-C01");
         Set(pm, 11, 150, "2");
@@ -76,7 +69,7 @@ public class PresetsTests
     [Fact]
     public void MissingPresetReturnsFalseWithFallbackValues()
     {
-        string refFolder = NewFolder();
+        string refFolder = PatientTests.NewFolder();
         var pm = new PresetsManager(refFolder);
         pm.GetAllPresetNames("SP-C01");
         Assert.False(pm.GetPresetSettings("Liver"));
