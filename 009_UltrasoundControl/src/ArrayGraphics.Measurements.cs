@@ -52,24 +52,28 @@ internal partial class USImageGraphics
 		this.crColorYellow = (uint)ColorTranslator.ToWin32(Color.Yellow);
 		this.crColorLightBlue = (uint)ColorTranslator.ToWin32(Color.LightBlue);
 
-		this.TransparentPen = new Pen(Color.Transparent);
-		this.WhitePen = new Pen(Color.White);
-		this.BlackPen = new Pen(Color.Black);
-		this.YellowPen = new Pen(Color.Yellow);
-		this.RedPen = new Pen(Color.Red);
-		this.GreenPen = new Pen(Color.Green);
-		this.BluePen = new Pen(Color.Blue);
-		this.fontTransparentBrush = new SolidBrush(Color.Transparent);
-		this.fontWhiteBrush = new SolidBrush(Color.White);
-		this.fontBlackBrush = new SolidBrush(Color.Black);
-		this.fontYellowBrush = new SolidBrush(Color.Yellow);
-		this.fontRedBrush = new SolidBrush(Color.Red);
-		this.GreenBrush = new SolidBrush(Color.Green);
+		// made once: the overlay is laid out again at every view change (M-mode)
+		if (this.WhitePen == null)
+		{
+			this.TransparentPen = new Pen(Color.Transparent);
+			this.WhitePen = new Pen(Color.White);
+			this.BlackPen = new Pen(Color.Black);
+			this.YellowPen = new Pen(Color.Yellow);
+			this.RedPen = new Pen(Color.Red);
+			this.GreenPen = new Pen(Color.Green);
+			this.BluePen = new Pen(Color.Blue);
+			this.fontTransparentBrush = new SolidBrush(Color.Transparent);
+			this.fontWhiteBrush = new SolidBrush(Color.White);
+			this.fontBlackBrush = new SolidBrush(Color.Black);
+			this.fontYellowBrush = new SolidBrush(Color.Yellow);
+			this.fontRedBrush = new SolidBrush(Color.Red);
+			this.GreenBrush = new SolidBrush(Color.Green);
 
-		// The button, logo and cursor pictures were resources that are not in the repository: blank placeholders
-		this.imgPushButton = new Bitmap(24, 24);
-		this.imgMIDERENLogo = new Bitmap(64, 24);
-		this.imgCursor = new Bitmap(16, 16);
+			// The button, logo and cursor pictures were resources that are not in the repository: blank placeholders
+			this.imgPushButton = new Bitmap(24, 24);
+			this.imgMIDERENLogo = new Bitmap(64, 24);
+			this.imgCursor = new Bitmap(16, 16);
+		}
 
 		GC.KeepAlive(this);
 	}
@@ -115,14 +119,6 @@ internal partial class USImageGraphics
 	public Point POINTToPoint(tagPOINT pt)
 	{
 		return new Point(pt.x, pt.y);
-	}
-
-	private tagPOINT ToPOINT(Point pt)
-	{
-		tagPOINT result = default(tagPOINT);
-		result.x = pt.X;
-		result.y = pt.Y;
-		return result;
 	}
 
 	public float CalculateDistance(tagPOINT pt1, tagPOINT pt2)
@@ -282,7 +278,7 @@ internal partial class USImageGraphics
 			this.ptLastPoint1 = this.POINTToPoint(pt1);
 			this.ptLastPoint2 = this.POINTToPoint(pt2);
 			this.iLineIdx++;
-			this.AddEntity(tagMEASUREMENT.kDistance, new Point[] { this.ptLastPoint1, this.ptLastPoint2 }, distance, 0f, null);
+			this.AddEntity(tagMEASUREMENT.kDistance, new Point[] { this.ptLastPoint1, this.ptLastPoint2 }, distance, 0f, this.fDistanceMeasurement.Count.ToString());
 			this.DrawText(graphics, this.fDistanceMeasurement.Count.ToString(), new Point(pt2.x + 6, pt2.y));
 		}
 		GC.KeepAlive(this);
@@ -324,8 +320,8 @@ internal partial class USImageGraphics
 
 	public unsafe void GetDistanceLastPoints(tagPOINT* pt1, tagPOINT* pt2)
 	{
-		*pt1 = this.ToPOINT(this.ptLastPoint1);
-		*pt2 = this.ToPOINT(this.ptLastPoint2);
+		*pt1 = Module1.PointToPOINT(this.ptLastPoint1);
+		*pt2 = Module1.PointToPOINT(this.ptLastPoint2);
 	}
 
 	#endregion
@@ -524,7 +520,7 @@ internal partial class USImageGraphics
 			end = new Point(tip.X + (int)(Math.Cos(angle) * length + 0.5), tip.Y + (int)(Math.Sin(angle) * length + 0.5));
 		}
 		this.DrawPointer(graphics, tip, end);
-		*b = this.ToPOINT(end);
+		*b = Module1.PointToPOINT(end);
 	}
 
 	#endregion
@@ -534,7 +530,7 @@ internal partial class USImageGraphics
 	public void DisplayAnnotation()
 	{
 		this.DrawText(this.gOverlayGraphics, this.sAnnotation, this.ptAnnotationPoint);
-		this.Cursor(this.ToPOINT(this.ptAnnotationPoint), this.bInAnnotation);
+		this.Cursor(Module1.PointToPOINT(this.ptAnnotationPoint), this.bInAnnotation);
 	}
 
 	public void EnterAnnotation()
@@ -602,24 +598,24 @@ internal partial class USImageGraphics
 		{
 		case tagMEASUREMENT.kDistance:
 			graphics.DrawLine(this.YellowPen, p[0], p[1]);
-			this.CrossPoint(graphics, this.ToPOINT(p[0]), this.crColorYellow);
-			this.CrossPoint(graphics, this.ToPOINT(p[1]), this.crColorYellow);
-			this.DrawText(graphics, (this.lEntities.FindAll(d => d.Type == tagMEASUREMENT.kDistance).IndexOf(e) + 1).ToString(), new Point(p[1].X + 6, p[1].Y));
+			this.CrossPoint(graphics, Module1.PointToPOINT(p[0]), this.crColorYellow);
+			this.CrossPoint(graphics, Module1.PointToPOINT(p[1]), this.crColorYellow);
+			this.DrawText(graphics, e.Text, new Point(p[1].X + 6, p[1].Y));
 			break;
 		case tagMEASUREMENT.kCircle:
 		{
 			float r = (float)(Math.Sqrt(Math.Pow(p[1].X - p[0].X, 2) + Math.Pow(p[1].Y - p[0].Y, 2)) * 0.5);
 			graphics.DrawEllipse(this.YellowPen, (p[0].X + p[1].X) * 0.5f - r, (p[0].Y + p[1].Y) * 0.5f - r, 2f * r, 2f * r);
-			this.AnnotateAerial(graphics, this.ToPOINT(p[1]), e.Value1, e.Value2);
+			this.AnnotateAerial(graphics, Module1.PointToPOINT(p[1]), e.Value1, e.Value2);
 			break;
 		}
 		case tagMEASUREMENT.kFreeHand:
 			graphics.DrawPolygon(this.YellowPen, p);
-			this.AnnotateAerial(graphics, this.ToPOINT(p[p.Length - 1]), e.Value1, e.Value2);
+			this.AnnotateAerial(graphics, Module1.PointToPOINT(p[p.Length - 1]), e.Value1, e.Value2);
 			break;
 		case tagMEASUREMENT.k5Point:
 			graphics.DrawClosedCurve(this.YellowPen, p);
-			this.AnnotateAerial(graphics, this.ToPOINT(p[p.Length - 1]), e.Value1, e.Value2);
+			this.AnnotateAerial(graphics, Module1.PointToPOINT(p[p.Length - 1]), e.Value1, e.Value2);
 			break;
 		case tagMEASUREMENT.kAngle:
 		case tagMEASUREMENT.kAngle360:
@@ -656,7 +652,7 @@ internal partial class USImageGraphics
 		}
 		if (this.bDisplayDistanceDescription && !this.bEntityRemoved)
 		{
-			this.DrawDistanceDescription(this.gOverlayGraphics, this.ToPOINT(this.ptDescriptionLocation));
+			this.DrawDistanceDescription(this.gOverlayGraphics, Module1.PointToPOINT(this.ptDescriptionLocation));
 		}
 		if (this.bInAnnotation)
 		{

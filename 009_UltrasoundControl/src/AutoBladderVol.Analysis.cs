@@ -203,6 +203,8 @@ internal partial class AutoBladderVol
         return volume;
     }
 
+    private readonly Font VolumeFont = new Font("Arial", 12f, FontStyle.Bold);
+
     // The volume text (green: good quality, yellow: fair, red: poor) and the bladder's two diameters
     public void DisplayAutoBladderVolume(int quality, bool display)
     {
@@ -210,10 +212,7 @@ internal partial class AutoBladderVol
         {
             Brush brush = quality >= 3 ? Brushes.LightGreen : (quality >= 1 ? Brushes.Yellow : Brushes.Red);
             string text = string.Format("V: {0,4:d} ml", iDisplayedVolume);
-            using (Font font = new Font("Arial", 12f, FontStyle.Bold))
-            {
-                gOverlayGraphics.DrawString(text, font, brush, iBitmapOffsetX + 10, iBitmapOffsetY + 40);
-            }
+            gOverlayGraphics.DrawString(text, VolumeFont, brush, iBitmapOffsetX + 10, iBitmapOffsetY + 40);
             if (quality > 0)
             {
                 DrawVBStraightLine(ptCorrH1, ptCorrH2);

@@ -115,14 +115,15 @@ internal unsafe class ImageEnhancement
             img = MedianFilter(img, vectors, samples);
 
         // uniformity: lateral (P6) then axial (P7)
-        img = Blend(img, MeanFilter(img, vectors, samples, true), UniformityWeight(fAcuParams[6]));
-        img = Blend(img, MeanFilter(img, vectors, samples, false), UniformityWeight(fAcuParams[7]));
+        img = Blend(img, vectors, samples, true, UniformityWeight(fAcuParams[6]));
+        img = Blend(img, vectors, samples, false, UniformityWeight(fAcuParams[7]));
 
         // edge enhancement: lateral (P4) and axial (P5) detail
         float gainLateral = EdgeGain(fAcuParams[4]);
         float gainAxial = EdgeGain(fAcuParams[5]);
-        float[] meanLateral = MeanFilter(img, vectors, samples, true);
-        float[] meanAxial = MeanFilter(img, vectors, samples, false);
+        // a gain of 0 adds no detail, so its mean is not needed
+        float[] meanLateral = gainLateral != 0f ? MeanFilter(img, vectors, samples, true) : img;
+        float[] meanAxial = gainAxial != 0f ? MeanFilter(img, vectors, samples, false) : img;
 
         for (int i = 0; i < size; i++)
         {
@@ -137,7 +138,7 @@ internal unsafe class ImageEnhancement
     /// 
     public List<float> GetAccuFilterParams(string filtername)
     {
-        return new List<float>(DefaultFilterSet(filtername));
+        return DefaultFilterSet(filtername);
     }
 
     public void SetAcuFilterParameters(int ver, float* paras)
@@ -171,10 +172,9 @@ internal unsafe class ImageEnhancement
     {
         if (@params == null || @params.Count < ACU_PARAMS)
             return;
-        float* paras = stackalloc float[ACU_PARAMS];
-        for (int i = 0; i < ACU_PARAMS; i++)
-            paras[i] = @params[i];
-        SetAcuParamsOnTheFly((int)(@params[0] * 10f + 0.5f), paras);
+        bSettingParamsOnTheFly = true;
+        LoadParameters(@params);
+        bSettingParamsOnTheFly = false;
     }
 
     /// 
@@ -268,10 +268,11 @@ internal unsafe class ImageEnhancement
         return (SliderValue(parameter) - 10) / 10f;
     }
 
-    static float[] Blend(float[] img, float[] smooth, float weight)
+    static float[] Blend(float[] img, int vectors, int samples, bool lateral, float weight)
     {
         if (weight <= 0f)
             return img;
+        float[] smooth = MeanFilter(img, vectors, samples, lateral);
         for (int i = 0; i < img.Length; i++)
             img[i] = (1f - weight) * img[i] + weight * smooth[i];
         return img;
