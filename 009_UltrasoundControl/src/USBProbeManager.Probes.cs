@@ -6,7 +6,7 @@ using System;
 /// </summary>
 internal partial class USBProbeManager
 {
-	// first frequency and the gain range (the gain sliders run from 0 to 50)
+	// the start frequency (index 1: the middle of the three) and the gain range (the gain sliders run from 0 to 50)
 	private const int DefaultFrequencyIndex = 1;
 
 	private const int MinFieldGain = 0;
