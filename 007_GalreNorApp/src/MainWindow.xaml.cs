@@ -1,4 +1,5 @@
 using System.Windows;
+using DataPersistance;
 using GalreNor.App.Core;
 using UltrasoundControl;
 
@@ -18,6 +19,8 @@ namespace GalreNor.App
 
             // the screens' constructors use the imaging control, so it exists before they are built
             ImagingControl.ImagingHandle = new UltrasoundArrayControl();
+            // the control's customer type follows the program's: MIDEREN is the control's type 1
+            ImagingControl.ImagingHandle.SetCustomerType(ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.MIDEREN ? 1 : 0);
 
             DataContext = new ApplicationViewModel();
             InitializeComponent();
