@@ -1046,7 +1046,12 @@ namespace GalreNor.App
             {
                 sCurrentlySelectedFile = fileDialog.FileName;
                 if (ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.MIDEREN)
+                {
+                    // read afresh, so the distances and volume the control wrote since the start are kept
+                    DataDispatcher.CustomerMIDERENHandle = new CustomerMIDEREN();
                     DataDispatcher.CustomerMIDERENHandle.MIDERENCurrentFileName = sCurrentlySelectedFile;
+                    DataDispatcher.CustomerMIDERENHandle.WriteMIDERENConfigFile();
+                }
                 bool res = ImagingControl.ImagingHandle.OpenRawImage(sCurrentlySelectedFile);
                 if (res)
                 {

@@ -167,6 +167,42 @@ public class MeasurementTests
         }
     }
 
+    // The MIDEREN session as the program joins it: the control has the customer type 1 from the start, a
+    // calculation's distances and volume go to the exchange file, the file picked in review is written over
+    // a fresh read of it, and the control's close keeps both.
+    [Fact]
+    public void MiderenCalculationAndReviewedFileBothReachTheExchangeFile()
+    {
+        string exchange = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MIDEREN";
+        Directory.CreateDirectory(exchange);
+        File.WriteAllText(exchange + @"\MIDEREN.ini", "[MIDEREN]\nOperation Mode=Review\n");
+        using (var h = new Host(beforeStart: c => c.SetCustomerType(1)))
+        {
+            h.Freeze();
+            var messages = new List<string>();
+            h.Control.CalculationsUpdated += (s, msg) => messages.Add(msg);
+            h.Control.SetCalculationsType("Bladder Volume 2D");
+            h.Control.InitializeCalculations(PatientTests.NewFolder());
+            Assert.True(ControlProbeTests.Pump(() => messages.Count == 1));
+            h.Drag(new Point(300, 50), new Point(300, 450));
+            Assert.True(ControlProbeTests.Pump(() => messages.Count == 2));
+            h.Drag(new Point(150, 250), new Point(450, 250));
+            Assert.True(ControlProbeTests.Pump(() => messages.Count == 3));
+
+            using (var picked = new CustomizationLibrary.CustomerMIDEREN())
+            {
+                picked.MIDERENCurrentFileName = "Image1.bs";
+                picked.WriteMIDERENConfigFile();
+            }
+            h.Control.StopCalculations();
+            h.Control.CloseComponent();
+        }
+        var back = new CustomizationLibrary.CustomerMIDEREN();
+        Assert.Equal("Image1.bs", back.MIDERENCurrentFileName);
+        Assert.InRange(back.MIDERENDistance1, 1, 1000);
+        Assert.InRange(back.MIDERENVolume, 1, 1000000);
+    }
+
     // The simulated probe's dark round region (stubs/probe_stub.c): radius 4 mm, so a sphere of 8 mm = 0.268 ml
     [Fact]
     public unsafe void DarkRoundRegionGivesTheSphereVolumeAndIsSaved()
