@@ -45,6 +45,8 @@ namespace GalreNor.App
             if (DataDispatcher.PatientInformationControlHandle != null)
             {
                 DataDispatcher.PatientInformationControlHandle.OnDisplayPatientInfo += HandleDisplayPatientInfo;
+                // the patient a customer's program handed over (MIDEREN) is shown from the start
+                HandleDisplayPatientInfo(DataDispatcher.PatientInformationControlHandle.sPatientDisplayData);
             }
             if (DataDispatcher.ReviewExamControlHandle != null)
             {
