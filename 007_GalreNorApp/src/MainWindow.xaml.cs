@@ -25,6 +25,10 @@ namespace GalreNor.App
             DataContext = new ApplicationViewModel();
             InitializeComponent();
 
+            // the patient menu (PatientInformationControl) is set up for every customer but MIDEREN and TLFLX
+            CUSTOMERTYPE customer = ImagingControl.CustomInterfaceHandle.GetCustomerType();
+            if (customer == CUSTOMERTYPE.MIDEREN || customer == CUSTOMERTYPE.TLFLX) MainButtonPatient.Visibility = Visibility.Collapsed;
+
             // depth and frequency chosen on the probe and advanced screens go to the imaging control
             DataDispatcher.ProbeSelectionControlHandle.OnUpdateDepthEvent += ImagingControl.ImagingHandle.SetDepth;
             DataDispatcher.ProbeSelectionControlHandle.OnUpdateFrequencyEvent += ImagingControl.ImagingHandle.SetFrequencyIndex;
