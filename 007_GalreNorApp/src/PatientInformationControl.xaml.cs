@@ -359,6 +359,9 @@ namespace GalreNor.App
             PatientTextboxDateOfBirth.Text = sysDateFormat;
             PatientTextBoxNotes.Text = "";
 
+            // the exam's patient is forgotten too, so no folder or report is made for an empty patient
+            sExamedPatientID = "";
+            reportMgr.SetExamPatientIndex(-1);
             reportMgr.PatientLastName = PatientComboBoxLastName.Text;
             reportMgr.PatientFirstName = PatientTextboxFirstName.Text;
             reportMgr.PatientID = PatientTextboxPatientID.Text;
