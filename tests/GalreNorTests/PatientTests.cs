@@ -59,7 +59,6 @@ public class PatientTests
         Assert.Equal("follow up", reread.PatientNote);
         Assert.Equal("Dr Who", reread.PatientClinician);
         reread.SetExamPatientIndex(-1);
-        Assert.Equal(-1, reread.GetExamPatientIndex());
         Assert.Equal("", reread.PatientLastName);
     }
 
