@@ -39,7 +39,8 @@ internal unsafe partial class USImage
             for (int i = 0; i < frames; i++)
             {
                 DrawCineFrame(i);
-                GetUpdatedImageBitmap().Save(Path.Combine(folder, string.Format("cine{0:00000}.bmp", i)), ImageFormat.Bmp);
+                using (FileStream stream = File.Create(Path.Combine(folder, string.Format("cine{0:00000}.bmp", i))))
+                    GetUpdatedImageBitmap().Save(stream, ImageFormat.Bmp);
                 iCurrentMPEGConversionTime = (int)conversionWatch.ElapsedMilliseconds;
             }
 

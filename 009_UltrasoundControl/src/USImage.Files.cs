@@ -208,7 +208,8 @@ internal unsafe partial class USImage
             EncoderParameters parameters = new EncoderParameters(format.Guid == ImageFormat.Jpeg.Guid ? 1 : 0);
             if (format.Guid == ImageFormat.Jpeg.Guid)
                 parameters.Param[0] = new EncoderParameter(Encoder.Quality, 100L);
-            image.Save(filename, GetEncoderInfo(format), parameters);
+            using (FileStream stream = File.Create(filename))
+                image.Save(stream, GetEncoderInfo(format), parameters);
         }
     }
 }

@@ -118,7 +118,7 @@ public class ControlImageTests
             control.RefreshImageDisplay();
             byte[] saved = Pixels(control.GetImageBitmap());
             control.SaveRawImage(Path.Combine(folder, "image1.bs"));
-            control.SaveImageAsGraphicsFile(Path.Combine(folder, "image1.jpg"), "jpg");
+            control.SaveImageAsGraphicsFile(folder + "\\image1.jpg", "jpg");   // joined as the screens join it
             using (var jpg = Image.FromFile(Path.Combine(folder, "image1.jpg")))
                 Assert.True(jpg.Width > 0 && jpg.RawFormat.Guid == ImageFormat.Jpeg.Guid);
 
