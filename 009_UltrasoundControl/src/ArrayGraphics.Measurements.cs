@@ -884,7 +884,7 @@ internal partial class USImageGraphics
 		}
 	}
 
-	// Saves the measured image as CalcImageN.jpg in the calculations folder
+	// Saves the measured image, with the calipers and results drawn over it as on the screen, as CalcImageN.jpg in the calculations folder
 	public void SaveCalculationsImage()
 	{
 		if (string.IsNullOrEmpty(this.sCalculationsPath))
@@ -897,7 +897,15 @@ internal partial class USImageGraphics
 			Directory.CreateDirectory(this.sCalculationsPath);
 			using (Bitmap copy = new Bitmap(bmp))
 			{
-				copy.Save(Path.Combine(this.sCalculationsPath, string.Format("CalcImage{0}.jpg", this.IncrCalcIdx())), ImageFormat.Jpeg);
+				Graphics overlay = this.gOverlayGraphics;
+				this.gOverlayGraphics = Graphics.FromImage(copy);
+				this.RedrawAllEntities();
+				this.gOverlayGraphics.Dispose();
+				this.gOverlayGraphics = overlay;
+				using (FileStream stream = File.Create(Path.Combine(this.sCalculationsPath, string.Format("CalcImage{0}.jpg", this.IncrCalcIdx()))))
+				{
+					copy.Save(stream, ImageFormat.Jpeg);
+				}
 			}
 		}
 	}

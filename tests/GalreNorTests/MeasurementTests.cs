@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -146,7 +147,7 @@ public class MeasurementTests
             var messages = new List<string>();
             h.Control.CalculationsUpdated += (s, msg) => messages.Add(msg);
             Assert.True(h.Control.SetCalculationsType("Bladder Volume 2D"));
-            h.Control.InitializeCalculations(folder);
+            h.Control.InitializeCalculations(folder + "\\");   // as the screens give it
             Assert.True(ControlProbeTests.Pump(() => messages.Count == 1));
             Assert.Equal("Bladder Volume 2D: Distance 1 of 2", messages[0]);
 
@@ -163,6 +164,13 @@ public class MeasurementTests
             Assert.Equal(string.Format("V: {0,4:d} ml", (int)(volume + 0.5)), messages[2]);
             Assert.False(Module1.GetPerformingCalculations());
             Assert.True(File.Exists(Path.Combine(folder, "calculations.txt")));
+            // the image as the user sees it: yellow calipers and volume over the grey image
+            using (var calc = new Bitmap(Path.Combine(folder, "CalcImage1.jpg")))
+            {
+                Func<int, int, bool> yellow = (x, y) => { Color c = calc.GetPixel(x, y); return c.R - c.B > 80 && c.G - c.B > 80; };
+                Assert.Contains(Enumerable.Range(248, 5), y => yellow(200, y));                              // the second caliper
+                Assert.Contains(Enumerable.Range(45, 40), y => Enumerable.Range(40, 100).Any(x => yellow(x, y)));  // "V: ... ml"
+            }
             h.Control.StopCalculations();
         }
     }
