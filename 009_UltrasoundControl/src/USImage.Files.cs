@@ -176,6 +176,9 @@ internal unsafe partial class USImage
             int frames = reader.ReadInt32();
             Module1.SetCineFrameRate(reader.ReadInt32());
             short ratio = reader.ReadInt16();
+            // a cine holds its cycle times and every ratio-th frame: another file (e.g. a raw image) is refused
+            if (frames < 1 || ratio < 1 || reader.BaseStream.Length != reader.BaseStream.Position + 2048 + (frames + ratio - 1) / ratio * (long)(IMAGE_BUFFER_SIZE + (cfm ? CFM_IMAGE_BUFFER_SIZE : 0)))
+                return false;
             Module1.SetCineCompressionRatio(ratio);
 
             SetCFM(cfm);

@@ -128,6 +128,9 @@ public class ControlImageTests
             Assert.True(Pixels(control.GetImageBitmap()).Sum(p => p) < saved.Sum(p => p));
             Assert.Equal(-1, control.GetImageFileIntensity());
 
+            Assert.False(control.OpenRawImage(Path.Combine(folder, "missing.bs")));
+            Assert.False(control.OpenCine(Path.Combine(folder, "image1.jpg")));
+            Assert.False(control.OpenCine(Path.Combine(folder, "image1.bs")));
             Assert.True(control.OpenRawImage(Path.Combine(folder, "image1.bs")));
             Assert.Equal(0, Differences(saved, Pixels(control.GetImageBitmap())));
             Assert.Equal(3, control.GetImageFileIntensity());

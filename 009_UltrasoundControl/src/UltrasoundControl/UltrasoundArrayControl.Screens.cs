@@ -187,18 +187,25 @@ namespace UltrasoundControl
             bool opened = false;
             if (!Module1.GetScanRunning() && !Module1.GetCineRunning())
             {
-                if (System.IO.Path.GetExtension(filename).ToLowerInvariant() == ".jpg")
+                try
                 {
-                    // the image's graphics file is shown as a reference image
-                    opened = Module1.OpenReferenceImage(filename);
-                }
-                else
-                {
-                    opened = Module1.OpenRawImage(filename);
-                    if (opened)
+                    if (System.IO.Path.GetExtension(filename).ToLowerInvariant() == ".jpg")
                     {
-                        Module1.DisplayStillImage();
+                        // the image's graphics file is shown as a reference image
+                        opened = Module1.OpenReferenceImage(filename);
                     }
+                    else
+                    {
+                        opened = Module1.OpenRawImage(filename);
+                        if (opened)
+                        {
+                            Module1.DisplayStillImage();
+                        }
+                    }
+                }
+                catch (System.IO.IOException)
+                {
+                    // a missing file, or one that ends before its image: not opened
                 }
             }
             GC.KeepAlive(this);
@@ -212,7 +219,14 @@ namespace UltrasoundControl
             bool opened = false;
             if (!Module1.GetScanRunning() && !Module1.GetCineRunning())
             {
-                opened = Module1.OpenCineFile(filename);
+                try
+                {
+                    opened = Module1.OpenCineFile(filename);
+                }
+                catch (System.IO.IOException)
+                {
+                    // a missing file, or one that is not a cine: not opened
+                }
                 if (opened)
                 {
                     Module1.BufferImageForPreview();
