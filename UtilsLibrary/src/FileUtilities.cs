@@ -46,12 +46,15 @@ namespace UtilsLibrary
             return copied;
         }
 
-        // <summary>Copy a file, overwriting the destination. Return true if success else false.</summary>
+        // <summary>Copy a file, overwriting the destination; a file copied onto itself is left as it is.
+        // Return true if success else false.</summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public bool CopyThisFile(string source, string destination)
         {
             try
             {
+                if (string.Equals(Path.GetFullPath(source.Replace('\\', '/')), Path.GetFullPath(destination.Replace('\\', '/')), StringComparison.OrdinalIgnoreCase))
+                    return File.Exists(source);
                 File.Copy(source, destination, true);
                 return true;
             }

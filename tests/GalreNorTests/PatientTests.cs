@@ -94,6 +94,8 @@ public class PatientTests
 
         Assert.True(rm.CopyFileToPatientExamFolder(images + "\\Image1.jpg"));
         Assert.True(File.Exists(exam + "\\Image1.jpg"));
+        Assert.True(rm.CopyFileToPatientExamFolder(exam + "\\Image1.jpg"));   // onto itself: kept
+        Assert.Equal("jpeg", File.ReadAllText(exam + "\\Image1.jpg"));
         rm.AddImageToExamReport(1);
         string report = rm.GeneratePatientExamReport();
         Assert.EndsWith(".html", report);
