@@ -45,7 +45,7 @@ public class PatientTests
 
         screen.SetExamPatientIndex(1);
         Assert.Equal("Cid", screen.PatientFirstName);
-        screen.PatientNote = "follow up";
+        screen.PatientNote = "follow up, in May";
         screen.OverwriteThisPatient(false);
         screen.SetExamPatientIndex(0);
         screen.RemoveThisPatient();
@@ -56,7 +56,7 @@ public class PatientTests
         Assert.Equal(2, reread.ReadAllPatientsData(false));
         Assert.Equal(new object[] { "Jones", "Smith" }, reread.GetPatientsLastName().ToArray());
         reread.SetExamPatientIndex(0);
-        Assert.Equal("follow up", reread.PatientNote);
+        Assert.Equal("follow up, in May", reread.PatientNote);
         Assert.Equal("Dr Who", reread.PatientClinician);
         reread.SetExamPatientIndex(-1);
         Assert.Equal("", reread.PatientLastName);
@@ -67,7 +67,7 @@ public class PatientTests
     {
         string folder = NewFolder();
         File.WriteAllText(Path.Combine(folder, "Patients.txt"),
-            "Brown,Bob,1,01/02/1970,M,Dr,Clinic,\r\nJones,Cid,2,01/02/1970,F,Dr,Clinic,a note, with a comma\r\n");
+            "Brown,Bob,1,01/02/1970,M,Dr,Clinic,\r\nJones,Cid,2,01/02/1970,F,Dr\r\n");
         var rm = new ReportManager();
         rm.SetPatientDataFolder(folder);
         Assert.Equal(-2, rm.ReadAllPatientsData(true));

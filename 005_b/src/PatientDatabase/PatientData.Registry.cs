@@ -49,7 +49,8 @@ namespace PatientDatabase
         /// <summary>
         /// Reads every record of the registry file, sorted by last name when sort is true, else in
         /// file order. Returns the number of patients, -1 when there is no file, or -2 when a line
-        /// is not a record of eight fields (damaged file; the good records are still kept).
+        /// has fewer than eight fields (damaged file; the good records are still kept). The eighth
+        /// field, the note, is the rest of the line, commas and all.
         /// </summary>
         public int ReadAllPatientsData(bool sort)
         {
@@ -65,7 +66,7 @@ namespace PatientDatabase
                 {
                     continue;
                 }
-                if (line.Split(',').Length != 8)
+                if (line.Split(new char[] { ',' }, 8).Length != 8)
                 {
                     result = -2;
                     continue;
@@ -88,7 +89,7 @@ namespace PatientDatabase
             string[] fields = new string[] { "", "", "", "", "", "", "", "" };
             if ((index >= 0) && (index < this.alPatients.Count))
             {
-                fields = this.alPatients[index].Split(',');
+                fields = this.alPatients[index].Split(new char[] { ',' }, 8);
             }
             this.sLastNameData = fields[0];
             this.sFirstNameData = fields[1];
