@@ -14,10 +14,15 @@ internal partial class Module1
 	internal unsafe static tagPROBEPARAMS* prbParams;
 
 	/// <summary>
-	/// The native operator new: a block of p0 bytes from the unmanaged heap.
+	/// The native operator new: a cleared block of p0 bytes from the unmanaged heap.
 	/// </summary>
 	internal unsafe static void* @new(uint p0)
 	{
-		return (void*)Marshal.AllocHGlobal((IntPtr)p0);
+		byte* block = (byte*)Marshal.AllocHGlobal((IntPtr)p0);
+		for (uint i = 0; i < p0; i++)
+		{
+			block[i] = 0;
+		}
+		return block;
 	}
 }

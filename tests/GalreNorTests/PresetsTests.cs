@@ -29,6 +29,7 @@ public class PresetsTests
         Set(pm, 9, 120, "4");
         pm.AddPreset("Kidney");
         Assert.True(File.Exists(Path.Combine(refFolder, "SP-L01", "SP-L01.ini")));
+        Assert.Contains("CFM Gain=0", File.ReadAllLines(Path.Combine(refFolder, "SP-L01", "SP-L01.ini")));   // no setter fills it
 
         var screen = new PresetsManager(refFolder);
         Assert.Equal(new[] { "Liver", "Kidney" }, screen.GetAllPresetNames("SP-L01"));
