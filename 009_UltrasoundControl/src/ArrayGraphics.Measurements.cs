@@ -129,13 +129,13 @@ internal partial class USImageGraphics
 	}
 
 	// Area (mm²) and perimeter (mm) of a closed outline
-	private void OutlineAreaAndLength(Point[] pts, out float area, out float length)
+	private void OutlineAreaAndLength(PointF[] pts, out float area, out float length)
 	{
 		double sum = 0.0, perimeter = 0.0;
 		for (int i = 0; i < pts.Length; i++)
 		{
-			Point a = pts[i];
-			Point b = pts[(i + 1) % pts.Length];
+			PointF a = pts[i];
+			PointF b = pts[(i + 1) % pts.Length];
 			sum += (double)a.X * b.Y - (double)b.X * a.Y;
 			perimeter += Math.Sqrt((double)(b.X - a.X) * (b.X - a.X) + (double)(b.Y - a.Y) * (b.Y - a.Y));
 		}
@@ -377,8 +377,22 @@ internal partial class USImageGraphics
 		if (draw && this.lDataPoints.Count > 2)
 		{
 			Point[] pts = this.lDataPoints.ToArray();
-			this.OutlineAreaAndLength(pts, out float area, out float length);
 			tagMEASUREMENT type = this.MeasurementType == tagMEASUREMENT.k5Point ? tagMEASUREMENT.k5Point : tagMEASUREMENT.kFreeHand;
+			float area, length;
+			// the area and length of the outline drawn: the polygon, or the closed curve of the 5-point tool
+			using (GraphicsPath outline = new GraphicsPath())
+			{
+				if (type == tagMEASUREMENT.k5Point)
+				{
+					outline.AddClosedCurve(pts);
+					outline.Flatten();
+				}
+				else
+				{
+					outline.AddPolygon(pts);
+				}
+				this.OutlineAreaAndLength(outline.PathPoints, out area, out length);
+			}
 			this.AddEntity(type, pts, area, length, null);
 			this.lDataPoints.Clear();
 			this.iDataPtsPerEntityIdx = 0;

@@ -94,6 +94,26 @@ public class MeasurementTests
     }
 
     [Fact]
+    public unsafe void FivePointAreaIsTheAreaInsideTheCurveDrawnThroughItsClicks()
+    {
+        using (var h = new Host())
+        {
+            h.Freeze();
+            h.Control.SetMeasurementsType("SPLINE");
+            for (int i = 0; i < 5; i++)       // on a circle of 80 pixels: the curve drawn through them encloses 0.943 of it, their pentagon 0.757
+            {
+                var pt = new Point(300 + (int)Math.Round(80 * Math.Sin(i * 0.4 * Math.PI)), 250 - (int)Math.Round(80 * Math.Cos(i * 0.4 * Math.PI)));
+                h.Mouse("MouseDown", pt);
+                h.Mouse("MouseUp", pt);
+            }
+            Assert.Equal(1, Module1.GetNoOfAerialMeasurements());
+            object graphics = Module1.ResolveGraphics((GraphicsHandle*)Module1.measGraphics);
+            double circle = Math.PI * Math.Pow(80 * h.Control.GetMMPerPixel(), 2);
+            Assert.InRange((float)GalreNorTests.FilterCfmCineVoiceTests.Field(graphics, "fEntityData"), circle * 0.92, circle * 0.96);
+        }
+    }
+
+    [Fact]
     public void UndoRemovesTheLastMeasurementAndClearRemovesAll()
     {
         using (var h = new Host())
