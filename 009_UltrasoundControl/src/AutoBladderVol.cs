@@ -180,7 +180,7 @@ internal partial class AutoBladderVol : IDisposable
     {
         int x;
         int y;
-        y = this.ptVBCorrectedPoint.Y - 10;
+        y = this.ptVBCorrectedPoint.Y - this.iBitmapOffsetY;
         x = this.ptVBCorrectedPoint.X - Module1.GetHorizontalOffset();
         y = ((int)(((((double)y) / scale) + 0.5)));
         x = ((int)(((((double)x) / scale) + 0.5)));

@@ -233,7 +233,7 @@ public class MeasurementTests
 
     // The simulated probe's dark round region (stubs/probe_stub.c): radius 4 mm, so a sphere of 8 mm = 0.268 ml
     [Fact]
-    public unsafe void DarkRoundRegionGivesTheSphereVolumeAndIsSaved()
+    public unsafe void DarkRoundRegionGivesTheSphereVolumeAClickedWallStaysAndItIsSaved()
     {
         string folder = PatientTests.NewFolder();
         var messages = new List<string>();
@@ -256,8 +256,14 @@ public class MeasurementTests
             Assert.InRange(Module1.iTmpDist1, 7, 9);
             Assert.InRange(Module1.iTmpDist2, 7, 9);
 
-            // saved in the calculations folder and, for the MIDEREN customer, in its exchange file
+            // a click on the bottom wall of the frozen image keeps the wall there
             h.Freeze();
+            Point bottom = (Point)GalreNorTests.FilterCfmCineVoiceTests.Field(bladder, "ptCorrV2");
+            h.Mouse("MouseDown", bottom);
+            h.Mouse("MouseUp", bottom);
+            Assert.InRange(((Point)GalreNorTests.FilterCfmCineVoiceTests.Field(bladder, "ptCorrV2")).Y, bottom.Y - 1, bottom.Y + 1);
+
+            // saved in the calculations folder and, for the MIDEREN customer, in its exchange file
             h.Control.SetCustomerType(1);
             h.Control.SaveBladderAutoCalculationData();
             string[] lines = File.ReadAllLines(Path.Combine(folder, "BladderVolume.ini"));
