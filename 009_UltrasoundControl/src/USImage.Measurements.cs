@@ -148,8 +148,10 @@ internal unsafe partial class USImage
             Module1.StoreDataPoint(curr);
         }
 
-        // the finished measurements and the automatic bladder volume over the image just shown
+        // the finished measurements, the M-mode overlay and the automatic bladder volume over the image just shown
         Module1.RedrawAllEntities();
+        if (Module1.GetM_Mode())
+            DrawMmodeOverlay();
         if (GetPerformingViewBladder())
             Module1.DisplayAutoBladderVolume(iAutoVolumeQuality, true);
 

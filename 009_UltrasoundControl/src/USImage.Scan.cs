@@ -570,6 +570,34 @@ internal unsafe partial class USImage
         iMmodeVctrIndex++;
     }
 
+    // the M-mode overlay: the vector over the B image, the time and distance calipers and the time scale over the
+    // trace, and the info beside the image
+    void DrawMmodeOverlay()
+    {
+        DrawMmodeVector(gImageGraphics);
+        Module1.DrawMmodeTimeCaliper(gImageGraphics, MmodeImgRect, iTimeCaliper1);
+        Module1.DrawMmodeTimeCaliper(gImageGraphics, MmodeImgRect, iTimeCaliper2);
+        Module1.DrawMmodeDistanceCaliper(gImageGraphics, MmodeImgRect, iDistCaliper1);
+        Module1.DrawMmodeDistanceCaliper(gImageGraphics, MmodeImgRect, iDistCaliper2);
+        Module1.DrawMmodeTimeScale(MmodeImgRect, GetScanTime());
+        Module1.DisplayMmodeInfo(gImageGraphics, ImageRect.Right + 10, ImageRect.Y + 10, iMmodeVctrNum, iMmodeDistance, fMmodeTime);
+    }
+
+    // the vector geometry has the image centred in the view, 10 pixels down: the shift to the image's place
+    Size MmodeVectorShift()
+    {
+        return new Size(ImageRect.X + ImageRect.Width / 2 - dsViewSize->iWidth / 2, ImageRect.Y - 10);
+    }
+
+    // draws the M-mode vector over the B image and keeps its tip, where the mouse takes it
+    void DrawMmodeVector(Graphics graphics)
+    {
+        Size shift = MmodeVectorShift();
+        graphics.TranslateTransform(shift.Width, shift.Height);
+        ptVectorTip = Module1.DrawMmodeVector(graphics, fMmodeScaling, iMmodeVctrNum) + shift;
+        graphics.ResetTransform();
+    }
+
     /// 
     ///  Mouse member functions
     /// 

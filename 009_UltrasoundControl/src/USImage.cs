@@ -1120,7 +1120,7 @@ internal unsafe partial class USImage : IDisposable
 
                 if (bTouchedVectorTip)
                 {
-                    int index = Module1.GetVectorIndex(this.fMmodeScaling, pt);
+                    int index = Module1.GetVectorIndex(this.fMmodeScaling, pt - MmodeVectorShift());
 
                     iMmodeVctrNum = index;
 					
@@ -1128,8 +1128,7 @@ internal unsafe partial class USImage : IDisposable
                         iMmodeVctrNum = iOldMmodeVctrNum;
 
                     RefreshDisplay();
-                    Point point = Module1.DrawMmodeVector(this.gImageGraphics, this.fMmodeScaling, iMmodeVctrNum);
-                    ptVectorTip = point;
+                    DrawMmodeVector(this.gImageGraphics);
                     iOldMmodeVctrNum = iMmodeVctrNum;
                 }
 
@@ -1232,8 +1231,7 @@ internal unsafe partial class USImage : IDisposable
                         if (iMmodeVctrNum < 0 || (iMmodeVctrNum > this.scanConverter.GetAcquisitionLines()))
                             iMmodeVctrNum = iOldMmodeVctrNum;
                         bTouchedVectorTip = false;
-                        Point point = Module1.DrawMmodeVector(gImageGraphics, fMmodeScaling, iMmodeVctrNum);
-                        ptVectorTip = point;
+                        DrawMmodeVector(gImageGraphics);
                     }
                 }
             }

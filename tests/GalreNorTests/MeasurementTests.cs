@@ -275,6 +275,33 @@ public class MeasurementTests
         }
     }
 
+    // the view drawn into a bitmap: the control's graphics (SetControlsGraphics) before M-mode lays the view out
+    [Fact]
+    public unsafe void MmodeDrawsTheVectorOverTheImageTheCalipersTheTimeScaleAndTheInfo()
+    {
+        var screen = new Bitmap(715, 537);
+        using (var h = new Host(beforeStart: c => { Module1.SetControlsGraphics(Graphics.FromImage(screen)); c.SetMmode(true); }))
+        {
+            h.Freeze();
+            object image = Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage);
+            Func<string, object> field = name => GalreNorTests.FilterCfmCineVoiceTests.Field(image, name);
+            Func<Rectangle, int> white = r => Enumerable.Range(r.X, r.Width).Sum(x => Enumerable.Range(r.Y, r.Height).Count(y => screen.GetPixel(x, y).GetBrightness() > 0.9f));
+            Rectangle bImage = (Rectangle)field("ImageRect"), trace = (Rectangle)field("MmodeImgRect");
+            Point tip = (Point)field("ptVectorTip");
+
+            Assert.InRange(tip.X, bImage.Left + bImage.Width / 3, bImage.Right - bImage.Width / 3);
+            Assert.True(white(new Rectangle(tip.X, bImage.Y, 1, bImage.Height)) > bImage.Height * 0.9);
+            Assert.True(white(new Rectangle((int)field("iTimeCaliper1"), trace.Y, 1, trace.Height)) > trace.Height / 3);
+            Assert.True(white(new Rectangle(0, (int)field("iDistCaliper2"), trace.Width, 1)) > trace.Width / 3);
+            Assert.True(white(new Rectangle(0, screen.Height - 10, screen.Width, 10)) > 20);    // time scale ticks
+            Assert.True(white(new Rectangle(bImage.Right + 10, bImage.Y + 10, 150, 60)) > 50);  // info text
+
+            int x = bImage.X + bImage.Width / 4;                                                // the tip dragged
+            h.Drag(tip, new Point(x, tip.Y + 4));
+            Assert.InRange(((Point)field("ptVectorTip")).X, x - 2, x + 2);
+        }
+    }
+
     [Fact]
     public unsafe void MmodeDistanceCaliperDraggedRaisesTheInfoEventAndChangesTheDistance()
     {
