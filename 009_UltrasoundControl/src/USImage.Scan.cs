@@ -346,7 +346,8 @@ internal unsafe partial class USImage
             if (GetPerformingViewBladder())
                 ProcessAutoBladderVolume(bmpImageOut);
 
-            if (Module1.GetM_Mode() && bmpMmodeImageOut != null)
+            // the trace takes new frames only
+            if (m_bImageScanOn && Module1.GetM_Mode() && bmpMmodeImageOut != null)
                 MmodeScanConverter(iMmodeVctrNum, new Rectangle(0, 0, MmodeRect.Width, MmodeRect.Height), ucTmpDisplayImage, bmpMmodeImageOut);
         }
 
@@ -554,20 +555,19 @@ internal unsafe partial class USImage
         return MmodeRect.Width * MmodeRect.Height;
     }
 
-    // one M-mode column per frame, written from left to right
+    // the columns of the frame just recorded: the cine buffer spread across the width, as GetFrameNumber reads it
     void GenerateMmodeArray(int vectoridx, byte[,] imgdata, byte[,] mmodeimage)
     {
         if (mmodeimage.GetLength(0) == 0 || mmodeimage.GetLength(1) == 0)
             return;
 
-        if (iMmodeVctrIndex >= MmodeRect.Width)
-            iMmodeVctrIndex = 0;
-
-        for (int j = 0; j < MmodeRect.Height; j++)
+        for (int i = 0; i < MmodeRect.Width; i++)
         {
-            mmodeimage[iMmodeVctrIndex, j] = imgdata[vectoridx, (int)((long)j * MAX_SAMPLES / MmodeRect.Height)];
+            if (GetFrameNumber(i) != m_iCurrentFrameIdx)
+                continue;
+            for (int j = 0; j < MmodeRect.Height; j++)
+                mmodeimage[i, j] = imgdata[vectoridx, (int)((long)j * MAX_SAMPLES / MmodeRect.Height)];
         }
-        iMmodeVctrIndex++;
     }
 
     // the M-mode overlay: the vector over the B image, the time and distance calipers and the time scale over the

@@ -302,6 +302,29 @@ public class MeasurementTests
         }
     }
 
+    // the trace holds the cine buffer across its width: a caliper pair across N frames reads N frame times
+    [Fact]
+    public unsafe void MmodeTraceSpreadsTheCineSoCalipersAcrossNFramesReadNFrameTimesAndDragsAddNothing()
+    {
+        using (var h = new Host(mmode: true, beforeStart: c => c.SetCineBufferSize(16)))
+        {
+            double frameTime = 1.0 / h.Control.GetFramesPerSecRate();
+            h.Freeze();
+            object image = Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage);
+            Func<string, object> field = name => GalreNorTests.FilterCfmCineVoiceTests.Field(image, name);
+            Bitmap trace = (Bitmap)field("bmpMmodeImageOut");
+            byte[] before = ControlImageTests.Pixels(new Bitmap(trace));
+            int w = trace.Width;
+            Assert.Equal(15, Enumerable.Range(1, w - 1).Count(x => Enumerable.Range(0, trace.Height).Any(y => before[y * w + x] != before[y * w + x - 1])));
+
+            int y0 = ((Rectangle)field("MmodeImgRect")).Y + 20;
+            h.Drag(new Point((int)field("iTimeCaliper2"), y0), new Point(w * 6 / 16 + 2, y0));
+            h.Drag(new Point((int)field("iTimeCaliper1"), y0), new Point(w * 2 / 16 + 2, y0));
+            Assert.InRange(h.Control.MmodeTime, 4 * frameTime * 0.6, 4 * frameTime * 1.5);
+            Assert.Equal(before, ControlImageTests.Pixels(new Bitmap(trace)));
+        }
+    }
+
     [Fact]
     public unsafe void MmodeDistanceCaliperDraggedRaisesTheInfoEventAndChangesTheDistance()
     {
