@@ -2228,7 +2228,7 @@ internal unsafe partial class USImage : IDisposable
     {
         m_iFrameCounter = framenumber;
         if (Module1.GetCineFromFile() || Module1.GetCineBufferLoaded())
-            Module1.DisplayStillImage();
+            DrawCineFrame(framenumber);
         GC.KeepAlive(this);
     }
 

@@ -91,6 +91,8 @@ public class ControlImageTests
             control.DrawCineFrameImage(8);
             Assert.Equal(8, control.GetCineFrameIndex());
             Assert.True(Differences(first, Pixels(control.GetImageBitmap())) > first.Length / 20);
+            control.SetCineFrameIndex(0);                      // the selected frame is the one shown
+            Assert.Equal(0, Differences(first, Pixels(control.GetImageBitmap())));
 
             control.PlayCine(true);
             Assert.True(control.IsPlayingCine);
