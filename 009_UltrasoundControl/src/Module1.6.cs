@@ -806,10 +806,7 @@ internal partial class Module1
 
       bSavedAudioBuffer = false;
 
-      if (bAudioMode)
-      {
-        SetAudioRecorded(true);
-      }
+      SetAudioRecorded(bAudioMode);
 
       prbEnableHighVoltage();
 

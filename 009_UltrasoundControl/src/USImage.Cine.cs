@@ -59,7 +59,8 @@ internal unsafe partial class USImage
                 iCurrentMPEGConversionTime = (int)conversionWatch.ElapsedMilliseconds;
             }
 
-            if (procMPEG.ExitCode == 0 && bAudioRecorded)
+            // the sound track: in audio mode, a voice recording saved since this cine was scanned
+            if (procMPEG.ExitCode == 0 && bAudioRecorded && Module1.GetAudioMode() && Module1.bSavedAudioBuffer)
             {
                 SaveAudioWithMPEG(filename);
             }

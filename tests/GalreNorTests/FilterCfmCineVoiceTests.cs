@@ -229,7 +229,7 @@ namespace GalreNorTests
         }
 
         [Fact]
-        public void InAudioModeTheVideoCarriesTheVoiceRecording()
+        public void OnlyInAudioModeTheVideoCarriesTheVoiceRecordingOfItsCine()
         {
             WithControl(() =>
             {
@@ -241,9 +241,18 @@ namespace GalreNorTests
                 string file = Path.Combine(Path.GetTempPath(), "voice" + Guid.NewGuid().ToString("N") + ".avi");
 
                 control.SaveCineMPEG(file);
-                control.SetAudio(false);
-
                 Assert.Contains("audio", FFprobe("-show_entries stream=codec_type", file));
+
+                // a new cine without a recording of its own, then audio mode off: no sound track
+                ControlProbeTests.Scan(control, 500);
+                control.SaveCineMPEG(file);
+                Assert.DoesNotContain("audio", FFprobe("-show_entries stream=codec_type", file));
+                control.StartVoiceRecording(300);
+                ControlProbeTests.Wait(400);
+                control.StopVoiceRecording();
+                control.SetAudio(false);
+                control.SaveCineMPEG(file);
+                Assert.DoesNotContain("audio", FFprobe("-show_entries stream=codec_type", file));
                 File.Delete(file);
             });
         }
