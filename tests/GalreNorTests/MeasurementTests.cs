@@ -314,7 +314,7 @@ public class MeasurementTests
             Func<string, object> field = name => GalreNorTests.FilterCfmCineVoiceTests.Field(image, name);
             Bitmap trace = (Bitmap)field("bmpMmodeImageOut");
             byte[] before = ControlImageTests.Pixels(new Bitmap(trace));
-            int w = trace.Width;
+            int w = trace.Width;                               // 16 frames: 15 boundaries between their runs of columns
             Assert.Equal(15, Enumerable.Range(1, w - 1).Count(x => Enumerable.Range(0, trace.Height).Any(y => before[y * w + x] != before[y * w + x - 1])));
 
             int y0 = ((Rectangle)field("MmodeImgRect")).Y + 20;
