@@ -271,8 +271,7 @@ internal partial class USBProbe : IDisposable
 
     public void SetOverallGain(int gain)
     {
-        scMainGainValue = (sbyte)(int)((double)fOverallGainScaleFactor * (double)(float)gain - (float)iOverallGainScaleOffset + 0.5);
-        HWControls.SendRxTgcGain(scMainGainValue);
+        gain = (sbyte)(int)((double)fOverallGainScaleFactor * (double)(float)gain - (float)iOverallGainScaleOffset + 0.5);
     }
 
     public void SetGainsRange(int min, int max)
