@@ -57,6 +57,9 @@ internal partial class USBProbeManager
 		}
 		iProbeIndex = index;
 		Module1.prbFindProbe(index);
+		// the (re)opened probe runs its own start focus and frequency: send the next ones whatever they are
+		iFocalIdxPrev = -1;
+		iFrequencyIndex = -1;
 		iFocalPoints = Module1.prbGetProbeFocalPoints(index);
 		m_iDepth = Module1.prbGetProbeMaxDepth(index);
 		SetProbeDepth(m_iDepth);

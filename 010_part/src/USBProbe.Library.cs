@@ -155,8 +155,8 @@ internal partial class USBProbe
 
     public void SetHighVoltage(byte voltage)
     {
-        ucVoltageLevel = voltage;
-        ucProbeVoltageLevel = voltage;
+        ucVoltageLevel = (byte)Math.Min(voltage, hwControls.GetHighVoltage()); // the probe runs at most its own voltage
+        ucProbeVoltageLevel = ucVoltageLevel;
         HWControls.SendHighVoltage(ucVoltageLevel, ucCFMVoltageLevel);
     }
 

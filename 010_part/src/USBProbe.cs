@@ -76,6 +76,8 @@ internal partial class USBProbe : IDisposable
         if (iNumberAttachedProbes > 0)
         {
             hwControls.FindMyProbe(index);
+            ucVoltageLevel = ucProbeVoltageLevel = (byte)hwControls.GetHighVoltage();
+            ucCFMVoltageLevel = ucProbeCFMVoltageLevel = (byte)hwControls.GetHighVoltageCfm();
         }
         GC.KeepAlive(this);
     }

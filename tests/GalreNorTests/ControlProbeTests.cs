@@ -107,14 +107,32 @@ public class ControlProbeTests
     }
 
     [Fact]
+    public void SelectingTheProbeAgainSendsItsFocusAndFrequency()
+    {
+        WithControl(control =>
+        {
+            // the first selection sent the focus of the full depth; opening the probe again resets it
+            int focus = simprobe_get_register(0x140);
+            control.SelectThisProbe(0);
+            Assert.Equal(focus, simprobe_get_register(0x140));
+            Assert.Equal(1, control.GetFrequencyIndex());
+        });
+    }
+
+    [Fact]
     public void VoltagesSetAreReadBack()
     {
         WithControl(control =>
         {
+            // the probe's own 60 V and 30 V CFM (register 76) as opened; it runs at most 60 V
+            Assert.Equal(60, control.GetVoltage());
             control.SetVoltage(40);
+            Assert.Equal(76, simprobe_get_register(0x603));
             control.SetCFMVoltage(20);
             Assert.Equal(40, control.GetVoltage());
             Assert.Equal(20, control.GetCFMVoltage());
+            control.SetVoltage(90);
+            Assert.Equal(60, control.GetVoltage());
         });
     }
 

@@ -2716,6 +2716,24 @@ namespace LanvoVex.Controls
             return false;
         }
 
+        /// <summary>
+        /// High voltage of the probe in use: sent when it is opened, and the most SendHighVoltage sends
+        /// </summary>
+        /// <returns>High volt</returns>
+        public int GetHighVoltage()
+        {
+            return myProbe != null ? myProbe.iHighVoltage : 0;
+        }
+
+        /// <summary>
+        /// CFM high voltage sent when the probe in use is opened
+        /// </summary>
+        /// <returns>CFM high volt</returns>
+        public int GetHighVoltageCfm()
+        {
+            return myProbe != null ? myProbe.iHighVoltageCfm : 0;
+        }
+
         #endregion
 
         #region "Dynamic"

@@ -46,10 +46,7 @@ namespace UltrasoundControl
         {
             bool scanning = IsScanning;
             if (scanning) StopProbe();
-            if (Module1.SetProbeFrequencyByIndex(index))
-            {
-                iProbeFrequencyIdx = index;
-            }
+            Module1.SetProbeFrequencyByIndex(index);
             if (scanning) StartProbe();
 
             // we need to keep the object from getting garbage collected so that event handling is preserved

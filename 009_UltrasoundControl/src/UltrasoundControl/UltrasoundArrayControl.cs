@@ -1068,7 +1068,7 @@ namespace UltrasoundControl
         // this function returns the current probe frequency index
         public int GetFrequencyIndex()
         {
-            return iProbeFrequencyIdx;
+            return Module1.GetProbeFrequencyIndex();
         }
 
         // this function gets the voltage setting of the system
