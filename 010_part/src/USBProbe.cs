@@ -335,6 +335,10 @@ internal partial class USBProbe : IDisposable
             {
                 scTGCValue[i] = (sbyte)iTGC3;
             }
+            if (i > third)
+            {
+                scTGCValue[i] = (sbyte)iTGC3;
+            }
             sbyte b = (sbyte)(int)((double)fGainsScaleFactor * (double)(float)scTGCValue[i] - (float)iGainsScaleOffset + 0.5);
             byte right = (byte)((uint)((float)(b - num3) / 2.0 + 0.5) & 0xFFu);
             HWControls.SendRxTgcInc((sbyte)right, (byte)i);

@@ -352,13 +352,14 @@ public class ControlImageTests
     {
         WithControl(control =>
         {
-            // at this probe's 80 mm the program gives near, mid and far to range steps 1-2, 3-4 and 5-6
-            // (10 mm each on the simulated line)
+            // at this probe's 80 mm the program gives near, mid and far to range steps 1-2, 3-4 and 5-8
+            // (10 mm each on the simulated line); flat gains give even tissue to the bottom
             control.SetNearFieldGain(25);
             control.SetMidFieldGain(25);
             control.SetFarFieldGain(25);
             ControlProbeTests.Scan(control, 600);
             double shallow = BandMean(control, 2, 9), deep = BandMean(control, 60, 70);
+            Assert.InRange(BandMean(control, 72, 78), BandMean(control, 20, 30) - 15, BandMean(control, 20, 30) + 15);
             control.SetFarFieldGain(40);
             ControlProbeTests.Scan(control, 600);
             double shallowFar = BandMean(control, 2, 9), deepFar = BandMean(control, 60, 70);
