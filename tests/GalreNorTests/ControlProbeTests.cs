@@ -191,6 +191,29 @@ public class ControlProbeTests
     }
 
     [Fact]
+    public void UnpluggingTheProbeRaisesProbeDetachedAndNoButtonPress()
+    {
+        try
+        {
+            WithControl(control =>
+            {
+                control.PushbuttonImageEnabled(true);
+                bool pressed = false, detached = false;
+                control.ScanOnButtonPress += (s, e) => pressed = true;
+                control.ProbeDetached += (s, e) => detached = true;
+                Wait(1500); // the probe check (each second) has counted the probe
+                simprobe_set_present(0);
+                Assert.True(Pump(() => detached));
+                Assert.False(pressed);
+            });
+        }
+        finally
+        {
+            simprobe_set_present(1);
+        }
+    }
+
+    [Fact]
     public void APluggedInProbeRaisesProbeAttached()
     {
         simprobe_set_present(0);

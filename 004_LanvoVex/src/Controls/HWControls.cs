@@ -3444,11 +3444,12 @@ namespace LanvoVex.Controls
         /// <summary>
         /// Read hardware press button in FPGA
         /// </summary>
-        /// <returns>Byte read in FPGA</returns>
+        /// <returns>Byte read in FPGA, 1 (released) when the read fails (the probe is gone)</returns>
         public static byte ReadHardButton()
         {
             byte[] abytDataStage = new byte[1];
-            DoReadHardwareButton(ref abytDataStage);
+            if (!DoReadHardwareButton(ref abytDataStage))
+                return 1;
             return abytDataStage[0];
         }
 
