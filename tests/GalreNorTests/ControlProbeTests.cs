@@ -240,8 +240,10 @@ public class ControlProbeTests
         WithControl(control =>
         {
             control.SelectThisProbe(0);
+            float scale = control.GetMMPerPixel();
             Assert.True(control.TestProbe());
             Assert.Empty(control.GetBadVectorsList());
+            Assert.Equal(scale, control.GetMMPerPixel()); // the image is at the depth again
             Assert.Equal("1.0.0.0", control.GetComponentVersion());
             Assert.Equal("1.0.0.0", control.GetBaseLibraryVersion());
             Assert.Equal("1.0.0.0", control.GetProbeLibraryVersion());
