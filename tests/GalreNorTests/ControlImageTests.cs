@@ -332,9 +332,25 @@ public class ControlImageTests
             control.SetDepth(depth / 2);
             ControlProbeTests.Scan(control, 600);
             double deeperRow = ReflectorRow(control.GetImageBitmap());
-            control.SetDepth(depth);
             Assert.InRange(deeperRow * control.GetMMPerPixel(), 14.0, 16.0);
             Assert.InRange(deeperRow / row, 1.8, 2.2);
+            control.SetDepth(depth);
+        });
+    }
+
+    [Fact]
+    public void AtHalfTheDepthTheImageWidensToTheSideReflectors()
+    {
+        WithControl(control =>
+        {
+            control.SetDepth(control.GetDepth() / 2);
+            ControlProbeTests.Scan(control, 600);
+            Bitmap bmp = control.GetImageBitmap();
+            byte[] grey = Pixels(bmp);
+            double mm = control.GetMMPerPixel();
+            // bright reflector pixels about x mm from the middle line (reflectors at -10 and 10 mm)
+            Func<double, bool> reflector = x => Enumerable.Range(0, grey.Length).Any(i => grey[i] >= 240 && Math.Abs((i % bmp.Width - bmp.Width / 2) * mm - x) < 1.5);
+            Assert.True(reflector(-10) && reflector(10), bmp.Width * mm + " mm wide");
         });
     }
 

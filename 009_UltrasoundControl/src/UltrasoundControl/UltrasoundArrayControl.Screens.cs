@@ -29,12 +29,15 @@ namespace UltrasoundControl
             GC.KeepAlive(this);
         }
 
-        // this function sets the imaging depth in mm; a running scan restarts with it
+        // this function sets the imaging depth in mm and lays the image out again for it (as SetMmode does);
+        // a running scan restarts with it
         public void SetDepth(int depth)
         {
             bool scanning = IsScanning;
             if (scanning) StopProbe();
             Module1.SetProbeDepth(depth);
+            Module1.LayoutImageView(iDisplayWidth, Module1.GetM_Mode() ? iDisplayHeight / 2 : iDisplayHeight);
+            Module1.InitializeScan2D();
             if (scanning) StartProbe();
 
             // we need to keep the object from getting garbage collected so that event handling is preserved
