@@ -22,6 +22,10 @@
  *   int  simprobe_is_present(void)          used by the WMI stand-in (stubs/System.Management)
  *   int  simprobe_get_register(int addr)    last byte written to the FPGA register addr
  * At load, SIMPROBE_BUTTON=1 starts with the button pressed and SIMPROBE_ABSENT=1 with no probe.
+ * SIMPROBE_HR=1, read each time the program opens the probe (reads the FPGA version), presents an HR
+ * board: FPGA 3.00.10 (HR, 127-line doubler, trapezoid), the probe record in its HR layout, and the
+ * sequencer registers at the HR addresses (PRF 5, lines 7, centre lines 8); in trapezoid mode the
+ * side lines around the centre block fan out in 0.5-degree steps from its edges.
  */
 #include <math.h>
 #include <pthread.h>
@@ -51,6 +55,7 @@ static pthread_cond_t cond = PTHREAD_COND_INITIALIZER;
 static int present = 1, button_pressed = 0, abort_gen = 0;
 static uint8_t eeprom[32768];
 static uint8_t reg[0x10000]; /* FPGA write space */
+static int hr; /* SIMPROBE_HR=1 at the last probe opening */
 static unsigned frame_no;
 static double next_frame;
 static double flow_turn = 0.125; /* phase step between CFM pulses at the vessel centre, in turns */
@@ -60,6 +65,27 @@ static void putf(int at, float v) { memcpy(eeprom + at, &v, 4); }
 static void put16(int at, int16_t v) { memcpy(eeprom + at, &v, 2); }
 static float getf(int at) { float v; memcpy(&v, eeprom + at, 4); return v; }
 static int32_t get32(int at) { int32_t v; memcpy(&v, eeprom + at, 4); return v; }
+
+/* the probe record's tail after iHighVoltageCfm: StructSaveProbe, or StructSaveProbeHR_3 on an HR board */
+static void set_board(void)
+{
+    const char *e = getenv("SIMPROBE_HR");
+    int r = 18432;
+    hr = e && *e == '1';
+    memset(eeprom + r + 96, 0, 40);
+    if (!hr) {
+        eeprom[r + 96] = 0; eeprom[r + 97] = 15; eeprom[r + 98] = 20; eeprom[r + 99] = 8;
+        eeprom[r + 100] = 1; eeprom[r + 101] = 0; eeprom[r + 102] = 9;
+        put32(r + 104, 10); put32(r + 108, 80); put16(r + 112, 30); put16(r + 114, 20);
+        put32(r + 116, 80); put16(r + 120, 40); put16(r + 122, 30);
+        return;
+    }
+    eeprom[r + 96] = 8; eeprom[r + 97] = 0; eeprom[r + 98] = 15;    /* analog TGC inc, start, end */
+    eeprom[r + 99] = 0; eeprom[r + 102] = 9; eeprom[r + 103] = 2; eeprom[r + 104] = 3; /* AFE */
+    put32(r + 108, 10); put32(r + 112, 80); put16(r + 116, 30); put16(r + 118, 20);
+    put32(r + 120, 80); put16(r + 124, 40); put16(r + 126, 30);
+    eeprom[r + 128] = 33; put16(r + 130, 40); put16(r + 132, 30);  /* phased-array lines, quad rates */
+}
 
 __attribute__((constructor)) static void init(void)
 {
@@ -71,7 +97,7 @@ __attribute__((constructor)) static void init(void)
     eeprom[16384] = 0x00; eeprom[16385] = 0x01;            /* probe ID 0x0100, LSB first */
     eeprom[16511] = 8; memcpy(eeprom + 16512, "SIM00001", 8); /* serial: [len][ASCII] */
     eeprom[16640] = 0; eeprom[16767] = 0; eeprom[16896] = 0; /* OEM, filter, 3D ids: empty */
-    int r = 18432;                                          /* probe record (StructSaveProbe) */
+    int r = 18432;                                          /* probe record (StructSaveProbe; set_board) */
     memset(eeprom + r, 0, 124);
     put32(r + 0, 0x0100); putf(r + 4, 0); putf(r + 8, 0); putf(r + 12, 0.00003f); putf(r + 16, 0.0003f);
     putf(r + 20, 1.0f); putf(r + 24, 0.5f); put32(r + 28, 2); putf(r + 32, 1.0f);
@@ -79,10 +105,7 @@ __attribute__((constructor)) static void init(void)
     put32(r + 48, 1); put32(r + 52, 3); put32(r + 56, 15); put32(r + 60, 25); put32(r + 64, 45);
     put32(r + 68, 1); put32(r + 72, 2); put32(r + 76, 3); eeprom[r + 80] = 1;
     put32(r + 84, 10); put32(r + 88, 60); put32(r + 92, 30);
-    eeprom[r + 96] = 0; eeprom[r + 97] = 15; eeprom[r + 98] = 20; eeprom[r + 99] = 8;
-    eeprom[r + 100] = 1; eeprom[r + 101] = 0; eeprom[r + 102] = 9;
-    put32(r + 104, 10); put32(r + 108, 80); put16(r + 112, 30); put16(r + 114, 20);
-    put32(r + 116, 80); put16(r + 120, 40); put16(r + 122, 30);
+    set_board();
     reg[0x104] = 1;  /* Rx frequency class: normal */
     reg[0x500] = 73; /* sampler step: 60 mm over 1024 samples */
     reg[6] = 122;    /* SeqPrf: 15 frames/s at 127 lines */
@@ -189,9 +212,11 @@ int WinUsb_ControlTransfer(void *usb, SETUP s, uint8_t *buf, uint32_t len, uint3
         break;
     case 0xD8: /* FPGA: version registers 0..2 to read, a separate space to write */
         if (in) {
-            static const uint8_t version[3] = {0x02, 0x00, 0x20}; /* "2.02" */
+            static const uint8_t version[2][3] = {{0x02, 0x00, 0x20}, {0x00, 0x10, 0x30}}; /* "2.02", "3.00.10" */
+            if (s.value == 0)
+                set_board();
             for (uint32_t i = 0; i < len; i++)
-                buf[i] = s.value + i < 3 ? version[s.value + i] : 0;
+                buf[i] = s.value + i < 3 ? version[hr][s.value + i] : 0;
         } else {
             pthread_mutex_lock(&mtx);
             if ((uint32_t)s.value + len <= sizeof reg)
@@ -239,6 +264,20 @@ static double line_x(double line, int lines) /* lateral mm of an acquired line *
     double pitch_mm = getf(18432 + 16) * 1000.0;
     return lines > 1 ? (line / (lines - 1) - 0.5) * (ELEMENTS - 1) * pitch_mm : 0;
 }
+/* the point at range r (mm) on a B-mode line: on an HR board with more lines than its centre block
+ * (trapezoid), the side lines fan out in 0.5-degree steps from one line spacing past the block */
+static void beam(int line, int lines, double r, double *x, double *z)
+{
+    double pitch_mm = getf(18432 + 16) * 1000.0, half = reg[8] / 2.0;
+    int side = (lines - reg[8] - 1) / 2, c = line - side;
+    *x = line_x(line, lines);
+    *z = r;
+    if (!hr || side <= 0)
+        return;
+    double t = (c < 0 ? c : c > reg[8] ? c - reg[8] : 0) * 0.5 * M_PI / 180;
+    *x = (c < 0 ? 1 - half : c > reg[8] ? half + 1 : c - half) * pitch_mm + r * sin(t);
+    *z = r * cos(t);
+}
 static double sample_mm(void) /* depth per B-mode sample */
 {
     double dz = 1540.0 * reg[0x500] / (120e6 * 16) * 1000.0;
@@ -256,9 +295,10 @@ static double gain_db(double z) /* receive gain at depth z: digital gain + TGC c
         g += 2 * (int8_t)reg[0x308 + s] * (step - s < 1 ? step - s : 1);
     return g * 0.2;
 }
-static double echo(int line, int lines, double z) /* 8-bit log-compressed amplitude, 5 steps per dB */
+static double echo(int line, int lines, double r) /* 8-bit log-compressed amplitude, 5 steps per dB */
 {
-    double x = line_x(line, lines);
+    double x, z;
+    beam(line, lines, r, &x, &z);
     double tx = 100 * log10((reg[0x601] ? reg[0x601] : 1) / 153.0); /* transmit level: 20 log(V / 60 V) */
     double a = 55 + tx + 50 * (hash(line * 997 / (lines > 1 ? lines - 1 : 1), (uint32_t)(z / 0.15)) / 4294967296.0);
     if (in_vessel(x, z) > 0)
@@ -266,7 +306,7 @@ static double echo(int line, int lines, double z) /* 8-bit log-compressed amplit
     for (int i = 0; i < 3; i++)
         if (fabs(x - reflectors[i][0]) < 0.45 && fabs(z - reflectors[i][1]) < 0.4)
             a = 250 + tx;
-    a += 8 * noise() - 4 + 5 * gain_db(z);
+    a += 8 * noise() - 4 + 5 * gain_db(r);
     return a < 0 ? 0 : a > 254 ? 254 : a;
 }
 
@@ -355,10 +395,10 @@ int WinUsb_ReadPipe(void *usb, uint8_t pipe, uint8_t *buf, uint32_t len, uint32_
     }
     if (mode == 3 && len < 352 * 4096 + 1024)
         mode = 1;
-    int lines = mode == 3 ? (int)(len - 352 * 4096) / 1024 : mode == 2 ? reg[8] + 1 : (int)len / 1024;
+    int lines = mode == 3 ? (int)(len - 352 * 4096) / 1024 : mode == 2 ? reg[hr ? 7 : 8] + 1 : (int)len / 1024;
     if (lines < 1)
         lines = 1;
-    double fps = 60e6 / (256.0 * (reg[6] + 1) * lines);
+    double fps = 60e6 / (256.0 * (reg[hr ? 5 : 6] + 1) * lines);
     fps = fps < 5 ? 5 : fps > 60 ? 60 : fps;
     double t = now();
     if (next_frame < t)

@@ -354,6 +354,28 @@ public class ControlImageTests
         });
     }
 
+    [Fact]
+    public void OnAnHrBoardTheTrapezoidWidensTheImageWithDepth()
+    {
+        Environment.SetEnvironmentVariable("SIMPROBE_HR", "1"); // read by the stand-in when the probe is opened
+        try
+        {
+            WithControl(control =>
+            {
+                control.SetTrapezoidal(true);
+                ControlProbeTests.Scan(control, 600);
+                Bitmap bmp = control.GetImageBitmap();
+                byte[] grey = Pixels(bmp);
+                Func<int, int> tissue = row => Enumerable.Range(0, bmp.Width).Count(x => grey[row * bmp.Width + x] > 20);
+                Assert.True(tissue(2) < tissue(bmp.Height * 3 / 4) - 5, tissue(2) + " / " + tissue(bmp.Height * 3 / 4));
+            });
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("SIMPROBE_HR", null);
+        }
+    }
+
     // mean grey of the image rows between two depths (mm)
     static double BandMean(UltrasoundArrayControl control, double fromMm, double toMm)
     {
