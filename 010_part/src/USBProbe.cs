@@ -221,7 +221,7 @@ internal partial class USBProbe : IDisposable
 
     public byte GetCFMVoltage()
     {
-        byte result = ucCFMVoltageLevel;
+        byte result = Math.Min(ucCFMVoltageLevel, ucVoltageLevel); // the probe runs CFM at most at the B-mode level
         return result;
     }
 

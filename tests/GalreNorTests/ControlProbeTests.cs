@@ -133,6 +133,8 @@ public class ControlProbeTests
             Assert.Equal(20, control.GetCFMVoltage());
             control.SetVoltage(90);
             Assert.Equal(60, control.GetVoltage());
+            control.SetVoltage(10); // CFM is sent at most at the B-mode level
+            Assert.Equal(10, control.GetCFMVoltage());
         });
     }
 
