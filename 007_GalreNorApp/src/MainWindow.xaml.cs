@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using DataPersistance;
 using GalreNor.App.Core;
@@ -34,6 +35,10 @@ namespace GalreNor.App
             DataDispatcher.ProbeSelectionControlHandle.OnUpdateFrequencyEvent += ImagingControl.ImagingHandle.SetFrequencyIndex;
             DataDispatcher.AdvancedScanControlHandle.OnUpdateDepthEvent += ImagingControl.ImagingHandle.SetDepth;
             DataDispatcher.AdvancedScanControlHandle.OnUpdateFrequencyEvent += ImagingControl.ImagingHandle.SetFrequencyIndex;
+
+            // the probe buttons offer the probes that are attached
+            ImagingControl.ImagingHandle.ProbeAttached += (sender, e) => ShowAttachedProbeButtons();
+            ImagingControl.ImagingHandle.ProbeDetached += (sender, e) => ShowAttachedProbeButtons();
         }
 
         /// <summary>
@@ -45,14 +50,26 @@ namespace GalreNor.App
         {
             ImagingControl.WindowScale = PresentationSource.FromVisual(this).CompositionTarget.TransformToDevice.M11;
             ImagingControl.ImagingHandle.InitializeUltrasoundControlHardware();
+            // filter sets from the settings folder's filter.ini and filtering on, as the filter manager sets them
+            ImagingControl.ImagingHandle.SetImageFilterFolderName(new ConfigFiles().DefaultDataSettingsFolder);
+            ImagingControl.ImagingHandle.SetImageFilterEnable(true);
+            // the probe's button freezes the image (ScanPage handles ScanOnButtonPress)
+            ImagingControl.ImagingHandle.PushbuttonImageEnabled(true);
             if (ImagingControl.ImagingHandle.GetNumberOfProbes() > 0)
             {
                 ImagingControl.ImagingHandle.SelectThisProbe(0);
             }
             ImagingControl.ProbeInitialized = true;
             ImagingControl.ApplicationInitialized = true;
+            ShowAttachedProbeButtons();
+        }
 
-            // apply the attached probe's settings and presets, then scan
+        /// <summary>
+        /// The screens have loaded (the advanced screen has kept its preset header's brush): the
+        /// attached probe's settings and presets are applied, then it scans.
+        /// </summary>
+        private void MainWindow_ContentRendered(object sender, System.EventArgs e)
+        {
             string probename = ImagingControl.ImagingHandle.GetCurrentProbeName();
             if (probename.Length > 0)
             {
@@ -61,6 +78,22 @@ namespace GalreNor.App
                 DataDispatcher.ProbeSelectionControlHandle.InitializePresets();
                 DataDispatcher.ScanPageHandle.ProbeStartStop(" ");
             }
+        }
+
+        /// <summary>
+        /// Shows the probe buttons (the view model's IsVisible flags) of the attached probes only.
+        /// </summary>
+        private void ShowAttachedProbeButtons()
+        {
+            List<string> attached = new List<string>();
+            for (int i = 0; i < ImagingControl.ImagingHandle.GetNumberOfProbes(); i++)
+            {
+                attached.Add(ImagingControl.ImagingHandle.GetProbeName(i));
+            }
+            ApplicationViewModel model = (ApplicationViewModel)DataContext;
+            model.IsVisibleSP = attached.Contains("SP-L01");
+            model.IsVisibleGP = attached.Contains("GP-C01");
+            model.IsVisibleMicroConvex = attached.Contains("SP-C01");
         }
 
         private void MainWindow_Closed(object sender, System.EventArgs e)

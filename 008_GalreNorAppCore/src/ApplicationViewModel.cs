@@ -75,7 +75,7 @@ namespace GalreNor.App.Core
 
         /// <summary>
         /// IsVisibleSP, IsVisibleGP and IsVisibleMicroConvex all start true and no action method
-        /// here changes them. They are separate from the IsChecked probe flags, which record the
+        /// here changes them; the main window sets them from the attached probes. They are separate from the IsChecked probe flags, which record the
         /// selection rather than whether a choice is offered.
         /// </summary>
         private bool isVisibleSP = true;

@@ -228,6 +228,7 @@ public class ControlProbeTests
                 control.ProbeAttached += (s, e) => attached = true;
                 simprobe_set_present(1);
                 Assert.True(Pump(() => attached));
+                Assert.Equal("SP-L01", control.GetProbeName(0));   // the program then shows its probe button
             });
         }
         finally

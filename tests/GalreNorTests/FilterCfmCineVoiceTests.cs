@@ -111,6 +111,26 @@ namespace GalreNorTests
         }
 
         [Fact]
+        public void FiltersSetAsAtTheStartApplyAndZeroLeavesTheImage()
+        {
+            WithControl(() =>
+            {
+                ControlProbeTests.Scan(control, 500);
+                int frame = control.GetCineFrameIndex();
+                Bitmap plain = DrawFrame(frame);
+                // as the program's start (MainWindow_Loaded) sets them
+                control.SetImageFilterFolderName(new ConfigFiles().DefaultDataSettingsFolder);
+                control.SetImageFilterEnable(true);
+                control.SetImageFilter("0");
+                Assert.True(SamePixels(plain, DrawFrame(frame)));
+                control.SetImageFilter("4");
+                Assert.False(SamePixels(plain, DrawFrame(frame)));
+                control.SetImageFilterEnable(false);
+                control.SetImageFilterFolderName("");
+            });
+        }
+
+        [Fact]
         public void DefaultFilterNamesAndParameters()
         {
             WithControl(() =>

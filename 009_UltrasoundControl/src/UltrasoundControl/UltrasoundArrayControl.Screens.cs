@@ -64,6 +64,14 @@ namespace UltrasoundControl
             return name;
         }
 
+        // this function returns the name of the attached probe with the given index
+        public string GetProbeName(int probeindex)
+        {
+            string name = Module1.GetProbeName(probeindex);
+            GC.KeepAlive(this);
+            return name;
+        }
+
         // this function returns the firmware version of the probe
         public string GetProbeFirmwareVersion()
         {
