@@ -507,6 +507,7 @@ namespace GalreNor.App
 
         private void PatientNameOrderCheckBox_Click(object sender, RoutedEventArgs e)
         {
+            userSettingsFile.ReadUserSettingsIniFile(); // other screens write the file too
             userSettingsFile.UserPrefSortPatients = PatientNameOrderCheckBox.IsChecked.Value;
             EmptyInputs();
             SortPatientData(PatientNameOrderCheckBox.IsChecked.Value);

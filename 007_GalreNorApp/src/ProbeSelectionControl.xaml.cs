@@ -693,6 +693,7 @@ namespace GalreNor.App
         /// <param name="presetname"></param>
         private void SetPresetName(string presetname)
         {
+            userSettingsFile.ReadUserSettingsIniFile(); // other screens write the file too
             switch (ImagingControl.ImagingHandle.GetCurrentProbeName())
             {
                 case "SP-L01":

@@ -507,6 +507,7 @@ namespace GalreNor.App
                 }
                 ImagingControl.ImagingHandle.SetImageFilter(filtername);
 
+                userSettingsFile.ReadUserSettingsIniFile(); // other screens write the file too
                 userSettingsFile.UserPrefImageFilter = filtername;
                 userSettingsFile.WriteUserSettingsIniFile();
 
@@ -533,6 +534,7 @@ namespace GalreNor.App
                 }
                 ImagingControl.ImagingHandle.SetImageFilter(filtername);
 
+                userSettingsFile.ReadUserSettingsIniFile(); // other screens write the file too
                 userSettingsFile.UserPrefImageFilter = filtername;
                 userSettingsFile.WriteUserSettingsIniFile();
 
