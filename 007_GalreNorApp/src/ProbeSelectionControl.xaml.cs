@@ -282,7 +282,14 @@ namespace GalreNor.App
             SetThisPreset(presetname);
             if (ImagingControl.CustomInterfaceHandle.sApplicationMode == "ViewBladder11")
             {
-                DisplayPresetImage(presetname);
+                if (DataDispatcher.SettingsControlHandle.ViewBladderMode)
+                {
+                    DisplayPresetImage(presetname);
+                }
+                else
+                {
+                    ImagingControl.ImagingHandle.BlankImage();
+                }
             }
         }
 

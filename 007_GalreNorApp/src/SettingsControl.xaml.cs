@@ -99,15 +99,17 @@ namespace GalreNor.App
         }
 
         /// <summary>
-        /// Opens the image-filter manager in its own window; the manager closes it.
+        /// Opens the image-filter manager in its own window; closing the window goes through the manager's closing.
         /// </summary>
         private void SettingsButtonImageFilters_Click(object sender, RoutedEventArgs e)
         {
             MainWindow main = DataDispatcher.MainWindowHandle;
             if (main.winFilterDialog == null)
             {
+                FilterManagerControl manager = new FilterManagerControl();
                 main.winFilterDialog = new Window { Title = "Image Filters", Owner = main, SizeToContent = SizeToContent.WidthAndHeight };
-                main.winFilterDialog.Content = new FilterManagerControl();
+                main.winFilterDialog.Content = manager;
+                main.winFilterDialog.Closing += manager.HandleClosingFilterDialog;
                 main.winFilterDialog.Closed += (s, a) => main.winFilterDialog = null;
                 main.winFilterDialog.Show();
             }

@@ -465,17 +465,17 @@ namespace GalreNor.App
    
         private void CloseFilterManagerButton_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            HandleClosingFilterDialog(sender, e);
-        }
-
-        public void HandleClosingFilterDialog(object sender, EventArgs e)
-        {
-            //close the filter dialog window
+            //close the filter dialog window: its closing runs HandleClosingFilterDialog
             if (DataDispatcher.MainWindowHandle.winFilterDialog != null)
             {
-                ImagingHandle.SetImageFilter(currentFilter);
                 DataDispatcher.MainWindowHandle.winFilterDialog.Close();
             }
+        }
+
+        // the filter dialog window is closing (through its own close button or the Close button above): the filter in effect before is put back
+        public void HandleClosingFilterDialog(object sender, EventArgs e)
+        {
+            ImagingHandle.SetImageFilter(currentFilter);
         }
 
         private void AcuFilterSliderP4_ValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
