@@ -125,8 +125,14 @@ namespace DataPersistance
                 Objects.AppendToSpecialFolderPath(ref GeneralSettingsIniFile);
                 sDefaultPatientsDataPath = "";
                 // first start: the settings files shipped beside the application are the defaults
+                // (copied after the user manual and each probe's application presets, Reference\Application <probe>\)
                 if (!Directory.Exists(DataSettingsPath))
                 {
+                    Objects.CopyThisFolder(Objects.GetApplicationFolder() + @"\Manuals", DataFolder + @"\Manuals");
+                    foreach (string folder in Directory.GetDirectories(Objects.GetApplicationFolder() + @"\Reference"))
+                    {
+                        Objects.CopyThisFolder(folder, ReferenceDataPath + @"\" + Path.GetFileName(folder));
+                    }
                     Objects.CopyThisFolder(Objects.GetApplicationFolder() + @"\Settings", DataSettingsPath);
                     Objects.MakeFolder(JPGImagesPath);
                 }

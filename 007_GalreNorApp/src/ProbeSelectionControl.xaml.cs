@@ -33,6 +33,7 @@ namespace GalreNor.App
         public event PresetSelectedHandler OnUpdatePresetNameEvent;
         public bool ShowReferenceImage = false;
         PresetsManager presetsMgr;
+        string sReferenceDataFolder;
         DataPersistance.UserSettingsFile userSettingsFile;
         private List<string> alApplicationPresets;
         private List<string> alCustomPresets;
@@ -60,7 +61,7 @@ namespace GalreNor.App
             InitializeComponent();
             DataDispatcher.ProbeSelectionControlHandle = this;
             ConfigFiles files = new DataPersistance.ConfigFiles();
-            string sReferenceDataFolder = files.DefaultReferenceDataFolder;
+            sReferenceDataFolder = files.DefaultReferenceDataFolder;
             presetsMgr = new PresetsManager(sReferenceDataFolder);
 
             SliderBrightness.Minimum = -10;
@@ -219,7 +220,13 @@ namespace GalreNor.App
 
             if (ImagingControl.ImagingHandle.GetCurrentProbeName().Length > 0 && ShowReferenceImage == true)
             {
-                if (!(ImagingControl.ImagingHandle.OpenRawImage(presetsMgr.GetPresetFileFolder() + presetname + ".bs")))
+                // an application preset's image lies beside it, in Reference\Application <probe>\
+                string folder = presetsMgr.GetPresetFileFolder();
+                if (alApplicationPresets.Contains(presetname))
+                {
+                    folder = sReferenceDataFolder + "\\Application " + ImagingControl.ImagingHandle.GetCurrentProbeName() + "\\";
+                }
+                if (!(ImagingControl.ImagingHandle.OpenRawImage(folder + presetname + ".bs")))
                 {
                     MessageBox.Show("Reference image not found.", "Error", MessageBoxButton.OK);
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using DataPersistance;
 using PresetsLibrary;
 using Xunit;
 
@@ -83,5 +84,23 @@ public class PresetsTests
         Assert.Equal(50, pm.PresetsProbeIntensity);
         Assert.Equal(5, pm.PresetsProbeDepth);
         Assert.Equal(256, pm.PresetsProbeContrast);
+    }
+
+    [Fact]
+    public void ShippedApplicationPresetIsEachProbesDefaultsWithItsReferenceImage()
+    {
+        string refFolder = new ConfigFiles().DefaultReferenceDataFolder;   // put there on first use
+        foreach (string probe in new[] { "SP-L01", "GP-C01", "SP-C01" })
+        {
+            var defaults = new DefaultConfigFile();
+            Assert.True(defaults.ReadDefaultIniFile(probe));
+            var pm = new PresetsManager(refFolder);
+            Assert.Equal(new[] { "Standard" }, pm.GetAllPresetNames("Application " + probe));
+            Assert.True(pm.GetPresetSettings("Standard"));
+            Assert.Equal(defaults.DefaultProbeDepth, pm.PresetsProbeDepth);
+            Assert.Equal(defaults.DefaultProbeFarGain, pm.PresetsProbeFarGain);
+            Assert.Equal(defaults.DefaultProbeFrequencyIndex, pm.PresetsProbeFrequencyIndex);
+            Assert.True(File.Exists(pm.GetPresetFileFolder() + "Standard.bs"));
+        }
     }
 }

@@ -23,6 +23,7 @@ public class SettingsTests
         Assert.False(string.IsNullOrEmpty(files.GetDataPeristanceLibVersion()));
         Assert.True(File.Exists(files.DefaultDataSettingsFolder + "filter.ini"));
         Assert.True(Directory.Exists(files.ImagesGenericFolder));
+        Assert.True(File.Exists(files.DefaultDataFolderPath + @"\Manuals\GalreNor User Manual.pdf"));   // View Help opens it
     }
 
     [Fact]
