@@ -331,11 +331,7 @@ internal partial class USBProbe : IDisposable
             {
                 scTGCValue[i] = (sbyte)iTGC2;
             }
-            if (i > second && i <= third)
-            {
-                scTGCValue[i] = (sbyte)iTGC3;
-            }
-            if (i > third)
+            if (i > second)
             {
                 scTGCValue[i] = (sbyte)iTGC3;
             }
