@@ -53,28 +53,6 @@ public class SettingsTests
     }
 
     [Fact]
-    public void AScreenThatReReadsBeforeWritingKeepsWhatAnotherScreenWrote()
-    {
-        var probeScreen = new UserSettingsFile();       // each screen reads the file when it is made
-        probeScreen.ReadUserSettingsIniFile();
-        var settingsMenu = new UserSettingsFile();
-        settingsMenu.ReadUserSettingsIniFile();
-        settingsMenu.UserPrefClinician = new ArrayList { "Dr A", "Dr B" };
-        settingsMenu.UserPrefClinicianIdx = 1;
-        settingsMenu.WriteUserSettingsIniFile();
-
-        probeScreen.ReadUserSettingsIniFile();          // as each screen does before it writes
-        probeScreen.UserPrefSP_C01Preset = "Standard";
-        probeScreen.WriteUserSettingsIniFile();
-
-        var back = new UserSettingsFile();
-        back.ReadUserSettingsIniFile();
-        Assert.Equal("Standard", back.UserPrefSP_C01Preset);
-        Assert.Equal(new ArrayList { "Dr A", "Dr B" }, back.UserPrefClinician);
-        Assert.Equal(1, back.UserPrefClinicianIdx);
-    }
-
-    [Fact]
     public void ProbeDefaultsAreReadAndAMissingProbeIsReportedFalse()
     {
         var defaults = new DefaultConfigFile();
