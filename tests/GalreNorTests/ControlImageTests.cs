@@ -151,15 +151,14 @@ public class ControlImageTests
         string placeholder = new DataPersistance.ConfigFiles().DefaultReferenceDataFolder + @"\Application SP-L01\Standard.bs";
         WithControl(control =>
         {
-            ControlProbeTests.Scan(control, 500);
+            ControlProbeTests.Scan(control, 1000);
             control.SaveRawImage(Path.Combine(folder, "Liver.bs"));        // a preset's reference image
-            Assert.True(control.OpenRawImage(Path.Combine(folder, "Liver.bs")));
-            Assert.True(Pixels(control.GetImageBitmap()).Max() > 100);    // the phantom's reflectors
             Assert.True(control.OpenRawImage(placeholder));                // the shipped application preset's
             Assert.Equal(0, Pixels(control.GetImageBitmap()).Max());
             Assert.Equal(40, control.GetImageFileDepth());                 // SP-L01's default depth
 
             Assert.True(control.OpenRawImage(Path.Combine(folder, "Liver.bs")));
+            Assert.True(Pixels(control.GetImageBitmap()).Max() > 100);    // the phantom's reflectors
             control.BlankImage();                                          // "Show reference image" unchecked
             Assert.Equal(0, Pixels(control.GetImageBitmap()).Max());
         });
