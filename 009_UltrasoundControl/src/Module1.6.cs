@@ -458,6 +458,12 @@ internal partial class Module1
     return m_iFileDepth;
   }
 
+  // the depth of the shown image: the file's when a saved image or cine is shown, else the probe's
+  internal static int GetImageDepth()
+  {
+    return (GetImageFromFile() || GetCineFromFile()) ? GetFileDepth() : prbGetDepth();
+  }
+
   internal static int GetRealFrequencyDepth(float sampleFrequency)
   {
     return((int)((7.0f * 45.056e6 / (sampleFrequency * 1e6f)) + .5) / 2);

@@ -76,12 +76,12 @@ internal partial class USBProbeManager
 		GC.KeepAlive(this);
 	}
 
-	// width over height of the probe's image at the current depth: a linear array gives its width over
+	// width over height of the probe's image at the shown image's depth: a linear array gives its width over
 	// the depth, a convex one the sector of its angle around its radius
 	public float GetProbeImageAspectRatio()
 	{
 		USBProbe probe = Module1.GetProbeLibrary();
-		float depth = Module1.prbGetDepth();
+		float depth = Module1.GetImageDepth();
 		float radius = Module1.prbGetArrayProbeRadius();
 		float result;
 		if (radius > 0f)

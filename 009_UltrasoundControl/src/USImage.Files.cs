@@ -72,10 +72,10 @@ internal unsafe partial class USImage
         }
     }
 
-    // the file's depth and brightness/contrast make the scan converter and LUT for its image
+    // the file's depth lays the image out and makes the scan converter, its brightness/contrast the LUT, for its image
     void PrepareFileImageDisplay()
     {
-        RebuildScanConverterCore();
+        LayoutForShownDepth();
         Module1.CreateProbeImageLUT(Module1.GetImageIntensity(), Module1.GetImageContrast());
     }
 

@@ -83,7 +83,8 @@ internal unsafe partial class USImage
         dsViewSize->iWidth = width;
         dsViewSize->iHeight = height;
 
-        // the image keeps the aspect ratio of the probe and fills the view height
+        // the image keeps the aspect ratio of the probe at the shown image's depth and fills the view height
+        iLayoutDepth = Module1.GetImageDepth();
         AdjustImageSize(&imgSize, height);
         if (imgSize.iWidth > width)
         {
@@ -166,15 +167,19 @@ internal unsafe partial class USImage
         RebuildScanConverterCore();
     }
 
-    // the depth of the shown image: the file's when a saved image or cine is shown, else the probe's
-    int GetImageDepth()
+    // lays the image out in the view and makes the scan converter for the depth of the shown image
+    void LayoutForShownDepth()
     {
-        return (Module1.GetImageFromFile() || Module1.GetCineFromFile()) ? Module1.GetFileDepth() : Module1.prbGetDepth();
+        LayoutImageView(dsViewSize->iWidth, dsViewSize->iHeight);
+        InitializeScan2D(BMP_IMAGE_WIDTH, BMP_IMAGE_HEIGHT);
     }
+
+    // the depth that the image was laid out for
+    private int iLayoutDepth;
 
     void RebuildScanConverterCore()
     {
-        int depth = GetImageDepth();
+        int depth = Module1.GetImageDepth();
         int cfmDepth = iDepthCFMBox;
 
         scanConverter.HardInitScanConverter(depth, SC_IMAGE_WIDTH, SC_IMAGE_HEIGHT, Module1.GetSteeringAngle(), cfmDepth, ref scan2D, ref imageBuilding);
@@ -239,8 +244,12 @@ internal unsafe partial class USImage
 
     public void StartImageScan()
     {
-        // (re)program the probe for the current depth and line count, with the live brightness/contrast
-        RebuildScanConverterCore();
+        // (re)program the probe for the current depth and line count, with the live brightness/contrast;
+        // after a file's image at another depth the live image is laid out for the probe's depth again
+        if (iLayoutDepth != Module1.prbGetDepth())
+            LayoutForShownDepth();
+        else
+            RebuildScanConverterCore();
         Module1.CreateProbeImageLUT(Module1.GetProbeIntensity(), Module1.GetProbeContrast());
 
         m_bImageScanOn = true;
@@ -448,7 +457,7 @@ internal unsafe partial class USImage
 
     public void DrawNewImageGraphics()
     {
-        int depth = GetImageDepth();
+        int depth = Module1.GetImageDepth();
 
         // linear scale (grid), depth and frequency labels and the centre line
         if (Module1.GetGrid() > 0)

@@ -1552,7 +1552,7 @@ internal unsafe partial class USImage : IDisposable
         this.SetDoubler(oldDoubler);
         this.SetCompound(oldCompound);
         Module1.prbSetDepth(oldDepth);
-        RebuildScanConverter();
+        LayoutForShownDepth();
 
         GC.KeepAlive(this);
         return bProbeTestResult;

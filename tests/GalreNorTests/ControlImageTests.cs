@@ -114,6 +114,8 @@ public class ControlImageTests
         string folder = PatientTests.NewFolder();
         WithControl(control =>
         {
+            int depth = control.GetDepth();
+            control.SetDepth(depth * 3 / 4);                                   // saved shallower than it is opened
             control.SetIntensity(3);
             control.SetNearFieldGain(7);
             ControlProbeTests.Scan(control, 1000);
@@ -129,17 +131,23 @@ public class ControlImageTests
             control.RefreshImageDisplay();
             Assert.True(Pixels(control.GetImageBitmap()).Sum(p => p) < saved.Sum(p => p));
             Assert.Equal(-1, control.GetImageFileIntensity());
+            control.SetDepth(depth);
+            ControlProbeTests.Scan(control, 300);
+            int liveWidth = control.GetImageBitmap().Width;
 
             Assert.False(control.OpenRawImage(Path.Combine(folder, "missing.bs")));
             Assert.False(control.OpenCine(Path.Combine(folder, "image1.jpg")));
             Assert.False(control.OpenCine(Path.Combine(folder, "image1.bs")));
             Assert.True(control.OpenRawImage(Path.Combine(folder, "image1.bs")));
+            Assert.Equal(saved.Length, Pixels(control.GetImageBitmap()).Length);
             Assert.Equal(0, Differences(saved, Pixels(control.GetImageBitmap())));
             Assert.Equal(3, control.GetImageFileIntensity());
             Assert.Equal(7, control.GetImageFileNearFieldGain());
-            Assert.Equal(control.GetDepth(), control.GetImageFileDepth());
+            Assert.Equal(depth * 3 / 4, control.GetImageFileDepth());
             Assert.Equal(control.GetCurrentProbeName(), control.GetImageFileProbeName());
             Assert.Equal(-3, control.GetIntensity());
+            ControlProbeTests.Scan(control, 300);                             // scanning again: the probe's layout
+            Assert.Equal(liveWidth, control.GetImageBitmap().Width);
         });
         Directory.Delete(folder, true);
     }
