@@ -4,8 +4,8 @@
  * (004_LanvoVex/src/LanvoVex_2023.cs, UsbAccess/WinUsbDevice.cs). Built as libprobe_stub.so and
  * mapped for Mono by <dllmap> in LanvoVex.dll.config.
  *
- * Simulates one attached probe: ID 0x0100 (linear 7.5 MHz, 127 elements, pitch 0.3 mm) with its
- * EEPROM record, serial "SIM00001", FPGA version 2.02; vendor requests 0xD7 EEPROM, 0xD8 FPGA,
+ * Simulates one attached probe: ID 0x0100 (linear 7.5 MHz, 127 elements, pitch 0.31 mm: the 39 mm that
+ * the program's graphics give a 127-line probe) with its EEPROM record, serial "SIM00001", FPGA version 2.02; vendor requests 0xD7 EEPROM, 0xD8 FPGA,
  * 0xD9 FIFO reset, 0xDA button, 0xDB AFE, 0xDC I2C; bulk frames (B, RF, CFM) computed from a small
  * phantom (x = lateral mm from the array centre, z = depth mm):
  *   speckled tissue everywhere; point reflectors at (-10,10), (0,15), (10,35);
@@ -99,7 +99,7 @@ __attribute__((constructor)) static void init(void)
     eeprom[16640] = 0; eeprom[16767] = 0; eeprom[16896] = 0; /* OEM, filter, 3D ids: empty */
     int r = 18432;                                          /* probe record (StructSaveProbe; set_board) */
     memset(eeprom + r, 0, 124);
-    put32(r + 0, 0x0100); putf(r + 4, 0); putf(r + 8, 0); putf(r + 12, 0.00003f); putf(r + 16, 0.0003f);
+    put32(r + 0, 0x0100); putf(r + 4, 0); putf(r + 8, 0); putf(r + 12, 0.00003f); putf(r + 16, 0.00031f);
     putf(r + 20, 1.0f); putf(r + 24, 0.5f); put32(r + 28, 2); putf(r + 32, 1.0f);
     put32(r + 36, 7500000); put32(r + 40, 6000000); put32(r + 44, 5000000);
     put32(r + 48, 1); put32(r + 52, 3); put32(r + 56, 15); put32(r + 60, 25); put32(r + 64, 45);

@@ -35,6 +35,8 @@ namespace GalreNor.App
             DataDispatcher.ProbeSelectionControlHandle.OnUpdateFrequencyEvent += ImagingControl.ImagingHandle.SetFrequencyIndex;
             DataDispatcher.AdvancedScanControlHandle.OnUpdateDepthEvent += ImagingControl.ImagingHandle.SetDepth;
             DataDispatcher.AdvancedScanControlHandle.OnUpdateFrequencyEvent += ImagingControl.ImagingHandle.SetFrequencyIndex;
+            // the probe's "Reference Left" default sets the image's horizontal orientation
+            DataDispatcher.ProbeSelectionControlHandle.OnUpdateHorizontalOrientationEvent += left => ImagingControl.ImagingHandle.SetImageHorizontalLeftOrientation(left != 0);
 
             // the probe buttons offer the probes that are attached
             ImagingControl.ImagingHandle.ProbeAttached += (sender, e) => ShowAttachedProbeButtons();

@@ -673,6 +673,7 @@ namespace GalreNor.App
                 UpdateFarGain(iFarGain);
                 UpdateDepthEvent(iDepth);
                 UpdateFrequencyEvent(iFreqIndex);
+                OnUpdateHorizontalOrientationEvent?.Invoke(bImageHorizontalOrientation ? 1 : 0);
                 UpdateImageFilter(sImageFilter);
                 UpdateCFMGain(ImagingControl.ImagingHandle.GetDefaultCFMGain());
 

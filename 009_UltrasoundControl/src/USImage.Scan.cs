@@ -417,9 +417,10 @@ internal unsafe partial class USImage
         {
             gDisplayGraphics.Clear(Color.Black);
 
-            // orientation: horizontal-left flips left/right, vertical-up turns the image upside down,
-            // then the rotation; the corners of the image go to these points of the image rectangle
-            bool flipX = GetImgHorizontalLeftOrientation();
+            // orientation: the normal one shows acquired line 0 on the right (as the M-mode vector counts the
+            // lines), horizontal-left on the left; vertical-up turns the image upside down, then the rotation;
+            // the corners of the image go to these points of the image rectangle
+            bool flipX = !GetImgHorizontalLeftOrientation();
             bool flipY = GetImgVerticalUpOrientation();
             float[,] corners = { { 0, 0 }, { 1, 0 }, { 0, 1 } };
             Point[] destination = new Point[3];

@@ -118,7 +118,7 @@ public class LanvoVexProbeTests
         Assert.Equal("2.02.00.0.P", HWControls.ReadFPGAVersion());
         Assert.Equal(new[] { 15, 25, 45 }, hw.GetFocus());   // from the EEPROM record; the built-in ones are 10, 20, 30
         Assert.Equal(127u, hw.GetLinesPerArray());
-        Assert.Equal(37.8f, hw.GetArrayWidth(), 3);
+        Assert.Equal(39.06f, hw.GetArrayWidth(), 3);
         Assert.Equal(80, hw.ValidDepth(500));
         Assert.Equal(512, hw.GetMaxCfmSamples());
     }

@@ -326,6 +326,43 @@ public class MeasurementTests
         }
     }
 
+    // the vector dragged until it is drawn inside the (-10, 10) mm reflector on the screen (it snaps to the lines):
+    // the trace is of that line, in both horizontal orientations; a tall view gives two pixels a line
+    [Fact]
+    public unsafe void MmodeTraceIsOfTheDrawnLineInBothHorizontalOrientations()
+    {
+        using (var h = new Host(beforeStart: c => { c.FindForm().ClientSize = new Size(715, 1000); c.SetMmode(true); c.SetCineBufferSize(16); }))
+        {
+            object image = Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage);
+            Func<string, object> field = name => GalreNorTests.FilterCfmCineVoiceTests.Field(image, name);
+            double depth = h.Control.GetDepth();
+            foreach (bool left in new[] { false, true })
+            {
+                h.Freeze();
+                h.Control.SetImageHorizontalLeftOrientation(left);
+                h.Control.RefreshImageDisplay();
+                Rectangle b = (Rectangle)field("ImageRect");
+                int row = b.Y + (int)(10 / h.Control.GetMMPerPixel());
+                int[] bright;
+                using (var shot = new Bitmap(h.Control.GetScreenshotImage()))
+                    bright = Enumerable.Range(b.X, b.Width).Where(x => Enumerable.Range(row - 2, 5).Any(y => shot.GetPixel(x, y).GetBrightness() > 0.9f)).ToArray();
+                Assert.True(Enumerable.Range(b.X, b.Width).OrderBy(x => Math.Abs(x - bright.Average())).Take(12).Any(x =>
+                {
+                    h.Drag((Point)field("ptVectorTip"), new Point(x, b.Y + 4));
+                    int tip = ((Point)field("ptVectorTip")).X;
+                    return bright.Contains(tip - 1) && bright.Contains(tip + 1);
+                }));
+
+                ControlProbeTests.Scan(h.Control, 1500);
+                Bitmap trace = (Bitmap)field("bmpMmodeImageOut");
+                byte[] grey = ControlImageTests.Pixels(new Bitmap(trace));
+                Func<double, double> at = mm => Enumerable.Range((int)(mm / depth * trace.Height) - 3, 7)
+                    .Max(j => Enumerable.Range(0, trace.Width).Average(i => grey[j * trace.Width + i]));
+                Assert.True(at(10) > 150 && at(35) < at(10) / 2, left + ": " + at(10) + " at 10 mm, " + at(35) + " at 35 mm");
+            }
+        }
+    }
+
     [Fact]
     public unsafe void MmodeDistanceCaliperDraggedRaisesTheInfoEventAndChangesTheDistance()
     {
