@@ -565,9 +565,11 @@ internal unsafe partial class USImage
         return MmodeRect.Width * MmodeRect.Height;
     }
 
-    // the columns of the frame just recorded: the cine buffer spread across the width, as GetFrameNumber reads it
+    // the columns of the frame just recorded: the cine buffer spread across the width, as GetFrameNumber reads it;
+    // the rows are the line's samples to the depth, as the 2D image shows them
     void GenerateMmodeArray(int vectoridx, byte[,] imgdata, byte[,] mmodeimage)
     {
+        int samples = scanConverter.GetSamplesPerLine();
         if (mmodeimage.GetLength(0) == 0 || mmodeimage.GetLength(1) == 0)
             return;
 
@@ -576,7 +578,7 @@ internal unsafe partial class USImage
             if (GetFrameNumber(i) != m_iCurrentFrameIdx)
                 continue;
             for (int j = 0; j < MmodeRect.Height; j++)
-                mmodeimage[i, j] = imgdata[vectoridx, (int)((long)j * MAX_SAMPLES / MmodeRect.Height)];
+                mmodeimage[i, j] = imgdata[vectoridx, (int)((long)j * samples / MmodeRect.Height)];
         }
     }
 

@@ -327,11 +327,12 @@ public class MeasurementTests
     }
 
     // the vector dragged until it is drawn inside the (-10, 10) mm reflector on the screen (it snaps to the lines):
-    // the trace is of that line, in both horizontal orientations; a tall view gives two pixels a line
+    // the trace is of that line, in both horizontal orientations, and its rows span the depth; a tall view at 40 mm
+    // gives four pixels a line
     [Fact]
     public unsafe void MmodeTraceIsOfTheDrawnLineInBothHorizontalOrientations()
     {
-        using (var h = new Host(beforeStart: c => { c.FindForm().ClientSize = new Size(715, 1000); c.SetMmode(true); c.SetCineBufferSize(16); }))
+        using (var h = new Host(beforeStart: c => { c.FindForm().ClientSize = new Size(715, 1000); c.SetDepth(40); c.SetMmode(true); c.SetCineBufferSize(16); }))
         {
             object image = Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage);
             Func<string, object> field = name => GalreNorTests.FilterCfmCineVoiceTests.Field(image, name);

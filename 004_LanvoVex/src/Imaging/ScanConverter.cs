@@ -472,6 +472,15 @@ namespace LanvoVex.Imaging
             return stArrayConverter.uiNbLinesAcq;
         }
 
+        /// <summary>
+        /// Gets the number of B-mode samples of a line that the image shows (to the depth)
+        /// </summary>
+        /// <returns>number of samples</returns>
+        public int GetSamplesPerLine()
+        {
+            return stArrayConverter.iNbSamplesPerLines;
+        }
+
         #endregion
 
         #region InitScanConverter
