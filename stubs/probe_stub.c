@@ -5,9 +5,9 @@
  * mapped for Mono by <dllmap> in LanvoVex.dll.config.
  *
  * Simulates one attached probe: ID 0x0100 (linear 7.5 MHz, 127 elements, pitch 0.31 mm: the 39 mm that
- * the program's graphics give a 127-line probe) with its EEPROM record, serial "SIM00001", FPGA version 2.02; vendor requests 0xD7 EEPROM, 0xD8 FPGA,
- * 0xD9 FIFO reset, 0xDA button, 0xDB AFE, 0xDC I2C; bulk frames (B, RF, CFM) computed from a small
- * phantom (x = lateral mm from the array centre, z = depth mm):
+ * the program's graphics give a 127-line probe) with its EEPROM record, serial "SIM00001", FPGA version
+ * 2.02; vendor requests 0xD7 EEPROM, 0xD8 FPGA, 0xD9 FIFO reset, 0xDA button, 0xDB AFE, 0xDC I2C;
+ * bulk frames (B, RF, CFM) computed from a small phantom (x = lateral mm from the array centre, z = depth mm):
  *   speckled tissue everywhere; point reflectors at (-10,10), (0,15), (10,35);
  *   a dark round region (a vessel, radius 4) at (2,25), with flow toward the probe in CFM mode.
  * B/RF echoes follow the receive and transmit registers (log scale, 5 grey steps per dB): gain in
