@@ -352,6 +352,8 @@ internal unsafe partial class USImage
             if (m_bEnableFrameAvg)
                 FrameAveraging(new Rectangle(0, 0, bmpImageOut.Width, bmpImageOut.Height), bmpImageOut);
 
+            OrientImage(!GetImgHorizontalLeftOrientation(), GetImgVerticalUpOrientation());
+
             if (GetPerformingViewBladder())
                 ProcessAutoBladderVolume(bmpImageOut);
 
@@ -376,6 +378,31 @@ internal unsafe partial class USImage
     }
 
     private volatile bool bDisplayPending;
+
+    // The orientation, in the bitmap itself, so that the screen, the measurements' image, the bladder analysis and
+    // the cine video see the same image: the normal one shows acquired line 0 on the right (as the M-mode vector
+    // counts the lines), horizontal-left on the left; vertical-up turns it upside down
+    void OrientImage(bool flipX, bool flipY)
+    {
+        if (!flipX && !flipY)
+            return;
+        int width = bmpImageOut.Width, height = bmpImageOut.Height;
+        BitmapData data = bmpImageOut.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+        int* pixels = (int*)data.Scan0;
+        for (int y = 0; y < height; y++)
+            for (int x = 0; x < width; x++)
+            {
+                // each pixel trades places with its mirror once
+                int i = y * width + x, j = (flipY ? height - 1 - y : y) * width + (flipX ? width - 1 - x : x);
+                if (i < j)
+                {
+                    int t = pixels[i];
+                    pixels[i] = pixels[j];
+                    pixels[j] = t;
+                }
+            }
+        bmpImageOut.UnlockBits(data);
+    }
 
     // runs the drawing on the thread of the control's picture box (the image and cine threads may not draw on it)
     void InvokeOnView(Action draw)
@@ -417,18 +444,13 @@ internal unsafe partial class USImage
         {
             gDisplayGraphics.Clear(Color.Black);
 
-            // orientation: the normal one shows acquired line 0 on the right (as the M-mode vector counts the
-            // lines), horizontal-left on the left; vertical-up turns the image upside down, then the rotation;
-            // the corners of the image go to these points of the image rectangle
-            bool flipX = !GetImgHorizontalLeftOrientation();
-            bool flipY = GetImgVerticalUpOrientation();
+            // the rotation (the bitmap is already oriented): the corners of the image go to these points of the
+            // image rectangle
             float[,] corners = { { 0, 0 }, { 1, 0 }, { 0, 1 } };
             Point[] destination = new Point[3];
             for (int i = 0; i < 3; i++)
             {
-                float x = flipX ? 1 - corners[i, 0] : corners[i, 0];
-                float y = flipY ? 1 - corners[i, 1] : corners[i, 1];
-                float t = x;
+                float x = corners[i, 0], y = corners[i, 1], t = x;
                 switch (rotateFlipImage)
                 {
                     case RotateFlipType.Rotate90FlipNone:

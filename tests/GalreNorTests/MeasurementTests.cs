@@ -158,11 +158,13 @@ public class MeasurementTests
     }
 
     [Fact]
-    public void CalculationAsksForItsDistancesThenGivesTheVolumeAndStops()
+    public unsafe void CalculationAsksForItsDistancesThenGivesTheVolumeAndStops()
     {
         using (var h = new Host())
         {
             h.Freeze();
+            var screen = new Bitmap(h.Control.GetScreenshotImage());
+            var view = (Rectangle)GalreNorTests.FilterCfmCineVoiceTests.Field(Module1.GetManagedImage((ImageHandle*)Module1.usbProbeImage), "ImageRect");
             string folder = PatientTests.NewFolder();
             var messages = new List<string>();
             h.Control.CalculationsUpdated += (s, msg) => messages.Add(msg);
@@ -190,6 +192,10 @@ public class MeasurementTests
                 Func<int, int, bool> yellow = (x, y) => { Color c = calc.GetPixel(x, y); return c.R - c.B > 80 && c.G - c.B > 80; };
                 Assert.Contains(Enumerable.Range(248, 5), y => yellow(200, y));                              // the second caliper
                 Assert.Contains(Enumerable.Range(45, 40), y => Enumerable.Range(40, 100).Any(x => yellow(x, y)));  // "V: ... ml"
+                // the image as the screen showed it, not its mirror (mean red difference)
+                Func<bool, double> off = mirror => Enumerable.Range(0, view.Width / 3).Average(i => Enumerable.Range(0, view.Height / 9).Average(j =>
+                    Math.Abs(calc.GetPixel(i * 3, j * 9).R - screen.GetPixel(view.X + (mirror ? view.Width - 1 - i * 3 : i * 3), view.Y + j * 9).R)));
+                Assert.True(off(false) < off(true) / 2, off(false) + " to the screen, " + off(true) + " to its mirror");
             }
             h.Control.StopCalculations();
         }
