@@ -1309,7 +1309,8 @@ namespace LanvoVex.Controls
                     0x140, 0, (ushort)(iValuesCount));
                 if (b2frames)
                 {
-                    bReceived = UsbAccessApi.DoControlWriteTransfer(0xD8, abytTxDelay,
+                    bReceived = UsbAccessApi.DoControlWriteTransfer(0xD8,
+                        (probe.eProbeArray == ProbeArray.LINEAR && !ScanConverter.Trapezoid && !ScanConverter.bPA) ? abytTxDelayOne : abytTxDelay,
                         0x150, 0, (ushort)(iValuesCount));
                 }
             }
