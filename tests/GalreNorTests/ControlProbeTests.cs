@@ -19,7 +19,7 @@ public class ControlProbeTests
     static extern int simprobe_get_register(int addr);
 
     [DllImport("libprobe_stub.so")]
-    static extern void simprobe_set_present(int present);
+    internal static extern void simprobe_set_present(int present);
 
     // Module1's state is global: one control at a time, always closed (its timers would take the events)
     public static void WithControl(Action<UltrasoundArrayControl> job)

@@ -220,13 +220,18 @@ public class LanvoVexProbeTests
             Assert.Equal(0, HWControls.ReadHardButton());
             ControlProbeTests.simprobe_set_button(0);
             ControlProbeTests.Pump(() => released);
+            Assert.True(pressed && released);
+            pressed = false;
+            ControlProbeTests.simprobe_set_present(0); // a probe pulled out reads as released
+            ControlProbeTests.Wait(500);
         }
         finally
         {
+            ControlProbeTests.simprobe_set_present(1);
             ControlProbeTests.simprobe_set_button(0);
             hw.DisableHardButton();
         }
-        Assert.True(pressed && released);
+        Assert.False(pressed);
     }
 
     [Fact]

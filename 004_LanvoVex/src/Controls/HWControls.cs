@@ -1715,6 +1715,8 @@ namespace LanvoVex.Controls
                 bFpgaSample = false;
                 bFpgaBrdHR = false;
                 bFpgaSARF3 = false;
+                bFpgaTrap = false;
+                bFpgaDbl127 = false;
                 bFpgaQuad = false;
                 bFpgaApt = false;
             }
@@ -1726,6 +1728,9 @@ namespace LanvoVex.Controls
                 SeqLineAddr = SeqLineAddrNew;
                 bRF_CFM_Support = true;
                 bFpgaBrdHR = false;
+                bFpgaTrap = false;
+                bFpgaQuad = false;
+                bFpgaApt = false;
                 if (fltVersion < fltFpgaDetect2)
                     bDetect2_Support = false;
                 else
@@ -1958,8 +1963,8 @@ namespace LanvoVex.Controls
             bool bRet = false;
             if ((bFpgaSAHnic == true) && (bHarmonicOnly == false))
             {
-                bDualFrameEnable = true;
                 bRet = UsbAccessApi.DoControlWriteTransfer(FPGAHW, abytDataStage, SeqDualFrameEnAddr, 0x0, (ushort)abytDataStage.Length);
+                bDualFrameEnable = bRet;
             }
             return bRet & bDualFrameEnable;
         }
@@ -2439,7 +2444,7 @@ namespace LanvoVex.Controls
             }
             else
             {
-                for (n = 1; n < 15; n++)
+                for (n = 1; n < 16; n++)
                 {
                     //Look for the nearest frequency in range
                     if (iFreq >= aiRealFrequency[n] && iFreq < aiRealFrequency[n - 1])
@@ -2474,7 +2479,7 @@ namespace LanvoVex.Controls
             }
             else
             {
-                for (n = 1; n < (MAX_ACTUALFREQ_HR - 1); n++)
+                for (n = 1; n < MAX_ACTUALFREQ_HR; n++)
                 {
                     //Look for the nearest frequency in range
                     if (iFreq >= aiRealFrequencyHR[n] && iFreq < aiRealFrequencyHR[n - 1])
@@ -2944,7 +2949,7 @@ namespace LanvoVex.Controls
             else
             {
                 bRet = UsbAccessApi.DoControlWriteTransfer(FPGAHW, abytDataStage, RxTgcIncAddrBH[bytNum], 0x0, (ushort)(abytDataStage.Length));
-                bRet = UsbAccessApi.DoControlWriteTransfer(FPGAHW, abytDataStage, RxTgcIncOneAddr[bytNum], 0x0, (ushort)(abytDataStage.Length));
+                bRet &= UsbAccessApi.DoControlWriteTransfer(FPGAHW, abytDataStage, RxTgcIncOneAddr[bytNum], 0x0, (ushort)(abytDataStage.Length));
             }
             return bRet;
         }
@@ -2966,7 +2971,7 @@ namespace LanvoVex.Controls
             // Sampling
             if (bFpgaSAHnic)
             {
-                bRet = UsbAccessApi.DoControlWriteTransfer(FPGAHW, abytDataStage, RxSamplerIncOneAddr, 0x0, (ushort)abytDataStage.Length);
+                bRet &= UsbAccessApi.DoControlWriteTransfer(FPGAHW, abytDataStage, RxSamplerIncOneAddr, 0x0, (ushort)abytDataStage.Length);
             }
             return bRet;
         }
@@ -3461,8 +3466,7 @@ namespace LanvoVex.Controls
         private void WatchHardButton(object sender, EventArgs e)
         {
             byte[] abytDataStage = new byte[1];
-            DoReadHardwareButton(ref abytDataStage);
-            byte bytHWbut = abytDataStage[0];
+            byte bytHWbut = DoReadHardwareButton(ref abytDataStage) ? abytDataStage[0] : (byte)1;
             if (bytPrevHWbut == 0 && bytHWbut == 1)
             {
                 if (HWButtonTickReleased != null)
