@@ -475,7 +475,10 @@ namespace LanvoVex.Imaging
             {
                     if (OrganizeData(iSlide, iXfer) == false) return false;
                     if (HWControls.bLowCpu == true && bCFMData == true && ((abytJaggedTest[iSlide])[0,0] & 0x1) == 0) 
+                    {
+                        abValidXfer[iSlide] = false;
                         return true;
+                    }
                     Buffer.BlockCopy(abytJaggedTest[iSlide], 0, ReadBuffer, 0, (int)(uiMaxSamples * uiMaxWidth));
                     if (bCFMData == true)
                     {
