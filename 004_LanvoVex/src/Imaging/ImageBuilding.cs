@@ -185,8 +185,9 @@ namespace LanvoVex.Imaging
             if (bmpDest == null)
                 return;
 
-            Graphics objGraph = Graphics.FromImage(bmpDest);
-            System.Drawing.Pen penBox = new System.Drawing.Pen(colBox, 2.0f);
+            using (Graphics objGraph = Graphics.FromImage(bmpDest))
+            using (System.Drawing.Pen penBox = new System.Drawing.Pen(colBox, 2.0f))
+            {
 
             UInt32 uiNbLinesAcq = ScanConv.stArrayConverter.uiNbLinesAcq;
             Boolean bLinear = (ScanConv.stArrayConverter.eProbeArray == ProbeArray.LINEAR);
@@ -284,6 +285,7 @@ namespace LanvoVex.Imaging
             float fltXll = (2 * iXcenter) - X0;
             float fltXlrr = (2 * iXcenter) - fltXr;
             objGraph.DrawLine(penBox, fltXll, Y0, fltXlrr, fltYlrr);
+            }
         }
 
         public void Build2D(ref System.Windows.Media.Imaging.BitmapSource bmpSrcDest, Byte[,] abytRaw, ScanConverter ScanConv)
