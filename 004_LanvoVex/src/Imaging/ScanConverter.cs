@@ -802,7 +802,7 @@ namespace LanvoVex.Imaging
             // Builds tables for a probe given by ID without programming line counts, line start,
             // sampling step, frame rate or TGC. Only the CFM table builder still sends its line
             // start and delay to HWControls. Trapezoid and phased-array choices are read from
-            // stArrayConverter before the shared init, which clears them for convex probes.
+            // stArrayConverter after the shared init, which clears them for convex probes.
             if (HWControls.ValidProbeID(shIdleId))
             {
                 ProbesClass IdleProbe = new ProbesClass((int)shIdleId, false);
@@ -810,9 +810,6 @@ namespace LanvoVex.Imaging
                 float fltIdleSteering = (float)(iIdleSteering * ((float)System.Math.PI / 180));
                 float fltIdleCompoundAngle = (float)(iIdleCompoundAngle * ((float)System.Math.PI / 180));
                 bool bCfm = bIdleCfm;
-
-                bool eTrap = stArrayConverter.bTrapezoid;
-                bool ePA = stArrayConverter.bPA;
 
                 InitScanConverter(IdleProbe, iDepth, iWidthScan, iHeightScan, fltIdleSteering, IdleProbe.bytRxHighFrequency, ref ImgBuild, bIdleDoubler, bCfm);
 
@@ -829,7 +826,7 @@ namespace LanvoVex.Imaging
                 // Passing false to the geometry step keeps the sampling step off the hardware.
                 if ((IdleProbe != null) && (ret == ScanConverterError.SUCCESS) && (iDepth > 0))
                 {
-                    if ((ePA) || (eTrap))
+                    if ((stArrayConverter.bPA) || (stArrayConverter.bTrapezoid))
                     {
                         TrapezoidGeometry(ref stArrayConverter, false);
                         ScanConverterTable2DTrap(ref stArrayConverter, ref stInterpolation, ref stInterpolationXBeam);
@@ -1738,7 +1735,7 @@ namespace LanvoVex.Imaging
 
 				int iImageWidth = stConv.SizeImage.Width;
 
-				stInter = new structInterpolation[(iFinalLeft + (iLWidth * 2) + iGap) * stConv.SizeImage.Height];
+				stInter = new structInterpolation[(iFinalLeft + iImageWidth + iGap) * stConv.SizeImage.Height];
 
 				// The line scale uses half the lines over half the width, e.g. 64 lines over 19.05
 				// mm.
@@ -2407,7 +2404,7 @@ namespace LanvoVex.Imaging
                         dblLine = (dblPixelAngle) / fltAngle;
                         iLine = (int)dblLine;
                         iLineIndex = (int)(dblLine + iXTotLimitBegin);
-                        if ((bError) || (iLineIndex < iXTotLimitBegin) || (iLine >= iXtotLimitEnd))
+                        if ((bError) || (iLineIndex < iXTotLimitBegin) || (iLineIndex >= iXtotLimitEnd - 1))
                         {
                             stInter[iCount2].iSample = (int)stConv.uiNbLinesAcq * CONV_WEIGTH;
                             stInter[iCount2].iFracVerDist = 0;
@@ -2598,6 +2595,7 @@ namespace LanvoVex.Imaging
             // iClassic is one spacing beyond the last right-hand centre line and serves as the
             // base column for the side lines.
             int iClassic = (int)(dblAbscissCenter + dblInterleaveLong * x + 0.5);
+            int iClassicLeft = (int)(dblAbscissCenter - dblInterleaveLong * x + 0.5);
             int i3 = 1;
 
             for (; x <= iHi0; x++)
@@ -2634,11 +2632,11 @@ namespace LanvoVex.Imaging
 
                 if (iLinesFovCenter >= 0)
                 {
-                    // Left side lines are placed from iClassic moved left by the block width in
-                    // pixels, opposite the right ones.
-                    iX0[iLinesFovCenter] = (int)(iClassic - iPixelLinearWidth - x0 - 0.5);
+                    // Left side lines are placed from the column mirroring iClassic about the
+                    // centre, opposite the right ones.
+                    iX0[iLinesFovCenter] = (int)(iClassicLeft - x0 - 0.5);
 					iY0[iLinesFovCenter] = (int)(dblYOffset + y0 + 0.5);
-                    iX1[iLinesFovCenter] = (int)(iClassic - iPixelLinearWidth - dblF - 0.5);
+                    iX1[iLinesFovCenter] = (int)(iClassicLeft - dblF - 0.5);
                     iY1[iLinesFovCenter] = (int)(dblYOffset + dblR + 0.5);
                 }
 
@@ -2700,8 +2698,9 @@ namespace LanvoVex.Imaging
 			if (bmpDest == null)
 				return;
 
-			Graphics myGraphics = Graphics.FromImage(bmpDest);
-			Pen myPen = new Pen(color);
+			using (Graphics myGraphics = Graphics.FromImage(bmpDest))
+			using (Pen myPen = new Pen(color))
+			{
 
 			// These locals shadow the static arrays of the same names and only receive one line's
 			// end points.
@@ -2714,7 +2713,7 @@ namespace LanvoVex.Imaging
 
 			myGraphics.DrawLine(myPen, iX0, iY0, iX1, iY1);
 
-			myPen.Dispose();
+			}
 		}
 
 		#endregion
