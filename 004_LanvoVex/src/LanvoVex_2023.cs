@@ -93,6 +93,10 @@ namespace LanvoVex.UsbAccess
                     else
                     {
                         NativeMethods.SetupDiGetDeviceInterfaceDetail(deviceInfoSet, ref deviceInterfaceData, IntPtr.Zero, 0, ref bufferSize, IntPtr.Zero);
+                        if (detailDataBuffer != IntPtr.Zero)
+                        {
+                            Marshal.FreeHGlobal(detailDataBuffer);
+                        }
                         detailDataBuffer = Marshal.AllocHGlobal(bufferSize);
                         Marshal.WriteInt32(detailDataBuffer, (System.IntPtr.Size == 4) ? (4 + Marshal.SystemDefaultCharSize) : 8);
                         NativeMethods.SetupDiGetDeviceInterfaceDetail(deviceInfoSet, ref deviceInterfaceData, detailDataBuffer, bufferSize, ref bufferSize, IntPtr.Zero);
@@ -778,7 +782,7 @@ namespace LanvoVex.UsbAccess
                 if (myDevInfo.winUsbHandle != null)
                 {
                     success = myWinUsbDevice.FlushPipe(myDevInfo.winUsbHandle, myDevInfo.InterruptInPipe);
-                    success = myWinUsbDevice.FlushPipe(myDevInfo.winUsbHandle, myDevInfo.BulkInPipe);
+                    success &= myWinUsbDevice.FlushPipe(myDevInfo.winUsbHandle, myDevInfo.BulkInPipe);
                 }
                 return success;
 
@@ -801,7 +805,7 @@ namespace LanvoVex.UsbAccess
                 if (myDevInfo.winUsbHandle != null)
                 {
                     success = myWinUsbDevice.AbortPipe(myDevInfo.winUsbHandle, myDevInfo.InterruptInPipe);
-                    success = myWinUsbDevice.AbortPipe(myDevInfo.winUsbHandle, myDevInfo.BulkInPipe);
+                    success &= myWinUsbDevice.AbortPipe(myDevInfo.winUsbHandle, myDevInfo.BulkInPipe);
                 }
                 return success;
 
@@ -823,7 +827,7 @@ namespace LanvoVex.UsbAccess
                 if (myDevInfo.winUsbHandle != null)
                 {
                     success = myWinUsbDevice.ResetPipe(myDevInfo.winUsbHandle, myDevInfo.InterruptInPipe);
-                    success = myWinUsbDevice.ResetPipe(myDevInfo.winUsbHandle, myDevInfo.BulkInPipe);
+                    success &= myWinUsbDevice.ResetPipe(myDevInfo.winUsbHandle, myDevInfo.BulkInPipe);
                 }
                 return success;
 
@@ -842,15 +846,18 @@ namespace LanvoVex.UsbAccess
             {
                 bool fDevFound = false;
 
-                System.Management.ManagementObjectSearcher mgt = new System.Management.ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_PnPEntity");
-                foreach (System.Management.ManagementBaseObject devID in mgt.Get())
+                using (System.Management.ManagementObjectSearcher mgt = new System.Management.ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_PnPEntity"))
+                using (System.Management.ManagementObjectCollection results = mgt.Get())
                 {
-                    if (((System.Management.ManagementObject)(object)devID)["PNPDeviceID"].ToString().Contains(@"USB\VID_1921&PID_00A0"))
+                    foreach (System.Management.ManagementBaseObject devID in results)
                     {
-                        fDevFound = true;
+                        if (((System.Management.ManagementObject)(object)devID)["PNPDeviceID"].ToString().Contains(@"USB\VID_1921&PID_00A0"))
+                        {
+                            fDevFound = true;
+
+                        }
 
                     }
-
                 }
 
                 return fDevFound;
