@@ -174,7 +174,10 @@ namespace LanvoVex.UsbAccess
                     }
 
                     else
+                    {
+                        DeviceHandle = null;
                         return false;
+                    }
 
                 }
 
