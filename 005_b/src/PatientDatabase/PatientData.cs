@@ -64,10 +64,10 @@ namespace PatientDatabase
         private string ExtractPatientDataOnly(string str)
         {
             uint num;
-            int index = 0;
+            int index = -1;
             if (str.Length > 0)
             {
-                // Trace for "A,B,C,D,E,F": searches starting at 1, 2, 4, 6 and 8 find commas at 1,
+                // Trace for "A,B,C,D,E,F": searches starting at 0, 2, 4, 6 and 8 find commas at 1,
                 // 3, 5, 7 and 9, and Substring(0, 9) gives "A,B,C,D,E".
                 num = 5;
                 do
