@@ -21,6 +21,7 @@ namespace GalreNor.App
         public AboutGalreNorDialogControl()
         {
             InitializeComponent();
+            Unloaded += UserControl_Unloaded;
         }
         #endregion ================== Constructors ==================
 
@@ -72,6 +73,15 @@ namespace GalreNor.App
                     new ProbeSelectionControl.ProbeSelectionHandler(HandleNewProbeSelected);
             }
             //? --------------------------------
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (DataDispatcher.ProbeSelectionControlHandle != null)
+            {
+                DataDispatcher.ProbeSelectionControlHandle.OnUpdateProbeSelectionEvent -=
+                    new ProbeSelectionControl.ProbeSelectionHandler(HandleNewProbeSelected);
+            }
         }
 
         /// <summary>
