@@ -24,9 +24,9 @@ namespace GalreNor.App
 
             double BottomThickness = HelpMenuCheckUpdateButton.Padding.Bottom;
 
-            HelpMenuViewHelpButton.Padding = new Thickness(LeftThickness, rightThickness, TopThickness, BottomThickness);
-            HelpMenuCheckUpdateButton.Padding = new Thickness(LeftThickness, rightThickness, TopThickness, BottomThickness);
-            HelpMenuAboutGalreNorButton.Padding = new Thickness(LeftThickness, rightThickness, TopThickness, BottomThickness);
+            HelpMenuViewHelpButton.Padding = new Thickness(LeftThickness, TopThickness, rightThickness, BottomThickness);
+            HelpMenuCheckUpdateButton.Padding = new Thickness(LeftThickness, TopThickness, rightThickness, BottomThickness);
+            HelpMenuAboutGalreNorButton.Padding = new Thickness(LeftThickness, TopThickness, rightThickness, BottomThickness);
 
             HelpMenuViewHelpButton.IsEnabled = ImagingControl.CustomInterfaceHandle.GetHelpTabItems().ViewHelpButton;
             HelpMenuCheckUpdateButton.IsEnabled = ImagingControl.CustomInterfaceHandle.GetHelpTabItems().CheckUpdateButton;
