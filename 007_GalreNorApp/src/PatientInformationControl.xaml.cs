@@ -61,7 +61,7 @@ namespace GalreNor.App
 
                 reportMgr.SetSettingsPath(sDefSettingsFolder);
 
-                sysDateFormat = System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat.ShortDatePattern;
+                sysDateFormat = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
                 PatientTextboxDateOfBirth.Text = sysDateFormat;
                 PatientNameOrderCheckBox.IsChecked = userSettingsFile.UserPrefSortPatients;
                 reportMgr.SetPatientDataFolder(sSavePatientDataFolder);
@@ -250,10 +250,11 @@ namespace GalreNor.App
 
         private void SavePatientRecord()
         {
-            CopyPatientData();
+            if (CopyPatientData() == false) return;
             reportMgr.PatientLastName = PatientComboBoxLastName.Text;
             reportMgr.SavePatientExamRecord();
             reportMgr.OverwriteThisPatient(false);
+            bNewPatientSaved = true;
         }
 
         private void SavingPatient()
@@ -304,6 +305,7 @@ namespace GalreNor.App
                     CopyPatientData();
                     reportMgr.SaveNewPatient();
                     alLastNames = reportMgr.GetPatientsLastName();
+                    alPatientsID = reportMgr.GetPatientsID();
 
                     PatientComboBoxLastName.Items.Add(PatientComboBoxLastName.Text);
                     iPatientIndex = PatientComboBoxLastName.Items.Count - 1;
@@ -314,6 +316,7 @@ namespace GalreNor.App
                 else
                 {
                     // Patient already exists.
+                    bNewPatientSaved = true;
                     if ((PatientTextBoxNotes.Text != reportMgr.PatientNote) &&
                         (MessageBox.Show("Do you want to change this patient's note?",
                                          "Editing patient",
@@ -451,6 +454,7 @@ namespace GalreNor.App
 
                     EmptyInputs();
                     alLastNames = reportMgr.GetPatientsLastName();
+                    alPatientsID = reportMgr.GetPatientsID();
                 }
             }
             else
@@ -475,7 +479,11 @@ namespace GalreNor.App
                 }
 
                 // Is this one of patients already in database...
-                if (bNewPatientSaved == false) SavingPatient();
+                if (bNewPatientSaved == false)
+                {
+                    SavingPatient();
+                    if (bNewPatientSaved == false) return;
+                }
                 bExamSaved = false;
                 if (ImagingControl.CustomInterfaceHandle.GetCustomerType() != CUSTOMERTYPE.MIDEREN) reportMgr.SetExamPatientIndex(iPatientIndex);
 
