@@ -71,6 +71,7 @@ namespace GalreNor.App
 
             if (DataDispatcher.ProbeSelectionControlHandle != null) 
             { 
+                DataDispatcher.ProbeSelectionControlHandle.OnUpdatePresetNameEvent -= this.HandlePresetNameSelected;
                 DataDispatcher.ProbeSelectionControlHandle.OnUpdatePresetNameEvent += this.HandlePresetNameSelected; 
             }        
         }
