@@ -506,7 +506,8 @@ namespace GalreNor.App.Core
         /// <summary>
         /// Records whether any menu or dialog counts as open. The dialog open and close handlers
         /// set it directly. ReviewButton, PatientButton, SettingsButton, ShowNewExamDialog,
-        /// ShowAboutGalreNor and CheckUpdateButton recompute it from the open-state flags after
+        /// CancelNewExamDialog, NewExam, ShowAboutGalreNor and CheckUpdateButton recompute it
+        /// from the open-state flags after
         /// changing them.
         /// </summary>
         private bool overlayOpacity;
@@ -1518,11 +1519,11 @@ namespace GalreNor.App.Core
             // The six update-status flags are assigned in one block after the panel is visible.
             // Opening the panel again repeats the same values, so the setter guards raise no
             // notifications for them the second time.
-            UpToDate = true;
-            UpdateIsRunning = true;
-            UpdateAvailable = true;
-            CheckingForUpdates = false;
-            SpinningVisible = false;
+            UpToDate = false;
+            UpdateIsRunning = false;
+            UpdateAvailable = false;
+            CheckingForUpdates = true;
+            SpinningVisible = true;
             UpdateControlsVisible = false;
 
         }
@@ -1618,7 +1619,7 @@ namespace GalreNor.App.Core
         public void CancelNewExamDialog()
         {
             NewExamDialogBoxVisible = false;
-            OverlayOpacity = false;
+            OverlayOpacity = ReviewMenuVisible || SettingsMenuVisible || PatientMenuVisible || AboutGalreNorVisible || CheckUpdateVisibility || SaveChangesDialogVisible || DeletePresetDialogVisible;
         }
 
         /// <summary>
@@ -1627,7 +1628,7 @@ namespace GalreNor.App.Core
         public void NewExam()
         {
             NewExamDialogBoxVisible = false;
-            OverlayOpacity = false;
+            OverlayOpacity = ReviewMenuVisible || SettingsMenuVisible || PatientMenuVisible || AboutGalreNorVisible || CheckUpdateVisibility || SaveChangesDialogVisible || DeletePresetDialogVisible;
         }
         /// <summary>
         /// Toggles the popup without touching IsCheckedHelp. Because the HelpPopupVisible setter
