@@ -162,6 +162,7 @@ internal partial class USImageGraphics : IDisposable
 		this.BlackPen?.Dispose();
 		this.YellowPen?.Dispose();
 		this.RedPen?.Dispose();
+		this.GreenPen?.Dispose();
 		this.BluePen?.Dispose();
 
 		// Brushes
@@ -899,8 +900,9 @@ internal partial class USImageGraphics : IDisposable
         ImageDisplayRect.Y = 0;
         ImageDisplayRect.Width = map.Width;
         ImageDisplayRect.Height = map.Height;
-        screenShotBmp = map.Clone(ImageDisplayRect, PixelFormat.Format24bppRgb);
         gScreenShotGraphics?.Dispose();
+        screenShotBmp?.Dispose();
+        screenShotBmp = map.Clone(ImageDisplayRect, PixelFormat.Format24bppRgb);
         gScreenShotGraphics = Graphics.FromImage(screenShotBmp);
 
         GC.KeepAlive(this);
@@ -1223,14 +1225,14 @@ internal partial class USImageGraphics : IDisposable
 		if (x < 0) {
 			x = ImageDisplayRect.X;
 		}
-		if (x > ImageDisplayRect.Width) {
-			x = ImageDisplayRect.Width;
+		if (x >= ImageDisplayRect.Width) {
+			x = ImageDisplayRect.Width - 1;
 		}
 		if (y < 0) {
 			y = ImageDisplayRect.Y;
 		}
-		if (y > ImageDisplayRect.Height) {
-			y = ImageDisplayRect.Height;
+		if (y >= ImageDisplayRect.Height) {
+			y = ImageDisplayRect.Height - 1;
 		}
 
         Color tempColor = this.screenShotBmp.GetPixel(x, y);
@@ -1245,14 +1247,14 @@ internal partial class USImageGraphics : IDisposable
         if (x < 0) {
             x = ImageDisplayRect.X;
         }
-        if (x > ImageDisplayRect.Width) {
-            x = ImageDisplayRect.Width;
+        if (x >= ImageDisplayRect.Width) {
+            x = ImageDisplayRect.Width - 1;
         }
         if (y < 0) {
             y = ImageDisplayRect.Y;
         }
-        if (y > ImageDisplayRect.Height) {
-            y = ImageDisplayRect.Height;
+        if (y >= ImageDisplayRect.Height) {
+            y = ImageDisplayRect.Height - 1;
         }
 
         screenShotBmp.SetPixel(x, y, color);
@@ -1294,7 +1296,7 @@ internal partial class USImageGraphics : IDisposable
 		}
 		else
 		{
-			xPos = (float)x / zoom;
+			xPos = (float)(x - this.xDisplaySize / 2) / zoom;
 		}
 		float yPos = (float)(zeroOffset + y) / zoom;
 		float angle = (float)(System.Math.Atan((double)yPos / (double)xPos));
@@ -1535,6 +1537,8 @@ internal partial class USImageGraphics : IDisposable
 
 	private void MIDERENLogo(bool left)
 	{
+		this.MIDERENLogoImgRect.Width = this.imgMIDERENLogo.Width;
+		this.MIDERENLogoImgRect.Height = this.imgMIDERENLogo.Height;
 		if (left)
 		{
 			this.MIDERENLogoImgRect.X = 100;
@@ -1544,8 +1548,6 @@ internal partial class USImageGraphics : IDisposable
 			this.MIDERENLogoImgRect.X = this.xDisplaySize - this.MIDERENLogoImgRect.Width;
 		}
 		this.MIDERENLogoImgRect.Y = (int)((double)this.iImageHeight - 5.0);
-		this.MIDERENLogoImgRect.Width = this.imgMIDERENLogo.Width;
-		this.MIDERENLogoImgRect.Height = this.imgMIDERENLogo.Height;
 
         gOverlayGraphics.DrawImage(this.imgMIDERENLogo, this.MIDERENLogoImgRect);
         
