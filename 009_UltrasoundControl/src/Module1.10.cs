@@ -320,7 +320,7 @@ unsafe static partial class Module1
     [return: MarshalAs(UnmanagedType.I1)]
     internal static bool GetQuad()
     {
-        return GetManagedImage((ImageHandle*)usbProbeImage).GetCompound();
+        return GetManagedImage((ImageHandle*)usbProbeImage).GetQuad();
     }
 
     internal static void SetCompound([MarshalAs(UnmanagedType.I1)] bool enable)
