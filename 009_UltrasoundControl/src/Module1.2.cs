@@ -109,6 +109,7 @@ internal partial class Module1
 	internal static unsafe ComBstrString* AssignBstrFrom(ComBstrString* b, ComBstrString* src)
 	{
 		char* ptr = CopyBstr(src);
+		Marshal.FreeBSTR((IntPtr)(*(int*)b));
 		*(int*)b = (int)ptr;
 		if (*(int*)src != 0 && ptr == null)
 		{
@@ -212,6 +213,10 @@ internal partial class Module1
 	[SpecialName]
 	internal static unsafe CHandle* MoveHandleFrom(CHandle* b, CHandle* h)
 	{
+		if (b != h && *(int*)b != 0)
+		{
+			CloseHandle((void*)(*(int*)b));
+		}
 		void* ptr = (void*)(*(int*)h);
 		*(int*)h = 0;
 		*(int*)b = (int)ptr;
