@@ -2,6 +2,7 @@
 // Module1 - Internal functions to use between modules
 
 using System;
+using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
@@ -326,6 +327,9 @@ internal partial class Module1
     return b3DImaging;
   }
 
+  [DllImport("kernel32.dll", EntryPoint = "GlobalSize")]
+  private static extern unsafe UIntPtr ClipboardGlobalSize(void* hMem);
+
   internal static unsafe int GetData(byte* data)
   {
     byte* pdata;
@@ -335,7 +339,9 @@ internal partial class Module1
       return 1;
     }
 
-    pdata = (byte*)GetClipboardData(1u);
+    void* hdata = (void*)GetClipboardData(1u);
+
+    pdata = (hdata != null && (ulong)ClipboardGlobalSize(hdata) >= 230400) ? (byte*)GlobalLock(hdata) : null;
 
     if ( pdata == null )
     {
@@ -348,6 +354,8 @@ internal partial class Module1
       *data++ = *pdata;
       pdata++;
     }
+
+    GlobalUnlock(hdata);
 
     CloseClipboard();
 
