@@ -56,6 +56,7 @@ internal partial class Module1
             num++;
         }
         while (num < 256);
+        Module1.drx((void*)ptr2);
     }
 
     internal unsafe static void BrightnessContrastControl(byte* lut, float brightness, float contrast)
@@ -100,6 +101,7 @@ internal partial class Module1
             num++;
         }
         while (num < 256);
+        Module1.drx((void*)ptr2);
     }
 
     internal unsafe static void CreateContrastLUT(byte* lut, int contrast)
@@ -109,7 +111,7 @@ internal partial class Module1
         num = 0;
         do
         {
-            lut[num] = (byte)((uint)(((double)num - 127.5) * num2 + 127.5) & 255u);
+            lut[num] = (byte)Math.Max(0.0, Math.Min(255.0, ((double)num - 127.5) * num2 + 127.5));
             num++;
         }
         while (num < 256);
@@ -123,7 +125,7 @@ internal partial class Module1
         double num3 = (double)num2 * 255.0;
         do
         {
-            lut[num] = (byte)((uint)((double)num + num3) & 255u);
+            lut[num] = (byte)Math.Max(0.0, Math.Min(255.0, (double)num + num3));
             num++;
         }
         while (num < 256);
@@ -185,7 +187,11 @@ internal partial class Module1
         Module1.SetBkColor(Module1.overlayDCDisplay, 1u);
         Module1.SelectObject(Module1.overlayDCDisplay, Module1.GetStockObject(6));
         Module1.UseOverlay(true);
+        Module1.ReleaseWindowDC((IntPtr)Module1.hImageWindow, (IntPtr)dc);
     }
+
+    [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
+    private static extern int ReleaseWindowDC(IntPtr hWnd, IntPtr hDC);
 
     internal unsafe static void DeleteOverlayDisplay()
     {
