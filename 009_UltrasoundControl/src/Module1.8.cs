@@ -52,7 +52,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal unsafe static bool StringsEqual(AtlObjectHandle* str1, AtlObjectHandle* str2)
 	{
-		return Module1.CompareString(str1, Module1.GetStringPointer((NativeWideString*)str2)) != 0;
+		return Module1.CompareString(str1, Module1.GetStringPointer((NativeWideString*)str2)) == 0;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
