@@ -425,7 +425,8 @@ internal unsafe partial class USImage : IDisposable
     public void UseOverlay(bool use)
     {
         m_bUseOverlay = use;
-        gOverlayGraphics?.Dispose();
+        if (gOverlayGraphics != gDisplayGraphics)
+            gOverlayGraphics?.Dispose();
 
         if (use)
             gOverlayGraphics = gDisplayGraphics;
@@ -438,44 +439,6 @@ internal unsafe partial class USImage : IDisposable
 
     public unsafe HBITMAP__* GetScreenBitmap()
     {
-        bmpUSImage.Save(@"C:\My Projects\bitmap5.jpg");
-
-        Image oBitmap = Image.FromHbitmap(bmpUSImage.GetHbitmap());
-        Image d1 = Image.FromFile(@"C:\My Projects\Pulawy1.jpg");
-        Image d2 = Image.FromFile(@"C:\My Projects\Pulawy2.jpg");
-        d1.Save(@"C:\My Projects\Pulawy12.jpg");
-        d2.Save(@"C:\My Projects\Pulawy22.jpg");
-
-        Graphics g;
-
-        Rectangle rect = new Rectangle();
-
-        rect.Y = 0;
-        rect.X = 0;
-        rect.Y = screenBmp.Height;
-        rect.X = screenBmp.Width;
-
-        Bitmap bmgover = new Bitmap(bmpUSImage.Width, bmpUSImage.Height, gOverlayGraphics);
-        bmgover.Save(@"C:\My Projects\bitmap2.jpg");
-
-        Bitmap bitmapOver = new Bitmap(@"C:\My Projects\Pulawy2.jpg");
-
-        bitmapOver.Save(@"C:\My Projects\bitmap4.jpg");
-        g = Graphics.FromImage(oBitmap);
-
-        Graphics g2 = Graphics.FromImage(oBitmap);
-
-        Bitmap bitmap1 = new Bitmap(@"C:\My Projects\Pulawy1.jpg");
-        Bitmap bmp2 = new Bitmap(bmpUSImage.Width,
-                                         bmpUSImage.Height, g2);
-        bmp2.Save(@"C:\My Projects\bitmap3.jpg");
-        g.DrawLine(Pens.Cyan, 0, 0, 50, 50);
-        g.DrawLine(Pens.Yellow, 100, 100, 200, 200);
-
-        oBitmap.Save(@"C:\My Projects\bitmap.jpg");
-        bmgover.Save(@"C:\My Projects\bitmapover.jpg");
-        bitmapOver.Save(@"C:\My Projects\bitmapover2.jpg");
-
         void* screenHandle = (void*)screenBmp.GetHbitmap();
         GC.KeepAlive(this);
         return (HBITMAP__*)screenHandle;
@@ -1315,6 +1278,7 @@ internal unsafe partial class USImage : IDisposable
             num++;
         }
         while (num < 256);
+        Module1.drx((void*)array);
         GC.KeepAlive(this);
     }
 
@@ -1329,6 +1293,7 @@ internal unsafe partial class USImage : IDisposable
             num++;
         }
         while (num < 256);
+        Module1.drx((void*)array);
         GC.KeepAlive(this);
     }
 
@@ -1779,7 +1744,7 @@ internal unsafe partial class USImage : IDisposable
         Module1.drx((void*)this.PrecompLUT);
         Module1.drx((void*)this.CompLUT);
         Module1.drx((void*)this.byCFMImageBuffer);
-        Module1.drx((void*)(ulCFMCineBuffer));
+        Module1.free((void*)(ulCFMCineBuffer));
         this.ucDisplayCFMImage = (byte[])null;
         this.ucRawImage = (byte[,])null;
         this.ucDisplayImage = (byte[,])null;
@@ -2166,7 +2131,7 @@ internal unsafe partial class USImage : IDisposable
         byte* zero = this.byCFMImageBuffer;
         if (zero != null)
         {
-            Module1.free((void*)zero);
+            Module1.drx((void*)zero);
             this.ucDisplayCFMImage = (byte[])null;
             this.byCFMImageBuffer = (byte*)Module1.dry((uint)this.CFM_IMAGE_BUFFER_SIZE);
             this.ucDisplayCFMImage = new byte[(this.MAX_CFM_SAMPLES * this.MAX_CFM_VECTORS)];
@@ -2330,6 +2295,9 @@ internal unsafe partial class USImage : IDisposable
         GC.KeepAlive(this);
     }
 
+    [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
+    private static extern bool DeleteGdiObject(IntPtr hObject);
+
     public Image CopyScreenToImage()
     {
         Image returnImage;
@@ -2343,8 +2311,11 @@ internal unsafe partial class USImage : IDisposable
         tmpRect.Height = iImgHeight;
 
         tmpBmp = new Bitmap(tmpRect.Width, tmpRect.Height, pxlFormat);
-        Graphics.FromImage(tmpBmp).DrawImage(bmpUSImage, tmpRect);
-        returnImage = Image.FromHbitmap((IntPtr)(tmpBmp.GetHbitmap()));
+        using (Graphics gTmpBmpGraphics = Graphics.FromImage(tmpBmp))
+            gTmpBmpGraphics.DrawImage(bmpUSImage, tmpRect);
+        IntPtr hTmpBmp = tmpBmp.GetHbitmap();
+        returnImage = Image.FromHbitmap(hTmpBmp);
+        DeleteGdiObject(hTmpBmp);
 
         tmpGraphics = Graphics.FromImage(returnImage);
         bgDisplayBuffer.Render(tmpGraphics);
@@ -2413,12 +2384,11 @@ internal unsafe partial class USImage : IDisposable
         tmpthread = new Thread(new ThreadStart(RunningCFMIdler));
         trdCFMIdler = tmpthread;
 
+        bIdlerOn = true;
         tmpthread.Start();
         trdCFMIdler.IsBackground = true;
 
         while (!trdCFMIdler.IsAlive) ;
-
-        bIdlerOn = true;
     }
 
     public void StopCFMIdler()
@@ -2652,7 +2622,7 @@ internal unsafe partial class USImage : IDisposable
         depth = Math.Abs(m_Rectangle_Data.Stride) * data.Height;
         rgbValue = new byte[depth];
 
-        if (this.rgbTmpValues == null)
+        if (this.rgbTmpValues == null || this.rgbTmpValues.Length != depth)
         {
             this.rgbTmpValues = new byte[depth];
         }
@@ -2694,7 +2664,8 @@ internal unsafe partial class USImage : IDisposable
             }
         }
         Marshal.Copy(rgbValue, 0, ptr, depth);
-        this.rgbTmpValues = null;
+        if (!this.m_bEnableFrameAvg)
+            this.rgbTmpValues = null;
 
         data.UnlockBits(m_Rectangle_Data);
 
@@ -3234,7 +3205,7 @@ internal unsafe partial class USImage : IDisposable
         {
             this.ImageList.RemoveAt(0);
         }
-        this.ImageList.Add(this.ucRawImage);
+        this.ImageList.Add((byte[,])frame.Clone());
         GC.KeepAlive(this);
     }
 
@@ -3817,6 +3788,8 @@ internal unsafe partial class USImage : IDisposable
 
         if (scale == 0)
         {
+            pen.Dispose();
+            brushFill.Dispose();
             pen = blackPen;
             brushFill = blackBrush;
             scale = this.iLastGrid;
@@ -3893,12 +3866,14 @@ internal unsafe partial class USImage : IDisposable
                 } while (count <= j);
             }
 
-            pen?.Dispose();
-            brushFill?.Dispose();
-            scaleFont?.Dispose();
-
             GC.KeepAlive(this);
         }
+
+        pen?.Dispose();
+        brushFill?.Dispose();
+        blackPen?.Dispose();
+        blackBrush?.Dispose();
+        scaleFont?.Dispose();
     }
 
     void AScanScale(int scale, int depth)
@@ -3935,6 +3910,8 @@ internal unsafe partial class USImage : IDisposable
 
         if (scale == 0)
         {
+            pen.Dispose();
+            brushFill.Dispose();
             pen = blackPen;
             brushFill = blackBrush;
         }
@@ -3996,6 +3973,8 @@ internal unsafe partial class USImage : IDisposable
 
         pen?.Dispose();
         brushFill?.Dispose();
+        blackPen?.Dispose();
+        blackBrush?.Dispose();
         scaleFont?.Dispose();
 
         GC.KeepAlive(this);
@@ -4030,6 +4009,8 @@ internal unsafe partial class USImage : IDisposable
 
         if (scale == 0)
         {
+            pen.Dispose();
+            brushFill.Dispose();
             pen = blackPen;
             brushFill = blackBrush;
             scale = this.iLastGrid;
@@ -4133,7 +4114,7 @@ internal unsafe partial class USImage : IDisposable
         textPoint.Y = Module1.iYImageOffset * 3;
         userFont = new Font("Arial", 10);           
         doubleText = depth;
-        str = string.Format("{0, 3:N1} cm", (int)(doubleText / 10));
+        str = string.Format("{0, 3:N1} cm", doubleText / 10);
         middle = (PointF)textPoint;
 
         gGraph.DrawString(str, userFont, fontWhiteBrush, middle);
