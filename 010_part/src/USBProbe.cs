@@ -273,7 +273,7 @@ internal partial class USBProbe : IDisposable
 
     public void SetOverallGain(int gain)
     {
-        gain = (sbyte)(int)((double)fOverallGainScaleFactor * (double)(float)gain - (float)iOverallGainScaleOffset + 0.5);
+        scMainGainValue = (sbyte)(int)((double)fOverallGainScaleFactor * (double)(float)gain - (float)iOverallGainScaleOffset + 0.5);
     }
 
     public void SetGainsRange(int min, int max)
