@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Windows multimedia library (winmm.dll) and the sound device behind it, for the
- * imaging control's voice recording (009 Module1.13.cs). It implements the MCI "waveaudio" device
+ * imaging control's voice recording (009 Module1.VoiceRecording.cs). It implements the MCI "waveaudio" device
  * calls the code uses: mciSendStringW, mciSendCommandW (close), mciGetDeviceIDW and
  * mciGetErrorStringW. The microphone is a WAV file (env WINMM_STUB_INPUT, PCM, read in a loop) or,
  * without one, a 440 Hz tone (11025 Hz, 8-bit mono, the waveaudio default). The loudspeaker is a WAV

@@ -1,5 +1,5 @@
 /*
- * Probe image enhancement ("AcuImage" filtering) behind the ProbeImageEnhancement handle of Module1.3.
+ * Probe image enhancement ("AcuImage" filtering) behind the ProbeImageEnhancement handle of Module1.ImageEnhancement.
  * It keeps the filter type of each probe, the filter set in use (its name and its parameters P1..P50,
  * read from the filter.ini that DataPersistance.AcuImageFilter keeps, or the built-in default sets) and
  * filters the raw image buffer (vectors x samples, vector-major) in place:

@@ -1,6 +1,6 @@
 /*
  * Module1's global state: the five cells that hold the GCHandles of the program's global objects, and
- * the state that the getters and setters of Module1.6 and Module1.7 keep.
+ * the state that the getters and setters of Module1.ProgramState and Module1.Display keep.
  */
 using ATL;
 
