@@ -118,8 +118,8 @@ internal partial class AutoBladderVol
         int width = bmp.Width;
         int height = bmp.Height;
         int first = Math.Max(1, (int)(zeroOffset + 0.5f));
-        byte* vvector = (byte*)Module1.dry((uint)height);
-        byte* hvector = (byte*)Module1.dry((uint)width);
+        byte* vvector = (byte*)Module1.NewBuffer((uint)height);
+        byte* hvector = (byte*)Module1.NewBuffer((uint)width);
         float volume = 0f;
         *quality = 0;
         try
@@ -197,8 +197,8 @@ internal partial class AutoBladderVol
         }
         finally
         {
-            Module1.drx(vvector);
-            Module1.drx(hvector);
+            Module1.DeleteBuffer(vvector);
+            Module1.DeleteBuffer(hvector);
         }
         return volume;
     }

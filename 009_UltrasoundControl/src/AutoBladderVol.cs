@@ -239,8 +239,8 @@ internal partial class AutoBladderVol : IDisposable
         m_bFreshCineBuffer = true;
 
         iVolumesBufferSize = 3;
-        iVolumesArray = ((int*)Module1.dry(((UInt32)(iVolumesBufferSize << 2))));
-        iVolumesFrameNo = ((int*)Module1.dry(((UInt32)(iVolumesBufferSize << 2))));
+        iVolumesArray = ((int*)Module1.NewBuffer(((UInt32)(iVolumesBufferSize << 2))));
+        iVolumesFrameNo = ((int*)Module1.NewBuffer(((UInt32)(iVolumesBufferSize << 2))));
         iTopPoint = 2;
         iBottomPoint = 2;
         iLeftPoint = 2;
@@ -252,8 +252,8 @@ internal partial class AutoBladderVol : IDisposable
         AutoVolumes = new List<int>();
         AutoVolumesIndxs = new List<int>();
         BezierPoints = new List<Point>();
-        iWidthArray1 = ((int*)Module1.dry(((UInt32)(iWidthArraySize << 2))));
-        iWidthArray2 = ((int*)Module1.dry(((UInt32)(iWidthArraySize << 2))));
+        iWidthArray1 = ((int*)Module1.NewBuffer(((UInt32)(iWidthArraySize << 2))));
+        iWidthArray2 = ((int*)Module1.NewBuffer(((UInt32)(iWidthArraySize << 2))));
         WhitePen = new Pen(Brushes.White);
         BlackPen = new Pen(Brushes.Black);
         YellowPen = new Pen(Brushes.Yellow);

@@ -24,7 +24,7 @@ internal partial class Module1
         double num6;
         double num7;
         double num8;
-        int* ptr2 = (int*)Module1.dry(1024u);
+        int* ptr2 = (int*)Module1.NewBuffer(1024u);
         num8 = Math.Tan(((double)contrast * 44.0 + 45.0) / 180.0 * 3.1415926535897931);
         num = 0;
         num7 = (1.0 - (double)brightness) * 127.5;
@@ -56,7 +56,7 @@ internal partial class Module1
             num++;
         }
         while (num < 256);
-        Module1.drx((void*)ptr2);
+        Module1.DeleteBuffer((void*)ptr2);
     }
 
     internal unsafe static void BrightnessContrastControl(byte* lut, float brightness, float contrast)
@@ -69,7 +69,7 @@ internal partial class Module1
         double num6;
         double num7;
         double num8;
-        int* ptr2 = (int*)Module1.dry(1024u);
+        int* ptr2 = (int*)Module1.NewBuffer(1024u);
         num8 = Math.Tan(((double)contrast * 44.0 + 45.0) / 180.0 * 3.1415926535897931);
         num = 0;
         num7 = (1.0 - (double)brightness) * 127.5;
@@ -101,7 +101,7 @@ internal partial class Module1
             num++;
         }
         while (num < 256);
-        Module1.drx((void*)ptr2);
+        Module1.DeleteBuffer((void*)ptr2);
     }
 
     internal unsafe static void CreateContrastLUT(byte* lut, int contrast)
@@ -582,7 +582,7 @@ internal partial class Module1
 
     internal unsafe static int* SmoothingFilter(int* myDataSamples)
     {
-        int* ptr2 = (int*)Module1.dry(8192u);
+        int* ptr2 = (int*)Module1.NewBuffer(8192u);
         ptr2[0] = myDataSamples[0];
         ptr2[1] = myDataSamples[1];
         ptr2[2046] = myDataSamples[2046];

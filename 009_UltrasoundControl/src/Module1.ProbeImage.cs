@@ -25,12 +25,12 @@ internal unsafe partial class Module1
   internal static float fFileFrequency;
 
   // operator new / operator delete of the image buffers
-  internal static unsafe void* dry(uint size)
+  internal static unsafe void* NewBuffer(uint size)
   {
     return (void*)Marshal.AllocHGlobal((IntPtr)(long)size);
   }
 
-  internal static unsafe void drx(void* pointer)
+  internal static unsafe void DeleteBuffer(void* pointer)
   {
     Marshal.FreeHGlobal((IntPtr)pointer);
   }
@@ -67,10 +67,10 @@ internal unsafe partial class Module1
   // the levels go from -10 to 10 (tenths of the full range, as in CreateBrightnessLUT)
   internal static unsafe void CreateProbeImageLUT(int intensity, int contrast)
   {
-    byte* lut = (byte*)dry(256u);
+    byte* lut = (byte*)NewBuffer(256u);
     BrightnessContrastControl(lut, (float)(intensity / 10.0), (float)(contrast / 10.0));
     CreateImagePrecompLUT(lut);
-    drx(lut);
+    DeleteBuffer(lut);
   }
 
   // frames per second since the scan started
@@ -118,11 +118,11 @@ internal unsafe partial class Module1
 
   internal static unsafe string GetProbeName(int index)
   {
-    sbyte* buffer = (sbyte*)dry(64u);
+    sbyte* buffer = (sbyte*)NewBuffer(64u);
     buffer[0] = 0;
     prbGetProbeName(index, buffer);
     string name = new string(buffer);
-    drx(buffer);
+    DeleteBuffer(buffer);
     return name;
   }
 

@@ -48,7 +48,7 @@ internal partial class Module1
 
   internal static unsafe void AllocateProbeLUT()
   {
-    ProbeLUT = (byte*)dry(255u);
+    ProbeLUT = (byte*)NewBuffer(255u);
   }
 
   internal static void SaveDefaultDialogWidth()
@@ -1148,7 +1148,7 @@ internal partial class Module1
   {
     int i;
     byte val;
-    int* pLUTint = (int*)dry(256 * sizeof(int));
+    int* pLUTint = (int*)NewBuffer(256 * sizeof(int));
 
     for (i = 0; i < 256; i++)
     {
@@ -1160,7 +1160,7 @@ internal partial class Module1
       lut[i] = val;
       pLUTint[i] = val;
     }
-    drx(pLUTint);
+    DeleteBuffer(pLUTint);
   }
 
   internal static unsafe void BWCompensationFunction(byte* lut, int black, int white)
@@ -1168,7 +1168,7 @@ internal partial class Module1
     int i, val1;
     byte mlut;
     int val;
-    int* pLUTint = (int*)dry(256 * sizeof(int));
+    int* pLUTint = (int*)NewBuffer(256 * sizeof(int));
 
     for (i = 0; i < 256; i++)
     {
@@ -1197,6 +1197,6 @@ internal partial class Module1
       }
       lut[i] = (byte)hold;
     }
-    drx(pLUTint);
+    DeleteBuffer(pLUTint);
   }
 }

@@ -102,7 +102,7 @@ internal partial class USBProbeManager
 	{
 		int* prf = Module1.prbGetPRF();
 		Module1.prbUpdateCFMProfile(Module1.prbGetDepth(), prf[index], (uint)Module1.prbGetMaximumVectors());
-		Module1.drx(prf);
+		Module1.DeleteBuffer(prf);
 		GC.KeepAlive(this);
 	}
 }

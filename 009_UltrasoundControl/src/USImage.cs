@@ -743,8 +743,8 @@ internal unsafe partial class USImage : IDisposable
         }
         else
         {
-            byte* frame = (byte*)Module1.dry((uint)this.IMAGE_BUFFER_SIZE);
-            byte* cfmFrame = (byte*)Module1.dry((uint)this.CFM_IMAGE_BUFFER_SIZE);
+            byte* frame = (byte*)Module1.NewBuffer((uint)this.IMAGE_BUFFER_SIZE);
+            byte* cfmFrame = (byte*)Module1.NewBuffer((uint)this.CFM_IMAGE_BUFFER_SIZE);
 
             int i = 0;
             if (0 < this.IMAGE_BUFFER_SIZE)
@@ -765,8 +765,8 @@ internal unsafe partial class USImage : IDisposable
             DrawNewImageGraphics();
 
             this.m_iFrameCounter = num;
-            Module1.drx((void*)frame);
-            Module1.drx((void*)(cfmFrame));
+            Module1.DeleteBuffer((void*)frame);
+            Module1.DeleteBuffer((void*)(cfmFrame));
 
         }
         GC.KeepAlive(this);
@@ -777,8 +777,8 @@ internal unsafe partial class USImage : IDisposable
         this.m_iFrameCounter = framenumber;
         this.m_iCurrentFrameIdx = framenumber;
 
-        byte* frame = (byte*)Module1.dry((uint)this.IMAGE_BUFFER_SIZE);
-        byte* cfmFrame = (byte*)Module1.dry((uint)this.CFM_IMAGE_BUFFER_SIZE);
+        byte* frame = (byte*)Module1.NewBuffer((uint)this.IMAGE_BUFFER_SIZE);
+        byte* cfmFrame = (byte*)Module1.NewBuffer((uint)this.CFM_IMAGE_BUFFER_SIZE);
 
         GetCineFrame(frame);
         GetCineCFMFrame(cfmFrame);
@@ -794,8 +794,8 @@ internal unsafe partial class USImage : IDisposable
                 DrawNewImageGraphics();
         }
 
-        Module1.drx((void*)frame);
-        Module1.drx((void*)(cfmFrame));
+        Module1.DeleteBuffer((void*)frame);
+        Module1.DeleteBuffer((void*)(cfmFrame));
 
         GC.KeepAlive(this);
     }
@@ -1270,7 +1270,7 @@ internal unsafe partial class USImage : IDisposable
     public unsafe void CreateImagePrecompLUT(byte* Lut)
     {
         int num = 0;
-        int* array = (int*)Module1.dry(1024u);
+        int* array = (int*)Module1.NewBuffer(1024u);
         do
         {
             this.PrecompLUT[num] = Lut[num];
@@ -1278,14 +1278,14 @@ internal unsafe partial class USImage : IDisposable
             num++;
         }
         while (num < 256);
-        Module1.drx((void*)array);
+        Module1.DeleteBuffer((void*)array);
         GC.KeepAlive(this);
     }
 
     public unsafe void CreateImageCompLUT(byte* Lut)
     {
         int num = 0;
-        int* array = (int*)Module1.dry(1024u);
+        int* array = (int*)Module1.NewBuffer(1024u);
         do
         {
             this.CompLUT[num] = Lut[num];
@@ -1293,7 +1293,7 @@ internal unsafe partial class USImage : IDisposable
             num++;
         }
         while (num < 256);
-        Module1.drx((void*)array);
+        Module1.DeleteBuffer((void*)array);
         GC.KeepAlive(this);
     }
 
@@ -1533,7 +1533,7 @@ internal unsafe partial class USImage : IDisposable
         /// 
         ///  Initialize image variables
         /// 
-        byTmpLastImageBuffer = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        byTmpLastImageBuffer = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
 
         int k = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
@@ -1546,7 +1546,7 @@ internal unsafe partial class USImage : IDisposable
             while (k < this.IMAGE_BUFFER_SIZE);
         }
 
-        this.byTmpImageBuffer = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        this.byTmpImageBuffer = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
 
         int num2 = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
@@ -1558,7 +1558,7 @@ internal unsafe partial class USImage : IDisposable
             }
             while (num2 < this.IMAGE_BUFFER_SIZE);
         }
-        this.byImageBuffer = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        this.byImageBuffer = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
         int num3 = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
         {
@@ -1570,7 +1570,7 @@ internal unsafe partial class USImage : IDisposable
             while (num3 < this.IMAGE_BUFFER_SIZE);
         }
 
-        byImageBufferOut = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        byImageBufferOut = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
 
         int num4 = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
@@ -1583,7 +1583,7 @@ internal unsafe partial class USImage : IDisposable
             while (num4 < this.IMAGE_BUFFER_SIZE);
         }         
 
-        this.userTGC = (int*)Module1.dry(((uint)this.MAX_SAMPLES > 1073741823u) ? uint.MaxValue : ((uint)this.MAX_SAMPLES << 2));
+        this.userTGC = (int*)Module1.NewBuffer(((uint)this.MAX_SAMPLES > 1073741823u) ? uint.MaxValue : ((uint)this.MAX_SAMPLES << 2));
 
         int num5 = 0;
         if (0 < this.MAX_SAMPLES)
@@ -1596,7 +1596,7 @@ internal unsafe partial class USImage : IDisposable
             while (num5 < this.MAX_SAMPLES);
         }
 
-        this.PrecompLUT = (byte*)Module1.dry(256);
+        this.PrecompLUT = (byte*)Module1.NewBuffer(256);
         int num6 = 0;
         do
         {
@@ -1605,7 +1605,7 @@ internal unsafe partial class USImage : IDisposable
         }
         while (num6 < 256);
 
-        this.CompLUT = (byte*)Module1.dry(256);
+        this.CompLUT = (byte*)Module1.NewBuffer(256);
         int num7 = 0;
         do
         {
@@ -1627,7 +1627,7 @@ internal unsafe partial class USImage : IDisposable
             }
             while (num8 < this.MAX_CFM_SAMPLES * this.MAX_CFM_VECTORS);
         }
-        this.byCFMImageBuffer = (byte*)Module1.dry((uint)this.CFM_IMAGE_BUFFER_SIZE);
+        this.byCFMImageBuffer = (byte*)Module1.NewBuffer((uint)this.CFM_IMAGE_BUFFER_SIZE);
         int num9 = 0;
         if (0 < this.CFM_IMAGE_BUFFER_SIZE)
         {
@@ -1734,16 +1734,16 @@ internal unsafe partial class USImage : IDisposable
         Module1.delete((void*)dsViewSize, 8);
         if (this.usRFDataVector != null)
         {
-            Module1.drx((void*)usRFDataVector);
+            Module1.DeleteBuffer((void*)usRFDataVector);
         }
         this.rgbTmpValues = null;
 
-        Module1.drx((void*)this.byTmpImageBuffer);
-        Module1.drx((void*)this.byImageBuffer);
-        Module1.drx((void*)this.userTGC);
-        Module1.drx((void*)this.PrecompLUT);
-        Module1.drx((void*)this.CompLUT);
-        Module1.drx((void*)this.byCFMImageBuffer);
+        Module1.DeleteBuffer((void*)this.byTmpImageBuffer);
+        Module1.DeleteBuffer((void*)this.byImageBuffer);
+        Module1.DeleteBuffer((void*)this.userTGC);
+        Module1.DeleteBuffer((void*)this.PrecompLUT);
+        Module1.DeleteBuffer((void*)this.CompLUT);
+        Module1.DeleteBuffer((void*)this.byCFMImageBuffer);
         Module1.free((void*)(ulCFMCineBuffer));
         this.ucDisplayCFMImage = (byte[])null;
         this.ucRawImage = (byte[,])null;
@@ -1809,7 +1809,7 @@ internal unsafe partial class USImage : IDisposable
         /// 
         ///  Initialize image variables for M-Mode
         /// 
-        byTmpLastImageBuffer = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        byTmpLastImageBuffer = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
 
         int k = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
@@ -1823,7 +1823,7 @@ internal unsafe partial class USImage : IDisposable
         }
 
 
-        this.byTmpImageBuffer = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        this.byTmpImageBuffer = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
 
         int num2 = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
@@ -1835,7 +1835,7 @@ internal unsafe partial class USImage : IDisposable
             }
             while (num2 < this.IMAGE_BUFFER_SIZE);
         }
-        this.byImageBuffer = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        this.byImageBuffer = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
 
         int num3 = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
@@ -1848,7 +1848,7 @@ internal unsafe partial class USImage : IDisposable
             while (num3 < this.IMAGE_BUFFER_SIZE);
         }
 
-        byImageBufferOut = (byte*)Module1.dry((uint)IMAGE_BUFFER_SIZE);
+        byImageBufferOut = (byte*)Module1.NewBuffer((uint)IMAGE_BUFFER_SIZE);
 
         int num4 = 0;
         if (0 < this.IMAGE_BUFFER_SIZE)
@@ -1874,7 +1874,7 @@ internal unsafe partial class USImage : IDisposable
             }
             while (num5 < this.MAX_CFM_SAMPLES * this.MAX_CFM_VECTORS);
         }
-        this.byCFMImageBuffer = (byte*)Module1.dry((uint)this.CFM_IMAGE_BUFFER_SIZE);
+        this.byCFMImageBuffer = (byte*)Module1.NewBuffer((uint)this.CFM_IMAGE_BUFFER_SIZE);
         int num6 = 0;
         if (0 < this.CFM_IMAGE_BUFFER_SIZE)
         {
@@ -2131,9 +2131,9 @@ internal unsafe partial class USImage : IDisposable
         byte* zero = this.byCFMImageBuffer;
         if (zero != null)
         {
-            Module1.drx((void*)zero);
+            Module1.DeleteBuffer((void*)zero);
             this.ucDisplayCFMImage = (byte[])null;
-            this.byCFMImageBuffer = (byte*)Module1.dry((uint)this.CFM_IMAGE_BUFFER_SIZE);
+            this.byCFMImageBuffer = (byte*)Module1.NewBuffer((uint)this.CFM_IMAGE_BUFFER_SIZE);
             this.ucDisplayCFMImage = new byte[(this.MAX_CFM_SAMPLES * this.MAX_CFM_VECTORS)];
 
         }
@@ -2221,8 +2221,8 @@ internal unsafe partial class USImage : IDisposable
             m_iFrameCounter = iTotalCineFrames - 1;
         }
 
-        byte* frame = (byte*)Module1.dry((uint)this.IMAGE_BUFFER_SIZE);
-        byte* cfmFrame = (byte*)Module1.dry((uint)this.CFM_IMAGE_BUFFER_SIZE);
+        byte* frame = (byte*)Module1.NewBuffer((uint)this.IMAGE_BUFFER_SIZE);
+        byte* cfmFrame = (byte*)Module1.NewBuffer((uint)this.CFM_IMAGE_BUFFER_SIZE);
 
         GetCineFrame(frame);
         GetCineCFMFrame(cfmFrame);
@@ -2230,8 +2230,8 @@ internal unsafe partial class USImage : IDisposable
         PreDrawImageGraphics();
         DrawNewImageGraphics();
 
-        Module1.drx((void*)frame);
-        Module1.drx((void*)cfmFrame);
+        Module1.DeleteBuffer((void*)frame);
+        Module1.DeleteBuffer((void*)cfmFrame);
 
         GC.KeepAlive(this);
     }
@@ -3088,8 +3088,8 @@ internal unsafe partial class USImage : IDisposable
         {
             byte* frame = null, cfmFrame = null;
 
-            frame = (byte*)Module1.dry((uint)(this.IMAGE_BUFFER_SIZE * frames));
-            cfmFrame = (byte*)Module1.dry((uint)(this.CFM_IMAGE_BUFFER_SIZE * this.m_iFrameCounter));
+            frame = (byte*)Module1.NewBuffer((uint)(this.IMAGE_BUFFER_SIZE * frames));
+            cfmFrame = (byte*)Module1.NewBuffer((uint)(this.CFM_IMAGE_BUFFER_SIZE * this.m_iFrameCounter));
             
             frames = this.m_iFrameCounter;
 
@@ -3170,8 +3170,8 @@ internal unsafe partial class USImage : IDisposable
                 }
             }
 
-            Module1.drx((void*)frame);
-            Module1.drx((void*)(cfmFrame));
+            Module1.DeleteBuffer((void*)frame);
+            Module1.DeleteBuffer((void*)(cfmFrame));
         }
         GC.KeepAlive(this);
     }

@@ -63,7 +63,7 @@ internal partial class USBProbe
     {
         int[] array = hwControls.GetFrequency();
         if (pfFrequencies == null)
-            pfFrequencies = (float*)Module1.dry((uint)(array.Length * 4));
+            pfFrequencies = (float*)Module1.NewBuffer((uint)(array.Length * 4));
         float* ptr = pfFrequencies;
         for (int i = 0; i < array.Length; i++)
         {
@@ -116,7 +116,7 @@ internal partial class USBProbe
     {
         int[] array = hwControls.GetFocus();
         if (piFocalPoints == null)
-            piFocalPoints = (int*)Module1.dry((uint)(array.Length * 4));
+            piFocalPoints = (int*)Module1.NewBuffer((uint)(array.Length * 4));
         int* ptr = piFocalPoints;
         for (int i = 0; i < array.Length; i++)
         {

@@ -119,7 +119,7 @@ internal partial class USBProbe : IDisposable
 
     public unsafe float* GetAPRF()
     {
-        float* result = (float*)Module1.dry(4u);
+        float* result = (float*)Module1.NewBuffer(4u);
         GC.KeepAlive(this);
         return result;
     }
@@ -129,7 +129,7 @@ internal partial class USBProbe : IDisposable
         int[] array = null;
         array = hwControls.GetPRF();
         int slotNum = 7;
-        int* ptr = (int*)Module1.dry((uint)(((uint)slotNum <= 1073741823u) ? (slotNum * 4) : (-1)));
+        int* ptr = (int*)Module1.NewBuffer((uint)(((uint)slotNum <= 1073741823u) ? (slotNum * 4) : (-1)));
         for (int i = 0; i < slotNum; i++)
         {
             ptr[i] = array[i];

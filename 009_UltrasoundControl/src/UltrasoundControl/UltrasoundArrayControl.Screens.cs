@@ -78,11 +78,11 @@ namespace UltrasoundControl
             string version;
             unsafe
             {
-                sbyte* pArr = (sbyte*)Module1.dry(33);
+                sbyte* pArr = (sbyte*)Module1.NewBuffer(33);
                 pArr[0] = 0;
                 Module1.prbGetProbeVersion(pArr);
                 version = new string(pArr);
-                Module1.drx(pArr); // free unmanage memory
+                Module1.DeleteBuffer(pArr); // free unmanage memory
             }
             GC.KeepAlive(this);
             return version;
@@ -94,11 +94,11 @@ namespace UltrasoundControl
             string serial;
             unsafe
             {
-                sbyte* pArr = (sbyte*)Module1.dry(33);
+                sbyte* pArr = (sbyte*)Module1.NewBuffer(33);
                 pArr[0] = 0;
                 Module1.prbGetProbeSerialNumber(pArr);
                 serial = new string(pArr);
-                Module1.drx(pArr); // free unmanage memory
+                Module1.DeleteBuffer(pArr); // free unmanage memory
             }
             GC.KeepAlive(this);
             return serial;

@@ -848,10 +848,10 @@ namespace UltrasoundControl
             string sVersion = "";
             unsafe
             {
-                sbyte* pArr2 = (sbyte*)Module1.dry(Convert.ToUInt32(33));
+                sbyte* pArr2 = (sbyte*)Module1.NewBuffer(Convert.ToUInt32(33));
                 Module1.prbGetProbeDLLVersion(pArr2);
                 sVersion = new string(pArr2);
-                Module1.drx(pArr2); // free unmanage memory
+                Module1.DeleteBuffer(pArr2); // free unmanage memory
             }
 
             // we need to keep the object from getting garbage collected so that event handling is preserved
@@ -866,10 +866,10 @@ namespace UltrasoundControl
             string pVersion;
             unsafe
             {
-                sbyte* pArr1 = (sbyte*)Module1.dry(33);
+                sbyte* pArr1 = (sbyte*)Module1.NewBuffer(33);
                 Module1.prbGetDLLVersion(pArr1);
                 pVersion = new string(pArr1);
-                Module1.drx(pArr1); // free unmanage memory
+                Module1.DeleteBuffer(pArr1); // free unmanage memory
                 pVersion = pVersion.Remove(0, 20);
             }
 
