@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using UltrasoundControl;
 using Xunit;
 
-// The live image of the imaging control on the simulated probe (issues 9 and 13).
+// The live image of the imaging control on the simulated probe.
 [Collection("SimulatedProbe")]
 public class ControlImageTests
 {
