@@ -166,9 +166,9 @@ internal partial class AutoBladderVol
             float distance3 = fDistance1;
             volume = (float)(Math.PI / 6.0 * fDistance1 * fDistance2 * distance3 / 1000.0);
             fVolume = volume;
-            Module1.iTmpDist1 = (int)(fDistance1 + 0.5f);
-            Module1.iTmpDist2 = (int)(fDistance2 + 0.5f);
-            Module1.iTmpDist3 = (int)(distance3 + 0.5f);
+            Module1.iBladderDistance1 = (int)(fDistance1 + 0.5f);
+            Module1.iBladderDistance2 = (int)(fDistance2 + 0.5f);
+            Module1.iBladderDistance3 = (int)(distance3 + 0.5f);
 
             // the outline's diameters on the display
             ptCorrH1 = new Point((int)(ptLeft.x * bmpscale) + iBitmapOffsetX, (int)(ptLeft.y * bmpscale) + iBitmapOffsetY);
@@ -237,9 +237,9 @@ internal partial class AutoBladderVol
                 ini.OpenConfigFile(Path.Combine(folder, "BladderVolume.ini"), (sbyte)'w');
                 ini.WritePrflInt("BladderVolume", "Volume", peak.autoVolume);
                 ini.WritePrflInt("BladderVolume", "Frame", peak.autoVolumeIndex);
-                ini.WritePrflInt("BladderVolume", "Distance1", Module1.iTmpDist1);
-                ini.WritePrflInt("BladderVolume", "Distance2", Module1.iTmpDist2);
-                ini.WritePrflInt("BladderVolume", "Distance3", Module1.iTmpDist3);
+                ini.WritePrflInt("BladderVolume", "Distance1", Module1.iBladderDistance1);
+                ini.WritePrflInt("BladderVolume", "Distance2", Module1.iBladderDistance2);
+                ini.WritePrflInt("BladderVolume", "Distance3", Module1.iBladderDistance3);
                 for (int i = 0; i < AutoVolumes.Count; i++)
                 {
                     ini.WritePrflInt("Volumes", "Frame" + AutoVolumesIndxs[i], AutoVolumes[i]);

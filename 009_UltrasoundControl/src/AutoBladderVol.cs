@@ -436,9 +436,9 @@ internal partial class AutoBladderVol : IDisposable
     {
         using (var saveData = new CustomizationLibrary.CustomerMIDEREN())
         {
-            saveData.MIDERENDistance1 = Module1.iTmpDist1;
-            saveData.MIDERENDistance2 = Module1.iTmpDist2;
-            saveData.MIDERENDistance3 = Module1.iTmpDist3;
+            saveData.MIDERENDistance1 = Module1.iBladderDistance1;
+            saveData.MIDERENDistance2 = Module1.iBladderDistance2;
+            saveData.MIDERENDistance3 = Module1.iBladderDistance3;
             saveData.MIDERENVolume = iDisplayedVolume;
             saveData.WriteMIDERENConfigFile();
         }
@@ -478,11 +478,11 @@ internal partial class AutoBladderVol : IDisposable
     }
     public int GetDistance1()
     {
-        return Module1.iTmpDist1;
+        return Module1.iBladderDistance1;
     }
     public int GetDistance2()
     {
-        return Module1.iTmpDist2;
+        return Module1.iBladderDistance2;
     }
     public unsafe void FindHorizontalEdgePoints(int* vector, int length, tagPOINT* point1, tagPOINT* point2)
     {

@@ -7,9 +7,9 @@
 internal partial class Module1
 {
   // the bladder's three diameters (mm) found by the last automatic volume calculation
-  internal static int iTmpDist1;
-  internal static int iTmpDist2;
-  internal static int iTmpDist3;
+  internal static int iBladderDistance1;
+  internal static int iBladderDistance2;
+  internal static int iBladderDistance3;
 
   // a screen point as the measurement graphics take it
   internal static tagPOINT PointToPOINT(System.Drawing.Point pt)

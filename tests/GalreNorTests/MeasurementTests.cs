@@ -243,7 +243,7 @@ public class MeasurementTests
     {
         string folder = PatientTests.NewFolder();
         var messages = new List<string>();
-        Module1.iTmpDist1 = 0;
+        Module1.iBladderDistance1 = 0;
         using (var h = new Host(beforeStart: c =>
         {
             c.CalculationsUpdated += (s, msg) => messages.Add(msg);
@@ -252,15 +252,15 @@ public class MeasurementTests
             c.InitializeCalculations(folder);
         }))
         {
-            Assert.True(ControlProbeTests.Pump(() => Module1.iTmpDist1 > 0 && messages.Count > 0));
+            Assert.True(ControlProbeTests.Pump(() => Module1.iBladderDistance1 > 0 && messages.Count > 0));
             Assert.StartsWith("V:", messages[messages.Count - 1]);
 
             object bladder = Module1.GetAutoBladderVolumeObject((AutoBladderHandle*)Module1.autoBladderVolume);
             float volume = (float)GalreNorTests.FilterCfmCineVoiceTests.Field(bladder, "fVolume");
             double sphere = Math.PI / 6.0 * 8.0 * 8.0 * 8.0 / 1000.0;
             Assert.InRange(volume, sphere * 0.8, sphere * 1.2);
-            Assert.InRange(Module1.iTmpDist1, 7, 9);
-            Assert.InRange(Module1.iTmpDist2, 7, 9);
+            Assert.InRange(Module1.iBladderDistance1, 7, 9);
+            Assert.InRange(Module1.iBladderDistance2, 7, 9);
 
             // a click on the bottom wall of the frozen image keeps the wall there
             h.Freeze();
@@ -273,10 +273,10 @@ public class MeasurementTests
             h.Control.SetCustomerType(1);
             h.Control.SaveBladderAutoCalculationData();
             string[] lines = File.ReadAllLines(Path.Combine(folder, "BladderVolume.ini"));
-            Assert.Contains("Distance1=" + Module1.iTmpDist1, lines);
+            Assert.Contains("Distance1=" + Module1.iBladderDistance1, lines);
             Assert.Contains(lines, l => l.StartsWith("Frame") && l != "Frame=-1");
             string exchange = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\MIDEREN\MIDEREN.ini";
-            Assert.Contains("Distance 2=" + Module1.iTmpDist2, File.ReadAllLines(exchange));
+            Assert.Contains("Distance 2=" + Module1.iBladderDistance2, File.ReadAllLines(exchange));
             h.Control.StopCalculations();
         }
     }
