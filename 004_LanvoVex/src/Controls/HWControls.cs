@@ -2444,7 +2444,7 @@ namespace LanvoVex.Controls
             }
             else
             {
-                for (n = 1; n < 16; n++)
+                for (n = 1; n < MAX_ACTUALFREQ; n++)
                 {
                     //Look for the nearest frequency in range
                     if (iFreq >= aiRealFrequency[n] && iFreq < aiRealFrequency[n - 1])
