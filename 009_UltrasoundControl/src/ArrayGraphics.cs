@@ -278,7 +278,7 @@ internal partial class USImageGraphics : IDisposable
 
     public unsafe void DisplayPatientData(tagPATIENTDATA* data)
 	{
-        Module1.cht(data);
+        Module1.DestroyPatientData(data);
 
 		GC.KeepAlive(this);
     }

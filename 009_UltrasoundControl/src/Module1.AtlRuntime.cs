@@ -68,7 +68,7 @@ internal partial class Module1
 	internal static unsafe int InitializeCriticalSectionEx(CComCriticalSection* b)
 	{
 		int result = 0;
-		if (drm((_RTL_CRITICAL_SECTION*)b, 0U, 0U) == 0)
+		if (InitCriticalSectionExCopy((_RTL_CRITICAL_SECTION*)b, 0U, 0U) == 0)
 		{
 			uint lastError = GetLastError();
 			result = (((int)lastError <= 0) ? ((int)lastError) : ((int)(lastError & 65535U | 2147942400U)));
@@ -200,7 +200,7 @@ internal partial class Module1
 	[SpecialName]
 	internal unsafe static CArchive* AssignArchive(CArchive* b, CArchive* arSrc)
 	{
-		drs((AtlObjectHandle*)((byte*)b + 20));
+		ConstructAtlString((AtlObjectHandle*)((byte*)b + 20));
 		return b;
 	}
 
@@ -242,7 +242,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterReleaseAtExit()
 	{
-		_atexit_m(bpv);
+		_atexit_m(ReleaseFactoriesExitCallback);
 	}
 
 	[SpecialName]
@@ -359,7 +359,7 @@ internal partial class Module1
 		{
 			if (ptr4 != null)
 			{
-				drs(ptr4, t);
+				ConstructAtlString(ptr4, t);
 			}
 		}
 		catch
@@ -453,7 +453,7 @@ internal partial class Module1
 		{
 			if (ptr != null)
 			{
-				drs(ptr, t);
+				ConstructAtlString(ptr, t);
 			}
 		}
 		catch
@@ -490,7 +490,7 @@ internal partial class Module1
 
 	internal static unsafe ElementArray.Wrapper* InitElementWrapper(ElementArray.Wrapper* b, AtlObjectHandle* _t)
 	{
-		drs((AtlObjectHandle*)b, _t);
+		ConstructAtlString((AtlObjectHandle*)b, _t);
 		return b;
 	}
 
@@ -704,7 +704,7 @@ internal partial class Module1
 			{
 				do
 				{
-					drr((AtlObjectHandle*)(num * 4 + *(int*)b));
+					DestroyAtlString((AtlObjectHandle*)(num * 4 + *(int*)b));
 					num++;
 				}
 				while (num < *(int*)((byte*)b + 4));
@@ -718,7 +718,7 @@ internal partial class Module1
 
 	internal unsafe static void* DeleteElementSlot(AtlObjectHandle* b, uint __unnamed001)
 	{
-		drr(b);
+		DestroyAtlString(b);
 		if ((__unnamed001 & 1U) != 0U)
 		{
 			delete((void*)b, 4U);
@@ -726,18 +726,18 @@ internal partial class Module1
 		return (void*)b;
 	}
 
-	internal static unsafe void delete(void* A_0, void* A_1, ac.__clr_placement_new_t A_2)
+	internal static unsafe void delete(void* A_0, void* A_1, PlacementScopeF.__clr_placement_new_t A_2)
 	{
 	}
 
-	internal static unsafe void* PlacementNew(uint __unnamed000, void* _Where, ac.__clr_placement_new_t __unnamed002)
+	internal static unsafe void* PlacementNew(uint __unnamed000, void* _Where, PlacementScopeF.__clr_placement_new_t __unnamed002)
 	{
 		return _Where;
 	}
 
 	internal unsafe static void RegisterAutoBladderExit()
 	{
-		_atexit_m(bui);
+		_atexit_m(AutoBladderExitCallback);
 	}
 
 	internal unsafe static void ReleaseStringManagerOnce()
@@ -1047,7 +1047,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterTimeExit()
 	{
-		_atexit_m(bxa);
+		_atexit_m(TimeExitCallback);
 	}
 
 	internal unsafe static void ReleaseStringManagerStatics()
@@ -1057,7 +1057,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterFileStatusExit()
 	{
-		_atexit_m(bxe);
+		_atexit_m(FileStatusExitCallback);
 	}
 
 	internal static unsafe CFileStatus* ClearFileStatus(CFileStatus* b)

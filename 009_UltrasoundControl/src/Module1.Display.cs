@@ -316,7 +316,7 @@ internal partial class Module1
         }
         if (Module1.ProbeSettings != null)
         {
-            Module1.cqn(Module1.ProbeSettings, 3u);
+            Module1.DeleteProbeSettings(Module1.ProbeSettings, 3u);
         }
     }
 
@@ -919,13 +919,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool IsStringEqual(AtlObjectHandle* str1, char* psz2)
     {
-        return Module1.dsq(str1, psz2) != 0;
+        return Module1.CompareAtlString(str1, psz2) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool IsStringEqualFast(AtlObjectHandle* str1, char* psz2)
     {
-        return Module1.dsq(str1, psz2) == 0;
+        return Module1.CompareAtlString(str1, psz2) == 0;
     }
 
     internal unsafe static void* AllocSafeBuffer(SafeAllocaBuffer* b, uint nRequestedSize)
@@ -967,7 +967,7 @@ internal partial class Module1
         Module1.ResizeBuffer((char**)b, length, (char*)((byte*)b + 4), 128);
         int handle = *(int*)b;
         uint byteCount = (uint)(length * 2);
-        int error = Module1.cit((void*)handle, byteCount, psz, byteCount);
+        int error = Module1.memcpy_s((void*)handle, byteCount, psz, byteCount);
         if (error == 0 || error == 80)
         {
             return;

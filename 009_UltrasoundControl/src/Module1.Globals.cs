@@ -262,11 +262,11 @@ internal partial class Module1
 	internal static CRect WindowRectangle;
 
 	// exit callbacks registered by the ATL statics
-	internal static unsafe delegate*<void> bpv;
+	internal static unsafe delegate*<void> ReleaseFactoriesExitCallback;
 
-	internal static unsafe delegate*<void> bui;
+	internal static unsafe delegate*<void> AutoBladderExitCallback;
 
-	internal static unsafe delegate*<void> bxa;
+	internal static unsafe delegate*<void> TimeExitCallback;
 
-	internal static unsafe delegate*<void> bxe;
+	internal static unsafe delegate*<void> FileStatusExitCallback;
 }

@@ -887,12 +887,12 @@ unsafe static partial class Module1
         return B;
     }
 
-    internal static void delete(void* pointer, void* where, m.__clr_placement_new_t tag)
+    internal static void delete(void* pointer, void* where, PlacementScopeJ.__clr_placement_new_t tag)
     {
         
     }
 
-    internal static void* PlacementNew(uint size, void* _Where, m.__clr_placement_new_t tag)
+    internal static void* PlacementNew(uint size, void* _Where, PlacementScopeJ.__clr_placement_new_t tag)
     {
         return _Where;
     }

@@ -107,10 +107,10 @@ partial class Module1
     internal static unsafe void DestroyItem(void* ptr, tagIMAGEFILTERTYPE* prev)
     {
     }
-    internal static unsafe void delete(void* memory, void* prev, ah.__clr_placement_new_t _P2)
+    internal static unsafe void delete(void* memory, void* prev, PlacementScopeG.__clr_placement_new_t _P2)
     {
     }
-    internal static unsafe void* PlacementNew(uint _Size, void* _Where, ah.__clr_placement_new_t _P2)
+    internal static unsafe void* PlacementNew(uint _Size, void* _Where, PlacementScopeG.__clr_placement_new_t _P2)
     {
         return _Where;
     }
@@ -376,8 +376,8 @@ partial class Module1
     }
     internal static unsafe ATL.ATLImplementationDetails.CImageStaticInitializer* InitializeImageStatics(ATL.ATLImplementationDetails.CImageStaticInitializer* @this)
     {
-        cbz();
-        cca();
+        GetImageGdiPlusInit();
+        GetImageDCCache();
         return @this;
     }
     internal static unsafe ATL.CImage.CInitGDIPlus* InitializeGdiPlus(ATL.CImage.CInitGDIPlus* @this)
@@ -385,7 +385,7 @@ partial class Module1
         *(int*)@this = 0;
         *(int*)((byte*)@this + 28) = 0;
         *(int*)((byte*)@this + 32) = 0;
-        if (drm((_RTL_CRITICAL_SECTION*)((byte*)@this + 4), 0u, 0u) == 0)
+        if (InitCriticalSectionExCopy((_RTL_CRITICAL_SECTION*)((byte*)@this + 4), 0u, 0u) == 0)
         {
             uint e = GetLastError();
             int code;

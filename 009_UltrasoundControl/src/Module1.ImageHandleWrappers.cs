@@ -75,7 +75,7 @@ unsafe internal partial class Module1
                 ThrowIfFailed(-2147483637);
                 break;
             }
-            cif(b, (tagPOINT*)(num3 * 8 + *(int*)src));
+            AddPoint(b, (tagPOINT*)(num3 * 8 + *(int*)src));
             num3++;
             num4 = *(int*)((IntPtr)src + 4);
         }
@@ -116,18 +116,18 @@ unsafe internal partial class Module1
     {
     }
 
-    internal static void delete(void* A_0, void* A_1, j.__clr_placement_new_t A_2)
+    internal static void delete(void* A_0, void* A_1, PlacementScopeI.__clr_placement_new_t A_2)
     {
     }
 
-    internal static void* PlacementNew(uint A_0, void* A_1, j.__clr_placement_new_t A_2)
+    internal static void* PlacementNew(uint A_0, void* A_1, PlacementScopeI.__clr_placement_new_t A_2)
     {
         return A_1;
     }
 
     internal static void RegisterExitHandler()
     {
-        _atexit_m((delegate*<void>)(&dgc));
+        _atexit_m((delegate*<void>)(&ExitHandlerCallback));
     }
 
     internal static void CleanupRuntime()

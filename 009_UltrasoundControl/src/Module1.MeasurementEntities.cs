@@ -148,7 +148,7 @@ internal partial class Module1
 						ThrowIfFailed(-2147483637);
 						break;
 					}
-					cif(self, (tagPOINT*)(index * 8 + *(int*)src));
+					AddPoint(self, (tagPOINT*)(index * 8 + *(int*)src));
 					index = index + 1;
 					count = *(int*)((byte*)src + 4);
 				}
@@ -223,7 +223,7 @@ internal partial class Module1
 		bool constructed = false;
 		try {
 			if (slot != null) {
-				cil((tagENTITYDATA*)slot, t);
+				CopyConstructEntityData((tagENTITYDATA*)slot, t);
 			}
 			constructed = true;
 		} finally {
@@ -260,7 +260,7 @@ internal partial class Module1
 		bool constructed = false;
 		try {
 			if (slot != null) {
-				cil((tagENTITYDATA*)slot, t);
+				CopyConstructEntityData((tagENTITYDATA*)slot, t);
 			}
 			constructed = true;
 		} finally {
@@ -272,7 +272,7 @@ internal partial class Module1
 
 	internal static unsafe TransferRecord.Wrapper* InitEntityWrapper(TransferRecord.Wrapper* self, tagENTITYDATA* _t)
 	{
-		cil((tagENTITYDATA*)self, _t);
+		CopyConstructEntityData((tagENTITYDATA*)self, _t);
 		return self;
 	}
 	
@@ -307,7 +307,7 @@ internal partial class Module1
 				int offset = 0;
 				do {
 					tagENTITYDATA* entity = (tagENTITYDATA*)(offset + *(int*)self);
-					drr((AtlObjectHandle*)((byte*)entity + 4));
+					DestroyAtlString((AtlObjectHandle*)((byte*)entity + 4));
 					index = index + 1;
 					offset = offset + 32;
 				} while (index < *(int*)((byte*)self + 4));
@@ -321,18 +321,18 @@ internal partial class Module1
 
 	internal static unsafe void* DeleteEntity(tagENTITYDATA* self, uint flags)
 	{
-		drr((AtlObjectHandle*)((byte*)self + 4));
+		DestroyAtlString((AtlObjectHandle*)((byte*)self + 4));
 		if ((flags & 1) != 0){
 			delete(self, 32u);
 		}
 		return self;
 	}
 	
-	internal static unsafe void delete(void* memory, void* place, g.__clr_placement_new_t tag)
+	internal static unsafe void delete(void* memory, void* place, PlacementScopeH.__clr_placement_new_t tag)
 	{
 	}
 	
-	internal static unsafe void* PlacementNew(uint size, void* _Where, g.__clr_placement_new_t tag)
+	internal static unsafe void* PlacementNew(uint size, void* _Where, PlacementScopeH.__clr_placement_new_t tag)
 	{
         return _Where;
     }
@@ -418,7 +418,7 @@ internal partial class Module1
 	
 	internal static unsafe void CopyBytesOrThrow(void* _S1, uint _S1max, void* _S2, uint _N)
 	{
-		switch (cit(_S1, _S1max, _S2, _N))
+		switch (memcpy_s(_S1, _S1max, _S2, _N))
 		{
 			case 0:
 			case 80:
@@ -504,7 +504,7 @@ internal partial class Module1
 
 	internal static unsafe void RegisterExitCleanup()
 	{
-		_atexit_m((delegate*<void>)&ckt);
+		_atexit_m((delegate*<void>)&ExitCleanupCallback);
 	}
 	
 	internal static unsafe void RunExitCleanup()
@@ -698,12 +698,12 @@ internal partial class Module1
 	internal static unsafe void AttachBitmap(ATL.CImage* self, HBITMAP__* hBitmap, ATL.CImage.DIBOrientation eOrientation)
 	{
 		*(int*)((byte*)self + 4) = (int)hBitmap;
-		cnm(self, eOrientation);
+		UpdateBitmapInfo(self, eOrientation);
 	}
 	
 	internal static unsafe int CreateImage(ATL.CImage* self, int nWidth, int nHeight, int nBPP, uint dwFlags)
 	{
-		return cmx(self, nWidth, nHeight, nBPP, 0u, null, dwFlags);
+		return CreateImageEx(self, nWidth, nHeight, nBPP, 0u, null, dwFlags);
 	}
 	
 	internal static unsafe void DestroyImageBitmap(ATL.CImage* self)
@@ -740,7 +740,7 @@ internal partial class Module1
 		*(int*)((byte*)self + 44) = *(int*)((byte*)self + 44) + 1;
 		if (*(int*)((byte*)self + 40) == 0) {
 			HDC__* dc;
-			dc = cmp(cca());
+			dc = GetCachedDC(GetImageDCCache());
 			*(int*)((byte*)self + 40) = (int)dc;
 			*(int*)((byte*)self + 48) = (int)SelectObject(dc, (void*)*(int*)((byte*)self + 4));
 		}
@@ -767,7 +767,7 @@ internal partial class Module1
 		*(int*)((byte*)self + 44) = *(int*)((byte*)self + 44) - 1;
 		if (*(int*)((byte*)self + 44) == 0) {
 			SelectObject((HDC__*)*(int*)((byte*)self + 40), (void*)*(int*)((byte*)self + 48));
-			cmq(cca(), (HDC__*)*(int*)((byte*)self + 40));
+			ReleaseCachedDC(GetImageDCCache(), (HDC__*)*(int*)((byte*)self + 40));
 			*(int*)((byte*)self + 40) = 0;
 		}
 	}
@@ -798,7 +798,7 @@ internal partial class Module1
 	
 	internal static unsafe bool IsRequiredDcAvailable()
 	{
-		return cmm(cbz());
+		return InitImageGdiPlus(GetImageGdiPlusInit());
 	}
 
 	internal static unsafe int ValidateStringBuffer(char* pszDest, uint cchDest, uint cchMax)

@@ -180,7 +180,7 @@ internal partial class Module1
     }
 
     internal static unsafe void ReleaseEntityData(tagENTITYDATA* entityData) {
-        drr((AtlObjectHandle*)((byte*)entityData + 4));
+        DestroyAtlString((AtlObjectHandle*)((byte*)entityData + 4));
     }
 
     internal static unsafe void CreateMeasurementsGraphics() {

@@ -128,7 +128,7 @@ internal partial class Module1
     }
 
     // open the voice recording file for playing
-    internal static void PlayAudioWAVFileTest()
+    internal static void OpenAudioRecordingFileForPlay()
     {
         if (Module1.GetAudioDeviceMode() == tagAUDIODEVICEMODE.AUDIO_RECORD)
         {
@@ -149,7 +149,7 @@ internal partial class Module1
     {
         if (!Module1.bAudioOpened || Module1.GetAudioDeviceMode() == tagAUDIODEVICEMODE.AUDIO_RECORD)
         {
-            PlayAudioWAVFileTest();
+            OpenAudioRecordingFileForPlay();
             if (!Module1.bAudioOpened)
                 return 0u;
         }

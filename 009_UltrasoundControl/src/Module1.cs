@@ -2551,70 +2551,70 @@ internal partial class Module1
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int drm(_RTL_CRITICAL_SECTION* p0, uint p1, uint p2);
+	internal unsafe static extern int InitCriticalSectionExCopy(_RTL_CRITICAL_SECTION* p0, uint p1, uint p2);
 
 	/// <summary>
 	/// CString destructor.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void drr(AtlObjectHandle* p0);
+	internal unsafe static extern void DestroyAtlString(AtlObjectHandle* p0);
 
 	/// <summary>
 	/// CString default constructor.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern AtlObjectHandle* drs(AtlObjectHandle* p0);
+	internal unsafe static extern AtlObjectHandle* ConstructAtlString(AtlObjectHandle* p0);
 
 	/// <summary>
 	/// CString copy constructor.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern AtlObjectHandle* drs(AtlObjectHandle* p0, AtlObjectHandle* p1);
+	internal unsafe static extern AtlObjectHandle* ConstructAtlString(AtlObjectHandle* p0, AtlObjectHandle* p1);
 
 	/// <summary>
 	/// tagENTITYDATA copy constructor.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern tagENTITYDATA* cil(tagENTITYDATA* p0, tagENTITYDATA* p1);
+	internal unsafe static extern tagENTITYDATA* CopyConstructEntityData(tagENTITYDATA* p0, tagENTITYDATA* p1);
 
 	/// <summary>
 	/// CAtlArray<POINT>::Add.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int cif(PointList* p0, tagPOINT* p1);
+	internal unsafe static extern int AddPoint(PointList* p0, tagPOINT* p1);
 
 	/// <summary>
 	/// memcpy_s.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int cit(void* p0, uint p1, void* p2, uint p3);
+	internal unsafe static extern int memcpy_s(void* p0, uint p1, void* p2, uint p3);
 
 	/// <summary>
 	/// CString compare.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int dsq(AtlObjectHandle* p0, char* p1);
+	internal unsafe static extern int CompareAtlString(AtlObjectHandle* p0, char* p1);
 
 	/// <summary>
 	/// tagPROBESETTINGS scalar deleting destructor.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void* cqn(tagPROBESETTINGS* p0, uint p1);
+	internal unsafe static extern void* DeleteProbeSettings(tagPROBESETTINGS* p0, uint p1);
 
 	/// <summary>
 	/// tagPATIENTDATA destructor.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void cht(tagPATIENTDATA* p0);
+	internal unsafe static extern void DestroyPatientData(tagPATIENTDATA* p0);
 
 	/// <summary>
 	/// ATL module static initialisation.
@@ -2628,49 +2628,49 @@ internal partial class Module1
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ATL.CImage.CInitGDIPlus* cbz();
+	internal unsafe static extern ATL.CImage.CInitGDIPlus* GetImageGdiPlusInit();
 
 	/// <summary>
 	/// CImage's DC cache object.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern ATL.CImage.CDCCache* cca();
+	internal unsafe static extern ATL.CImage.CDCCache* GetImageDCCache();
 
 	/// <summary>
 	/// CImage::CInitGDIPlus::Init.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern bool cmm(ATL.CImage.CInitGDIPlus* p0);
+	internal unsafe static extern bool InitImageGdiPlus(ATL.CImage.CInitGDIPlus* p0);
 
 	/// <summary>
 	/// CImage::CDCCache::GetDC.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern HDC__* cmp(ATL.CImage.CDCCache* p0);
+	internal unsafe static extern HDC__* GetCachedDC(ATL.CImage.CDCCache* p0);
 
 	/// <summary>
 	/// CImage::CDCCache::ReleaseDC.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void cmq(ATL.CImage.CDCCache* p0, HDC__* p1);
+	internal unsafe static extern void ReleaseCachedDC(ATL.CImage.CDCCache* p0, HDC__* p1);
 
 	/// <summary>
 	/// CImage::CreateEx.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern int cmx(ATL.CImage* p0, int p1, int p2, int p3, uint p4, uint* p5, uint p6);
+	internal unsafe static extern int CreateImageEx(ATL.CImage* p0, int p1, int p2, int p3, uint p4, uint* p5, uint p6);
 
 	/// <summary>
 	/// CImage::UpdateBitmapInfo.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void cnm(ATL.CImage* p0, ATL.CImage.DIBOrientation p1);
+	internal unsafe static extern void UpdateBitmapInfo(ATL.CImage* p0, ATL.CImage.DIBOrientation p1);
 
 	/// <summary>
 	/// Registers an exit callback of the app domain.
@@ -2796,13 +2796,13 @@ internal partial class Module1
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void ckt();
+	internal unsafe static extern void ExitCleanupCallback();
 
 	/// <summary>
 	/// Exit callback of the ATL statics.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal unsafe static extern void dgc();
+	internal unsafe static extern void ExitHandlerCallback();
 #pragma warning restore CS0626
 }

@@ -135,7 +135,7 @@ internal unsafe partial class USImage
     {
         if (!Module1.bAudioOpened)
         {
-            Module1.PlayAudioWAVFileTest();
+            Module1.OpenAudioRecordingFileForPlay();
         }
         GC.KeepAlive(this);
         return Module1.dwReturn;

@@ -344,7 +344,7 @@ internal unsafe partial class USImage : IDisposable
     /// Class destructor
     /// 
     /// 
-    private void dtm()
+    private void DestroyImage()
     {
         CleanUSImage();
     }
@@ -4260,7 +4260,7 @@ internal unsafe partial class USImage : IDisposable
     {
         if (disposing)
         {
-            dtm();
+            DestroyImage();
         }
     }
 

@@ -8,6 +8,6 @@ internal struct tagPATIENTDATA
 	[SpecialName]
 	public static unsafe void Process(tagPATIENTDATA* data)
 	{
-		Module1.cht(data);
+		Module1.DestroyPatientData(data);
 	}
 }

@@ -1465,7 +1465,7 @@ namespace UltrasoundControl
 
         public int OpenPlayingVoiceRecording()
         {
-            Module1.PlayAudioWAVFileTest();
+            Module1.OpenAudioRecordingFileForPlay();
 
             // we need to keep the object from getting garbage collected so that event handling is preserved
             GC.KeepAlive(this);
