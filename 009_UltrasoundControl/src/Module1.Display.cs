@@ -919,7 +919,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool IsStringEqual(AtlObjectHandle* str1, char* psz2)
     {
-        return Module1.CompareAtlString(str1, psz2) != 0;
+        return Module1.CompareAtlString(str1, psz2) == 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
