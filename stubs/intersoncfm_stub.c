@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native colour-flow library IntersonCFM (cdecl: AllocCfmMemory, CFMData,
- * FreeCfmMemory, as declared in 004_LanvoVex/src/Imaging/NativeMethods.cs). Built as
+ * FreeCfmMemory, as declared in LanvoVex/src/Imaging/NativeMethods.cs). Built as
  * libintersoncfm_stub.so and mapped for Mono by <dllmap dll="IntersonCFM"> in LanvoVex.dll.config.
  *
  * CFMData reads the raw colour-flow part of a frame as the probe stand-in (probe_stub.c) lays it

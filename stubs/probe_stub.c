@@ -1,7 +1,7 @@
 /*
  * Stand-in for the ultrasound probe and the Windows calls that reach it: setupapi.dll (SetupDi*),
  * kernel32.dll (CreateFile) and winusb.dll (WinUsb_*), as LanvoVex declares them
- * (004_LanvoVex/src/LanvoVex_2023.cs, UsbAccess/WinUsbDevice.cs). Built as libprobe_stub.so and
+ * (LanvoVex/src/LanvoVex_2023.cs, UsbAccess/WinUsbDevice.cs). Built as libprobe_stub.so and
  * mapped for Mono by <dllmap> in LanvoVex.dll.config.
  *
  * Simulates one attached probe: ID 0x0100 (linear 7.5 MHz, 127 elements, pitch 0.31 mm: the 39 mm that
