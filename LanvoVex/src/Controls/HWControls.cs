@@ -1766,9 +1766,6 @@ namespace LanvoVex.Controls
                     bFpgaSample = false;
                     bFpgaSARF3 = false;
                     bFpgaDbl127 = false;
-                    bFpgaTrap = false;
-                    bFpgaQuad = false;
-                    bFpgaApt = false;
                 }
             }
             else
