@@ -2664,8 +2664,6 @@ internal unsafe partial class USImage : IDisposable
             }
         }
         Marshal.Copy(rgbValue, 0, ptr, depth);
-        if (!this.m_bEnableFrameAvg)
-            this.rgbTmpValues = null;
 
         data.UnlockBits(m_Rectangle_Data);
 
