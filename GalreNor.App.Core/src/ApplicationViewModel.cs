@@ -1627,8 +1627,7 @@ namespace GalreNor.App.Core
         /// </summary>
         public void NewExam()
         {
-            NewExamDialogBoxVisible = false;
-            OverlayOpacity = ReviewMenuVisible || SettingsMenuVisible || PatientMenuVisible || AboutGalreNorVisible || CheckUpdateVisibility || SaveChangesDialogVisible || DeletePresetDialogVisible;
+            CancelNewExamDialog();
         }
         /// <summary>
         /// Toggles the popup without touching IsCheckedHelp. Because the HelpPopupVisible setter
