@@ -69,6 +69,7 @@ namespace GalreNor.App
             }
             else if (ImagingControl.CustomInterfaceHandle.GetCustomerType() == CUSTOMERTYPE.MIDEREN)
             {
+                cfgFiles = new DataPersistance.ConfigFiles();
                 DataDispatcher.ReportManagerHandle = new PatientDatabase.ReportManager();
                 reportMgr = DataDispatcher.ReportManagerHandle;
 
