@@ -818,7 +818,7 @@ namespace GalreNor.App
         /// </summary>
         private void HandleDeletePreset()
         {
-            if (iCurrentPresetNo >= 0)
+            if (PresetsListbox.SelectedIndex >= 0)
             {
                 int iNumFactPresets = alApplicationPresets.Count;
                 sCurrentPresetName = this.PresetsListbox.SelectedItem.ToString();
