@@ -370,38 +370,47 @@ namespace GalreNor.App
             {
                 if (DataDispatcher.AdvancedScanControlHandle != null)
                 {
+                    DataDispatcher.AdvancedScanControlHandle.OnUpdateBrightnessEvent -= HandleBrightnessChange;
                     DataDispatcher.AdvancedScanControlHandle.OnUpdateBrightnessEvent += HandleBrightnessChange;
+                    DataDispatcher.AdvancedScanControlHandle.OnUpdateAnySettingEvent -= HandleDeselectPreset;
                     DataDispatcher.AdvancedScanControlHandle.OnUpdateAnySettingEvent += HandleDeselectPreset;
+                    DataDispatcher.AdvancedScanControlHandle.OnUpdateActivatePresetEvent -= HandleActivePreset;
                     DataDispatcher.AdvancedScanControlHandle.OnUpdateActivatePresetEvent += HandleActivePreset;
                 }
 
                 if (DataDispatcher.ReviewExamControlHandle != null)
                 {
+                    DataDispatcher.ReviewExamControlHandle.OnUpdateBrightnessEvent -= HandleBrightnessChange;
                     DataDispatcher.ReviewExamControlHandle.OnUpdateBrightnessEvent += HandleBrightnessChange;
                 }
 
                 if (DataDispatcher.ProbeFactoryDefaultsHandle != null)
                 {
+                    DataDispatcher.ProbeFactoryDefaultsHandle.OnUpdateProbeName -= HandleUpdateFactoryDefaultPresets;
                     DataDispatcher.ProbeFactoryDefaultsHandle.OnUpdateProbeName += HandleUpdateFactoryDefaultPresets;
                 }
 
                 if (DataDispatcher.SaveChangesPresetControlHandle != null)
                 {
+                    DataDispatcher.SaveChangesPresetControlHandle.OnAddNewPresetEvent -= HandleAddNewPreset;
                     DataDispatcher.SaveChangesPresetControlHandle.OnAddNewPresetEvent += HandleAddNewPreset;
                 }
 
                 if (DataDispatcher.ScanPageHandle != null)
                 {
+                    DataDispatcher.ScanPageHandle.OnUpdateAnySettingEvent -= HandleDeselectPreset;
                     DataDispatcher.ScanPageHandle.OnUpdateAnySettingEvent += HandleDeselectPreset;
                 }
 
                 if (DataDispatcher.DeletePresetControlHandle != null)
                 {
+                    DataDispatcher.DeletePresetControlHandle.OnDeletePresetEvent -= HandleDeletePreset;
                     DataDispatcher.DeletePresetControlHandle.OnDeletePresetEvent += HandleDeletePreset;
                 }
 
                 if (DataDispatcher.SettingsControlHandle != null)
                 {
+                    DataDispatcher.SettingsControlHandle.OnUpdateActivatePresetEvent -= HandleActivePreset;
                     DataDispatcher.SettingsControlHandle.OnUpdateActivatePresetEvent += HandleActivePreset;
                 }
 

@@ -159,6 +159,7 @@ namespace GalreNor.App
         {
             if (DataDispatcher.ScanPageHandle != null)
             {
+                DataDispatcher.ScanPageHandle.OnAddNewThumbnailImageEvent -= HandleAddThumbnailImage;
                 DataDispatcher.ScanPageHandle.OnAddNewThumbnailImageEvent += HandleAddThumbnailImage;
             }
 
@@ -171,12 +172,15 @@ namespace GalreNor.App
 
             if (DataDispatcher.ScanPageHandle != null)
             {
+                DataDispatcher.ScanPageHandle.OnStartStopScanEvent -= HandleStartStopScan;
                 DataDispatcher.ScanPageHandle.OnStartStopScanEvent += HandleStartStopScan;
+                DataDispatcher.ScanPageHandle.OnStartStopCineEvent -= HandleStartStopScan;
                 DataDispatcher.ScanPageHandle.OnStartStopCineEvent += HandleStartStopScan;
             }
 
             if (DataDispatcher.PatientInformationControlHandle != null)
             {
+                DataDispatcher.PatientInformationControlHandle.OnPatientExamFolder -= HandleGenerateExamFolder;
                 DataDispatcher.PatientInformationControlHandle.OnPatientExamFolder += HandleGenerateExamFolder;
             }
             PurgeThumbnails();
