@@ -183,7 +183,7 @@ namespace GalreNor.App
                 DataDispatcher.PatientInformationControlHandle.OnPatientExamFolder -= HandleGenerateExamFolder;
                 DataDispatcher.PatientInformationControlHandle.OnPatientExamFolder += HandleGenerateExamFolder;
             }
-            PurgeThumbnails();
+            if (iImagesNumber == 0) PurgeThumbnails(); // the TLFLX images read in above stay on the strip
         }
 
         /// <summary>
