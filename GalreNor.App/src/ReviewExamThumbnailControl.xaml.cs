@@ -637,7 +637,7 @@ namespace GalreNor.App
 
         private void ReviewButtonDelete_Click(object sender, RoutedEventArgs e)
         {
-            if (iSelectedItem >= 0 && ReviewExamListBox.Items.Count > 0)
+            if (iSelectedItem >= 0 && iSelectedItem < iImagesNumber && ReviewExamListBox.Items.Count > 0)
             {
                 // Delete the image
                 string currentfile = sImageFolder + @"\" + "Image" + (iSelectedItem + 1).ToString();
